@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class MouseSensitivity : SliderBase
+{
+    private float maxSensitivity = 1f;
+    private float minSensitivity = 0.1f;
+
+    public override float GetSliderValue()
+    {
+        float sens = PlayerPrefs.GetFloat("Mouse Sensitivity", InputEx.defaultSensitivity);
+        float value = (sens - minSensitivity) / (maxSensitivity - minSensitivity);
+        return value;
+    }
+
+    public override void OnSliderUpdated(float val)
+    {
+        float sens = Mathf.Clamp01(val);
+
+        sens = Mathf.Lerp(minSensitivity, maxSensitivity, sens);
+
+        PlayerPrefs.SetFloat("Mouse Sensitivity", sens);
+
+        InputEx.SetSensitivity();
+    }
+}

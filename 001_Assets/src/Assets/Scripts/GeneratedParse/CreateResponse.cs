@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CreateResponse : ParseResponse
+{
+    public string id = string.Empty;
+}

@@ -1,0 +1,151 @@
+using UnityEngine;
+using System.Collections;
+using System;
+using System.Collections.Generic;
+
+public class LoginParseSystemMessages : LoginObject
+{
+    private const string OFFICIAL_SENDER_ID = "OFFICIAL_SENDER_ID_PLACEHOLDER";
+
+    internal List<ParseInboxMessage> QueriedParseMessages;
+
+    public static LoginParseSystemMessages instance
+    {
+        get { return Singleton<LoginParseSystemMessages>.instance; }
+    }
+
+    public override int GetPriority()
+    {
+        return 5;
+    }
+
+    public override bool worksInEditor()
+    {
+        return true;
+    }
+
+    protected override IEnumerator LoginCoroutine()
+    {
+        LoginMasterObject.instance.DoStatusDialog(Util.GetLocalizedString(Catalog.Strings.loading_inbox));
+
+        ParseQuery query = new ParseQuery();
+
+        query.AddConstraint("fromPlayerId", ParseQueryComparison.Equal, OFFICIAL_SENDER_ID);
+        query.limit = 50;
+        query.order = "-createdAt";
+        query.count = true;
+
+        ParseMessageQueryResponse response = ParseInboxMessageInterface.instance.QueryData(query);
+        while (!response.ready)
+        {
+            yield return 0;
+        }
+        QueriedParseMessages = new List<ParseInboxMessage>();
+        if (response.success)
+        {
+            int count = response.retreivedParseMessages.Count;
+            
+            for (int i = 0; i < count; ++i)
+            {
+                ParseInboxMessage message = response.retreivedParseMessages[i];
+                QueriedParseMessages.Add(message);
+            }
+        }
+        else
+        {
+            GeneratedPlugin.DebugLogWarning("failed to query records " + response.errorMessage);
+            LoginMasterObject.instance.Error();
+            yield break;
+        }
+        UnrefreshGameMessages();
+        PopulateInboxWithParseMessages();
+        RemoveUnrefreshedMessages();
+
+        List<InboxMessage> messages = InboxManager.instance.GetMessages();
+        for (int i = 0; i < messages.Count; ++i)
+        {
+            GeneratedPlugin.DebugLog("message from : " + messages[i].author);
+        }
+        yield return 0;
+        loginInitialized = true;
+    }
+
+    public void UnrefreshGameMessages()
+    {
+        for (int i = 0; i < InboxManager.instance.gamemessages.Count; ++i)
+        {
+            if (InboxManager.instance.gamemessages[i].fromPlayerId == OFFICIAL_SENDER_ID)
+            {
+                InboxManager.instance.gamemessages[i].refreshed = false;
+            }
+        }
+    }
+
+    public void RemoveUnrefreshedMessages()
+    {
+        bool notify = false;
+
+        InboxManager.instance.allmessages.RemoveAll(obj => ((obj.srcGameMessage != null) && !obj.srcGameMessage.refreshed));
+
+        for (int i = 0; i < InboxManager.instance.gamemessages.Count; ++i)
+        {
+            GameMessage gm = InboxManager.instance.gamemessages[i];
+
+            if (!gm.refreshed )
+            {
+                InboxManager.instance.gamemessages.RemoveAt(i);
+                i--;
+                notify = true;
+                GeneratedPlugin.DebugLog("removing msg with id " + gm.objectId);
+            }
+        }
+        if (notify)
+        {
+            InboxManager.instance.NotifyChanged();
+        }
+    }
+
+
+    public void PopulateInboxWithParseMessages()
+    {
+
+        if (QueriedParseMessages != null)
+        {
+            for (int i = 0; i < QueriedParseMessages.Count; ++i)
+            {
+                string msgid = QueriedParseMessages[i].objectId;
+                string deletedmessagefriendid = InboxManager.instance.deletedfriendmessages.Find(obj => obj == msgid);
+
+                if (deletedmessagefriendid == null)
+                {
+                    GameMessage matchingGameMessage = InboxManager.instance.gamemessages.Find(obj => obj.objectId == msgid);
+
+                    if (matchingGameMessage != null)
+                    {
+                        GeneratedPlugin.DebugLog("found. found.id: " + matchingGameMessage.objectId + ", objectiD: " + msgid);
+                        matchingGameMessage.refreshed = true;
+                    }
+                    else
+                    {
+                        GeneratedPlugin.DebugLogWarning("not found. gameid: " + msgid);
+                        foreach (GameMessage gm in InboxManager.instance.gamemessages)
+                        {
+                            GeneratedPlugin.DebugLog("   id: " + gm.objectId);
+                        }
+                        int gameid = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
+                        InboxManager.instance.AddParseInboxMessage(QueriedParseMessages[i], gameid);
+                    }
+                }
+                else
+                {
+                    GeneratedPlugin.DebugLog("not adding deleted message: " + msgid);
+                }
+            }
+        }
+
+    }
+
+    public void RemoveMissingIdsFromDeletedList()
+    {
+    }
+}

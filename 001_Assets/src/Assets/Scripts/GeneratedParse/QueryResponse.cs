@@ -1,0 +1,7 @@
+using System.Collections;
+
+public class QueryResponse : ParseResponse
+{
+    public long count = 0;
+    public ArrayList results = null;
+}

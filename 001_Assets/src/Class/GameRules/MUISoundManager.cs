@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public enum MUISoundType { Default, Quiet, Custom, SoundEvent }

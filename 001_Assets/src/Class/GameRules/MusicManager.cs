@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum MusicManagerState
+{
+	Idling,
+	FadingIn,
+	Playing,
+	FadingOut
+}

@@ -1,0 +1,6 @@
+public enum MessageType
+{
+	SystemMessage,
+	HelpFriendRequest,
+	HelpFriendReward
+}

@@ -1,0 +1,10 @@
+public class LevelProgression 
+{
+	public string name;
+	public string blurb;
+	public string scene;
+	public int scoreRequired;
+	public int starsRequired;
+	public float timeLimit;
+		
+}

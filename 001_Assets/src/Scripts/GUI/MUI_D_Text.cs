@@ -1,0 +1,3 @@
+using UnityEngine;
+
+ public enum TextVAlignment { Center, Top, Bottom }

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[ExecuteInEditMode] 
+public enum TimeCurve
+{
+	Linear,
+	Sin,
+	Squared,
+	Sqrt,
+	BackEase
+}

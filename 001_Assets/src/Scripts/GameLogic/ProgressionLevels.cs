@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum ProgressionMode 
+{
+	JumpSlalom, 
+	SlopeStyle, 
+	FreeStyle 
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+internal struct TouchInfo
+{
+	public Vector2 position, downPosition, deltaPosition;
+	public bool down, pressed, up, active, handled;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+internal struct SynchronousMessage 
+{
+	public string obj, callback, message;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum SocialEventType
+{
+	Facebook, 
+	Twitter, 
+	AskForReview
+}

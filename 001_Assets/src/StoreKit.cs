@@ -1,0 +1,10 @@
+public enum PurchaseState
+{
+	Idle,
+	GettingProductInfo,
+	PurchasingItem,
+	Success,
+	Canceled,
+	Failure,
+	FullGamePurchased
+}

@@ -1,0 +1,6 @@
+public enum BundleType
+{
+	Level = 0,
+	Assets = 1,
+	Music = 2,	
+}

@@ -1,0 +1,7 @@
+public enum FlipAxis {
+	
+	YZ,
+	XZ,
+	XY,
+	None
+}

@@ -1,0 +1,5 @@
+public enum GameState {
+	
+	Paused = 0,
+	NotPaused,
+}

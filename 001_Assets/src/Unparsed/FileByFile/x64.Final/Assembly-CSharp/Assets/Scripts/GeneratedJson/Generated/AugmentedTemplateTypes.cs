@@ -1,0 +1,7 @@
+using System;
+
+public class AugmentedTemplateTypes
+{
+	public static Type[] AugmentedTypesArray = new Type[]{
+	};
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class ChallengeDataWrapper : ScriptableObject
+{
+	public string path;
+    public ChallengeData data;
+}

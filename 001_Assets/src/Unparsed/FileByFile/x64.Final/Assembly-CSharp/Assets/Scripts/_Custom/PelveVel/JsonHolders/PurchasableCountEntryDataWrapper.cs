@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class PurchasableCountEntryDataWrapper : ScriptableObject
+{
+	public string path;
+    public PurchasableCountEntryData data;
+}

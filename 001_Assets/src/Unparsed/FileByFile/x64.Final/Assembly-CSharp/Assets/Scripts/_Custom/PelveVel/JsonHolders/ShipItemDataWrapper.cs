@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class ShipItemDataWrapper : ScriptableObject
+{
+	public string path;
+    public ShipItemData data;
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class PurchasableCountEntryData {
+	
+	public PurchasableCountEntry[] entries;
+	
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public class RealCurrencyPurchaseData {
+	
+	public RealCurrencyPurchaseEntry[] entries;
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class ShipItemData {
+	
+	public ShipItem[] entries;
+	
+}

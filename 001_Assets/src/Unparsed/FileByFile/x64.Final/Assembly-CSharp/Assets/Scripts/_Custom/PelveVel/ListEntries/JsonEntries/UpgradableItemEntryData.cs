@@ -1,0 +1,6 @@
+[System.Serializable]
+public class UpgradableItemEntryData {
+	
+	public UpgradableItemEntry[] entries;
+	
+}
