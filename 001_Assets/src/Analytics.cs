@@ -173,7 +173,7 @@ public class Analytics
 
 		logCount++;
 
-        if (DialogManager.instance != null && GeneratedBuildData.instance.type != BuildType.Live && !Squelch)
+        if (DialogManager.instance != null && GeneratedBuildData.instance.type != BuildMode.final && !Squelch)
         {
             DialogManager.instance.DoTwoButtonDialog(stackTrace, type.ToString() + ":" + logString, ErrorDialogOK, "OK", ErrorDialogCancel, "Squelch");
         }

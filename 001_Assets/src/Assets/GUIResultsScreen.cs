@@ -62,6 +62,7 @@ public class GUIResultsScreen : MonoBehaviour
 
     public void OnEnable ()
 	{
+		instance[playerIndex] = this;
 		Analytics.Screen ("Results");
 		string option = "Next level at " + new_stars.ToString() + ((new_stars > 1) ? "s" : string.Empty);
 		AnalyticsManager.SessionEvent ("Completion", option);
@@ -203,9 +204,9 @@ public class GUIResultsScreen : MonoBehaviour
 		{
 			gameObject.AddComponent(typeof(AudioSource));
 		}
-		if(SoundManager.instance != null && UISounds.instance != null)
+		if(SoundManager.instance != null && MUISounds.instance != null)
 		{
-			gameObject.audio.clip = UISounds.instance.resultsCounterLoop;
+			gameObject.audio.clip = MUISounds.instance.resultsCounterLoop;
     		gameObject.audio.loop = true;
 			gameObject.audio.pitch = initialPitch;	
 		}
@@ -260,9 +261,9 @@ public class GUIResultsScreen : MonoBehaviour
 		if(!Application.isPlaying)
 			return;
 
-		if(SoundManager.instance != null && UISounds.instance != null && gameObject.audio.clip == null && playCountdownSound)
+		if(SoundManager.instance != null && MUISounds.instance != null && gameObject.audio.clip == null && playCountdownSound)
 		{
-			gameObject.audio.clip = UISounds.instance.resultsCounterLoop;
+			gameObject.audio.clip = MUISounds.instance.resultsCounterLoop;
     		gameObject.audio.loop = true;
 		}
 		
@@ -327,9 +328,9 @@ public class GUIResultsScreen : MonoBehaviour
 			
 			if(!playedSound1)
 			{
-				UISounds.instance.PlayUISound(UISounds.instance.resultsItemAppear,1.0f,1.0f);
+				MUISounds.instance.PlayUISound(MUISounds.instance.resultsItemAppear,1.0f,1.0f);
 			}
-			if(SoundManager.instance != null && UISounds.instance != null && !soundClamp)
+			if(SoundManager.instance != null && MUISounds.instance != null && !soundClamp)
 			{
 				soundClamp = true; 
 			}	
@@ -350,7 +351,7 @@ public class GUIResultsScreen : MonoBehaviour
 			Util.SetActive(star1.gameObject,true);
 			if(!playedSound1)
 			{
-				UISounds.instance.PlayUISound(UISounds.instance.resultsItemAppear,1.0f,1.0f);
+				MUISounds.instance.PlayUISound(MUISounds.instance.resultsItemAppear,1.0f,1.0f);
 				playedSound1 = true;
 			}
 			
@@ -371,9 +372,9 @@ public class GUIResultsScreen : MonoBehaviour
 				buddiesFreedTextShadow.text = "BUDDIES";
 				freedCountTextShadow.text = levelData.buddiesFreed[playerIndex].ToString() + " / " + levelData.buddiesTotal.ToString();
 			}
-			if(SoundManager.instance != null && UISounds.instance != null && !soundClamp)
+			if(SoundManager.instance != null && MUISounds.instance != null && !soundClamp)
 			{
-				UISounds.instance.PlayUISound(UISounds.instance.resultsItemAppear,1.0f,1.0f);
+				MUISounds.instance.PlayUISound(MUISounds.instance.resultsItemAppear,1.0f,1.0f);
 				soundClamp = true; 
 			}	
 			return;
@@ -394,9 +395,9 @@ public class GUIResultsScreen : MonoBehaviour
 				Util.SetActive(star2.gameObject,true);
 			}
 			
-			if(SoundManager.instance != null && UISounds.instance != null && !soundClamp)
+			if(SoundManager.instance != null && MUISounds.instance != null && !soundClamp)
 			{
-				UISounds.instance.PlayUISound(UISounds.instance.resultsItemAppear,1.0f,1.0f);
+				MUISounds.instance.PlayUISound(MUISounds.instance.resultsItemAppear,1.0f,1.0f);
 				soundClamp = true; 
 			}	
 			
@@ -412,9 +413,9 @@ public class GUIResultsScreen : MonoBehaviour
 			{
 				textNameShadow.text = "Buddies";
 			}
-			if(SoundManager.instance != null && UISounds.instance != null && !soundClamp)
+			if(SoundManager.instance != null && MUISounds.instance != null && !soundClamp)
 			{
-				UISounds.instance.PlayUISound(UISounds.instance.resultsItemAppear,1.0f,1.05f);
+				MUISounds.instance.PlayUISound(MUISounds.instance.resultsItemAppear,1.0f,1.05f);
 				soundClamp = true; 
 			}	
 			
@@ -436,7 +437,7 @@ public class GUIResultsScreen : MonoBehaviour
 			
 			if(!gameObject.audio.isPlaying)
 			{
-				audio.clip = UISounds.instance.resultsCounterLoop;
+				audio.clip = MUISounds.instance.resultsCounterLoop;
 				audio.loop = true;
 				audio.pitch = initialPitch;
 				audio.Play();
@@ -457,9 +458,9 @@ public class GUIResultsScreen : MonoBehaviour
 			{
 				textNameShadow.text = "Blox Busted";
 			}
-			if(SoundManager.instance != null && UISounds.instance != null && !soundClamp)
+			if(SoundManager.instance != null && MUISounds.instance != null && !soundClamp)
 			{
-				UISounds.instance.PlayUISound(UISounds.instance.uiSelect,1.0f,1.1f);
+				MUISounds.instance.PlayUISound(MUISounds.instance.uiSelect,1.0f,1.1f);
 				soundClamp = true; 
 			}	
 			return;
@@ -481,7 +482,7 @@ public class GUIResultsScreen : MonoBehaviour
 			
 			if(!gameObject.audio.isPlaying && jailorsScore > 0)
 			{
-				audio.clip = UISounds.instance.resultsCounterLoop;
+				audio.clip = MUISounds.instance.resultsCounterLoop;
 				audio.loop = true;
 				audio.pitch = initialPitch;
 				audio.Play();
@@ -506,9 +507,9 @@ public class GUIResultsScreen : MonoBehaviour
 			{
 				textNameShadow.text = "Diamonds";
 			}
-			if(SoundManager.instance != null && UISounds.instance != null && soundClamp)
+			if(SoundManager.instance != null && MUISounds.instance != null && soundClamp)
 			{
-				UISounds.instance.PlayUISound(UISounds.instance.resultsItemAppear,1.0f,1.05f);
+				MUISounds.instance.PlayUISound(MUISounds.instance.resultsItemAppear,1.0f,1.05f);
 				soundClamp = false; 
 			}	
 			return;
@@ -531,7 +532,7 @@ public class GUIResultsScreen : MonoBehaviour
 			
 		if(!gameObject.audio.isPlaying && diamondsScore > 0)
 		{
-			audio.clip = UISounds.instance.resultsCounterLoop;
+			audio.clip = MUISounds.instance.resultsCounterLoop;
 			audio.loop = true;
 			audio.pitch = initialPitch;
 			audio.Play();
@@ -555,9 +556,9 @@ public class GUIResultsScreen : MonoBehaviour
 			{
 				textNameShadow.text = "Time Bonus";
 			}
-			if(SoundManager.instance != null && UISounds.instance != null && soundClamp)
+			if(SoundManager.instance != null && MUISounds.instance != null && soundClamp)
 			{
-				UISounds.instance.PlayUISound(UISounds.instance.uiSelect,1.0f,1.1f);
+				MUISounds.instance.PlayUISound(MUISounds.instance.uiSelect,1.0f,1.1f);
 				soundClamp = false; 
 			}	
 			
@@ -639,9 +640,9 @@ public class GUIResultsScreen : MonoBehaviour
 			}	
 			
 			
-			if(SoundManager.instance != null && UISounds.instance != null && soundClamp)
+			if(SoundManager.instance != null && MUISounds.instance != null && soundClamp)
 			{
-				UISounds.instance.PlayUISound(UISounds.instance.resultsItemAppear,1.0f,1.0f);
+				MUISounds.instance.PlayUISound(MUISounds.instance.resultsItemAppear,1.0f,1.0f);
 				soundClamp = false; 
 			}
 			
@@ -667,21 +668,21 @@ public class GUIResultsScreen : MonoBehaviour
 	{		
 		if(StarPrefab != null)
 		{
-			if(UISounds.instance != null)
+			if(MUISounds.instance != null)
 			{
-				AudioClip c = UISounds.instance.oneStar;
+				AudioClip c = MUISounds.instance.oneStar;
 				if(location == 2)
 				{
-					c = UISounds.instance.twoStars;
+					c = MUISounds.instance.twoStars;
 				}
 				else if(location == 3)
 				{
-					c = UISounds.instance.threeStars;
+					c = MUISounds.instance.threeStars;
 				}
 				
 				if(c != null)
 				{
-					UISounds.instance.PlayUISound(c);
+					MUISounds.instance.PlayUISound(c);
 				}
 			}
 				

@@ -82,6 +82,8 @@ public class DialogManager : DialogManagerBase
         return DoDialog(StatusDialogPrefabInstance, replacementData);
     }
 
+    public int DoOneButtonDialog(string message, string title) => DoOneButtonDialog(message, title, null, "OK");
+
     /** log a dialog that is a message on top with a close button
     * 
     * @param message the message to display

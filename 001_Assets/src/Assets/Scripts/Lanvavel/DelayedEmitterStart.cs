@@ -1,5 +1,4 @@
 using UnityEngine;
-using Games.Sim;
 
 public class DelayedEmitterStart : MonoBehaviour
 {

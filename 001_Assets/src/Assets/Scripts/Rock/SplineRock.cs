@@ -868,7 +868,7 @@ public class SplineRock : MonoBehaviour
 		right = false;
 
 		//NOTE: in the game?
-		if (GameData.instance.curLevelData.state == LevelState.Play)
+		if (GameData.instance.curLevelData.state == LevelState.Running)
 		{
 		
 			jump = (InputEx.GetAxisRaw("DPad Vertical") != 0);

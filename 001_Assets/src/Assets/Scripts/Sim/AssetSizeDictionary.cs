@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using Object = UnityEngine.Object;
-using Games.Sim;
 
 using UnityEngine;
 

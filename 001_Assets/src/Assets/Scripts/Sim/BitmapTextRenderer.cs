@@ -1,6 +1,5 @@
 using System;
 using Object = UnityEngine.Object;
-using Games.Sim;
 
 using UnityEngine;
 

@@ -268,6 +268,7 @@ public class GUIHudScreen : MonoBehaviour
 
     public void OnEnable()
     {
+        instance[hudIndex] = this;
         SetEnable(true);
     }
 

@@ -26,6 +26,7 @@ public class GUIInGameCurrencyStoreScreen : MonoBehaviour
         SimpleInventoryManager.CurrencyUpdated += CurrencyUpdated;
         CurrencyUpdated();
         Analytics.Screen("In-Game Store");
+        MUIListFiller.Fill(gameObject, "assets/json/remotesync/store_list.json.txt.asset");
     }
 
     public void OnDisable()

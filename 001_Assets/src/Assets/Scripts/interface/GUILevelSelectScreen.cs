@@ -27,6 +27,7 @@ public class GUILevelSelectScreen : MonoBehaviour
     public void OnEnable()
     {
         starCountText.text = ProgressionManager.instance.GetTotalStars().ToString();
+        MUIListFiller.Fill(gameObject, "assets/json/remotesync/progression_list.json.txt.asset");
     }
 
     private void OnBtnBackClicked(MUIElement elem)

@@ -1,3 +1,4 @@
+global using GUIMain = GUIMainScreen; // the main GUI class's old name, kept by its callers
 using UnityEngine;
 using System.Collections;
 
@@ -7,6 +8,8 @@ public class GUIMainScreen : MonoBehaviour
     {
         get { return DisabledSingleton<GUIMainScreen>.instance; }
     }
+
+    public static bool isTwoPlayer;
 
 	public AudioClip menuMusic;
 

@@ -22,6 +22,7 @@ public class GUIRealCurrencyStoreScreen : MonoBehaviour
         SimpleInventoryManager.CurrencyUpdated += CurrencyUpdated;
         CurrencyUpdated();
         Analytics.Screen("Real Currency Store");
+        MUIListFiller.Fill(gameObject, "assets/json/remotesync/real_currency_store_list.json.txt.asset");
     }
 
     public void OnDisable()

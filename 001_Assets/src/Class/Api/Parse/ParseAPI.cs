@@ -1,18 +1,5 @@
 using UnityEngine;
 
-public enum ParseQueryComparison
-{
-	Equal,
-	NotEqual,
-	LessThan,
-	LessThanOrEqual,
-	GreaterThan,
-	GreaterThanOrEqual,
-	In,
-	NotIn,
-	Exists
-}
-
 public enum ParseOperationType
 {
 	Normal,

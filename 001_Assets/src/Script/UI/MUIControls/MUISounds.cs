@@ -7,6 +7,13 @@ public class MUISounds : MonoBehaviour {
 	[HideInInspector]
 	public AudioClip uiSelect;
 	
+	// the results screen's sounds
+	public AudioClip resultsCounterLoop;
+	public AudioClip resultsItemAppear;
+	public AudioClip oneStar;
+	public AudioClip twoStars;
+	public AudioClip threeStars;
+	
 	static MUISounds _instance;	
 	
 	internal float uiMinDistance = 499f, uiMaxDistance = 500f;
@@ -35,6 +42,15 @@ public class MUISounds : MonoBehaviour {
 			SoundManager.data.maxDistance = uiMaxDistance;
 			SoundManager.data.bypassFx = true;
 			SoundManager.PlayOneShot();
+		}
+	}
+	
+	public void PlayUISound(AudioClip clip, float volume, float pitch) {
+		if(clip)
+		{
+			SoundManager.data.volume = volume;
+			SoundManager.data.pitch = pitch;
+			PlayUISound(clip);
 		}
 	}
 	

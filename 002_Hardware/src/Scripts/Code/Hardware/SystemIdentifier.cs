@@ -3,31 +3,9 @@ using UnityEngine;
 public class SystemIdentifier : MonoBehaviour
 {
 #region Singleton
-	public class LocalSingleton<T> where T : UnityEngine.Object
-	{
-		private static T sInstance;
-		
-		public static void ClearInstance()
-		{
-			sInstance = null;
-		}
-			
-		public static T instance
-		{
-			get
-			{
-				if (sInstance == null)
-				{
-					sInstance = (T) FindObjectOfType(typeof (T));
-				}
-				return sInstance;
-			}
-		}
-	}
-
 	static public SystemIdentifier instance
 	{
-		get { return LocalSingleton<SystemIdentifier>.instance; }
+		get { return Singleton<SystemIdentifier>.instance; }
 	}
 #endregion
 	

@@ -134,7 +134,7 @@ public class PurchaseManager : MonoBehaviour
     {
         get
         {
-            if (GeneratedBuildData.instance.type == BuildType.Development)
+            if (GeneratedBuildData.instance.type == BuildMode.debug)
             {
                 if (string.IsNullOrEmpty(MasterObject.build.ReceiptVerifierProd)) return null;
                 return MasterObject.build.ReceiptVerifierProd;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using UnityEngine;
@@ -65,4 +66,80 @@ public class AssetStorageEntryUnlinked
 public class AssetManagerResource : ScriptableObject
 {
     public UnityEngine.Object obj;
+}
+
+// Assets by name: ResourceReferencer registers them, the data (AssetManagerRef) names them.
+public class AssetManager
+{
+    static AssetManager _instance;
+    public static AssetManager instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = new AssetManager();
+            }
+            return _instance;
+        }
+    }
+
+    // several assets may share a name (a prefab and its texture): GetAsset picks by type
+    Dictionary<string, List<UnityEngine.Object>> assets = new Dictionary<string, List<UnityEngine.Object>>();
+
+    public void AddAsset(UnityEngine.Object o)
+    {
+        List<UnityEngine.Object> named;
+        if (!assets.TryGetValue(o.name, out named))
+        {
+            named = new List<UnityEngine.Object>();
+            assets[o.name] = named;
+        }
+        if (!named.Contains(o))
+        {
+            named.Add(o);
+        }
+    }
+
+    // the asset of that name as T: itself, a GameObject's component, or a component's GameObject
+    public T GetAsset<T>(string name, bool logIfMissing = true) where T : UnityEngine.Object
+    {
+        List<UnityEngine.Object> named;
+        if (name != null && assets.TryGetValue(name, out named))
+        {
+            foreach (UnityEngine.Object o in named)
+            {
+                if (o == null)
+                {
+                    continue;
+                }
+                if (o is T)
+                {
+                    return (T)o;
+                }
+                GameObject go = o is Component ? ((Component)o).gameObject : o as GameObject;
+                if (go == null)
+                {
+                    continue;
+                }
+                if (typeof(T) == typeof(GameObject))
+                {
+                    return go as T;
+                }
+                if (typeof(Component).IsAssignableFrom(typeof(T)))
+                {
+                    Component c = go.GetComponent(typeof(T));
+                    if (c != null)
+                    {
+                        return c as T;
+                    }
+                }
+            }
+        }
+        if (logIfMissing)
+        {
+            GeneratedPlugin.DebugLogError("AssetManager has no " + typeof(T).Name + " named " + name);
+        }
+        return null;
+    }
 }

@@ -1,0 +1,5 @@
+// Keys of saved values (InboxManager).
+public enum PersistentDataEnum
+{
+	numsavegames
+}

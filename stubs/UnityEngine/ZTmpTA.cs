@@ -1,0 +1,1 @@
+namespace UnityEngine { public enum TextAlignment { Left, Center, Right } }
