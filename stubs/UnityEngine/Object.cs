@@ -6,8 +6,8 @@ using System.Reflection;
 
 namespace UnityEngine {
 	public class Object {
-		static int s_nextId;
-		readonly int m_id = ++s_nextId;
+		internal static int s_nextId;
+		internal int m_id = ++s_nextId;
 		internal string m_name = "";
 		internal bool m_destroyed, m_destroyQueued;
 
@@ -89,7 +89,9 @@ namespace UnityEngine {
 			if (srcRoot == null) {
 				Object o = original.EngineClone();
 				o.m_name = original.m_name + "(Clone)";
-				if (!(o is GameObject) && !(o is Component)) Host.TrackAsset(o);
+				o.m_id = ++Object.s_nextId;
+				o.m_destroyQueued = false;
+				Host.TrackAsset(o);
 				return o;
 			}
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
