@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Base of the tests: a fresh engine, a save folder of its own, and the log captured (the engine is static).
+public abstract class GameTest : IDisposable
+{
+	protected readonly StringWriter log = new StringWriter();
+	readonly TextWriter console = Console.Out;
+	protected readonly string saveFolder = Path.Combine(Path.GetTempPath(), "rollingball-tests", Guid.NewGuid().ToString("N"));
+
+	protected GameTest()
+	{
+		Host.Reset();
+		Host.persistentDataPath = saveFolder;
+		Console.SetOut(log);
+		MasterObject.initialized = false;
+	}
+
+	public virtual void Dispose()
+	{
+		Host.Reset();
+		Console.SetOut(console);
+		try { Directory.Delete(saveFolder, true); } catch (IOException) { }
+	}
+
+	// runs frames until the condition holds (at most max frames); false when it never did
+	protected static bool FramesUntil(Func<bool> condition, int max = 2000)
+	{
+		for (int i = 0; i < max; i++) {
+			if (condition()) return true;
+			Host.Frame();
+		}
+		return condition();
+	}
+
+	// the example's boot scene, loaded as the example does it
+	protected static void Boot()
+	{
+		Scenes.Register();
+		Host.LoadScene("Boot");
+	}
+
+	protected static bool Click(string name)
+	{
+		return Program.Click(name, () => Host.Frame());
+	}
+}
