@@ -79,17 +79,22 @@ public static class Program
 		return true;
 	}
 
-	// mouse down and up over the active UI element named name, through the UI camera and MUISystem's raycast
+	// a tap over the active UI element named name, through the UI camera and MUISystem's raycast: a touch (what
+	// InputEx reads where Input.multiTouchEnabled, as on a phone) with the mouse down and up that Unity simulates from it
 	public static bool Click(string name, Action frame)
 	{
 		foreach (MUIElement e in UnityEngine.Object.FindObjectsOfType(typeof(MUIElement))) {
 			if (e.name != name || e.collider == null || !e.collider.enabled) continue;
-			Host.mousePosition = MUISystem.instance.camera.WorldToScreenPoint(e.collider.bounds.center);
+			Vector3 at = MUISystem.instance.camera.WorldToScreenPoint(e.collider.bounds.center);
+			Host.mousePosition = at;
 			frame();
+			Host.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
 			Host.SetMouseButton(0, true);
 			frame();
+			Host.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
 			Host.SetMouseButton(0, false);
 			frame();
+			Host.SetTouches();
 			return true;
 		}
 		return false;

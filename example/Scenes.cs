@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 // The game's scenes, built in code as the Unity scenes would hold them.
@@ -11,6 +12,7 @@ public static class Scenes
 		Host.RegisterScene("Boot", Boot);
 		Host.RegisterScene("Shell", Shell);
 		Host.RegisterScene(GameData.LoadingScene, Loading);
+		Levels.Register();
 	}
 
 	// the boot scene: MasterObject with the managers and everything kept across scenes, then the level loader
@@ -18,12 +20,13 @@ public static class Scenes
 	{
 		GameObject master = Build.Obj("MasterObject", null, typeof(MasterObject), typeof(GameData), typeof(SimpleInventoryManager),
 			typeof(EquipmentManager), typeof(ProgressionManager), typeof(DayCounter), typeof(InterstitialManager),
-			typeof(SocialManager), typeof(ReviewManager), typeof(AndroidBackButtonManager));
+			typeof(SocialManager), typeof(ReviewManager), typeof(AndroidBackButtonManager), typeof(SystemIdentifier), typeof(QualityMonitor),
+			typeof(ParseInterface), typeof(ParseInboxMessageInterface));
 		Transform m = master.transform;
 
 		Transform templates = Build.Obj("Templates", m).transform;
 		templates.gameObject.SetActive(false);
-		Transform debugInfo = Build.Obj("InfoDebugMenuEntry", templates).transform;
+		Transform debugInfo = Build.Element("InfoDebugMenuEntry", templates, 0, 0, 0, 300, 80).transform;
 		Build.Text(debugInfo, "info", "info");
 		Transform debugButton = Build.Element("OneButtonDebugMenuEntry", templates, 0, 0, 0, 300, 50).transform;
 		Build.Add<MUIButton>(debugButton.gameObject).replacementKey = "buttonCallback";
@@ -53,7 +56,9 @@ public static class Scenes
 		PrefabSpawner spawner = Build.Obj("PrefabSpawner", m, typeof(PrefabSpawner)).GetComponent<PrefabSpawner>();
 		spawner.prefabs = new AssetManagerRef[] { "PurchaseManager" };
 
-		GameObject ui = Build.Obj("MUISystem", m, typeof(Camera), typeof(MUISystem));
+		MUISystemOptions.instance.uiSelect = Build.Clip("ui_select", 0.2f);
+		MUISystemOptions.instance.uiMouseOver = Build.Clip("ui_mouse_over", 0.1f);
+		GameObject ui = Build.Obj("MUISystem", m, typeof(Camera), typeof(MUISystem), typeof(InputEx));
 		ui.layer = Build.HudLayer;
 		ui.transform.position = new Vector3(0, 0, -5);
 
@@ -63,7 +68,14 @@ public static class Scenes
 		debugMenu.infoPrefab = debugInfo;
 		debugMenu.oneButtonPrefab = debugButton;
 		Build.Button(debug.transform, "DebugMenuButton", null, -30);
-		Build.Element("DebugList", debug.transform, 0, 0, -30, 400, 500, typeof(MUIList));
+		MUIList debugList = Build.Element("DebugList", debug.transform, 0, 0, -30, 400, 500, typeof(MUIList)).GetComponent<MUIList>();
+		debugList.width = 400 * MUISystem.UI_WORLD_SCALE;
+		debugList.height = 500 * MUISystem.UI_WORLD_SCALE;
+		if (System.Environment.GetEnvironmentVariable("DIALOG_TESTER") == "1") Build.Obj("DialogTester", null, typeof(DialogTester));
+		Build.Add<BundleManagerDebug>(master).enabled = false;
+		GameObject fps = Build.Obj("FPSCounter", m, typeof(SimpleFPSCounter));
+		fps.layer = Build.HudLayer;
+		fps.GetComponent<SimpleFPSCounter>().fpsText = Build.Text(fps.transform, "fps");
 
 		Build.Obj("SoundManager", m, typeof(SoundManager)).GetComponent<SoundManager>().OneShotPrefab = oneShot;
 		Build.Obj("MusicManager", m, typeof(AudioSource), typeof(MusicManager));
@@ -72,10 +84,17 @@ public static class Scenes
 		Screens(screens.transform, playerSelect);
 
 		ResourceReferencer refs = Build.Obj("ResourceReferencer", m, typeof(ResourceReferencer)).GetComponent<ResourceReferencer>();
-		refs.allAssets = new Object[] { purchaseManager };
+		refs.allAssets = new Object[] { purchaseManager }.Concat(MusicClips()).Concat(Levels.Assets(templates)).Concat(Gameplay.Skins(templates)).Concat(StoreScene.Assets(templates)).ToArray();
 
 		MainCamera();
 		Loading();
+	}
+
+	// the music playlists' clips (Assets/Json/NonSync/music_playlists.json.txt), blank and of set lengths
+	public static AudioClip[] MusicClips()
+	{
+		return new[] { Build.Clip("music_default", 90f), Build.Clip("music_menu_1", 60f), Build.Clip("music_menu_2", 45f),
+			Build.Clip("music_menu_3", 30f) };
 	}
 
 	// the GUI screens, off until the game turns them on
@@ -87,8 +106,20 @@ public static class Scenes
 		Build.Screen<GUIInGameCurrencyStoreScreen>(parent);
 		Build.Screen<GUIRealCurrencyStoreScreen>(parent);
 		Build.Screen<GUIPauseScreen>(parent);
-		Build.Screen<GUIResumeScreen>(parent);
+		ResumeCountdown(Build.Screen<GUIResumeScreen>(parent).gameObject);
+		Levels.Screens(parent, playerSelect);
+		StoreScene.Screens(parent);
 		foreach (Transform screen in parent) screen.gameObject.SetActive(false);
+	}
+
+	// the resume screen's "321Go": a three-second clip its MUIAnimator plays
+	static void ResumeCountdown(GameObject resume)
+	{
+		Animation animation = Build.Add<Animation>(resume);
+		AnimationClip clip = new AnimationClip { name = "321Go" };
+		clip.SetCurve("", typeof(Transform), "localScale.x", new AnimationCurve(new Keyframe(0, 1), new Keyframe(3, 1)));
+		animation.AddClip(clip, clip.name);
+		Build.Add<MUIAnimator>(resume).animationData.Add(new MUIAnimationData { name = "321Go", animation = animation, animationClip = clip });
 	}
 
 	static void MainCamera()

@@ -95,7 +95,7 @@ public class MusicManager : Saveable
 		foreach (var kvp in entries)
 		{
 			MusicPlaylistEntry msc = kvp.Value as MusicPlaylistEntry;
-			playlists.Add(msc.displayName.ToLower(), msc);
+			playlists[msc.displayName.ToLower()] = msc;
 
 			if (!foundDefault && msc.isDefault)
 			{

@@ -40,6 +40,7 @@ public class RandomSoundContainer : MonoBehaviour {
 				if(lpf == null)
 					lpf = gameObject.AddComponent<AudioLowPassFilter>();
 				float cutoff = Random.Range(minFilterCutoff, maxFilterCutoff);
+				lpf.cutoffFrequency = cutoff;
 			
 				if(audio == null){
 					SoundManager.data.clip = chosenClip;

@@ -1,4 +1,5 @@
-// Stand-in for the Amazon in-app purchasing plugin (AmazonIAP, AmazonIAPManager, AmazonItem, AmazonReceipt): every item available, purchases unpaid unless a test sets testPays.
+// Stand-in for the Amazon in-app purchasing plugin (AmazonIAP, AmazonIAPManager, AmazonItem, AmazonReceipt): every item available,
+// purchases answered unpaid (after the store's purchase sheet would have taken a moment) unless a test's own call sets testPays.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -7,6 +8,7 @@ public static class AmazonIAP
 {
 	// Tests only: when true, a purchase succeeds; otherwise it fails as unpaid.
 	public static bool testPays;
+	const float storeSheetSeconds = 2.5f;
 
 	public static void initiateItemDataRequest(string[] skus)
 	{
@@ -19,7 +21,7 @@ public static class AmazonIAP
 	{
 		Debug.Log("AmazonIAP stand-in: purchase " + sku + (testPays ? " (paid)" : " (unpaid)"));
 		bool pays = testPays;
-		PluginCallbacks.Later(() => AmazonIAPManager.Purchased(pays, sku));
+		PluginCallbacks.Later(() => AmazonIAPManager.Purchased(pays, sku), storeSheetSeconds);
 	}
 }
 

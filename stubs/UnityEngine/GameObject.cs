@@ -58,6 +58,7 @@ namespace UnityEngine {
 		// --- components ---
 		internal Component CreateComponent(Type t) {
 			var c = (Component)Activator.CreateInstance(t, true);
+			Cloner.InitSerialized(c);
 			c.m_go = this;
 			m_components.Add(c);
 			return c;

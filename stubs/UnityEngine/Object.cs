@@ -148,6 +148,22 @@ namespace UnityEngine {
 
 		static bool IsEngineType(Type t) { return t.Assembly == typeof(Object).Assembly; }
 
+		// A new script's null serialized fields get what Unity's serializer gives them: "", empty arrays and lists,
+		// new instances of the game's [Serializable] classes.
+		internal static void InitSerialized(Component c) {
+			if (IsEngineType(c.GetType())) return;
+			for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (!IsSerialized(f) || !SerializableType(f.FieldType) || f.GetValue(c) != null) continue;
+					Type ft = f.FieldType;
+					if (ft == typeof(string)) f.SetValue(c, "");
+					else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (!typeof(Object).IsAssignableFrom(ft) && !IsEngineType(ft) && !ft.IsValueType
+						&& ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+						f.SetValue(c, Activator.CreateInstance(ft, true));
+				}
+		}
+
 		static bool IsSerialized(FieldInfo f) {
 			return !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
 		}

@@ -27,7 +27,7 @@ namespace UnityEngine {
 			get {
 				for (CultureInfo c = CultureInfo.CurrentUICulture; c != null && c.Name != ""; c = c.Parent)
 					if (Enum.TryParse(c.EnglishName.Split(' ')[0], out SystemLanguage l)) return l;
-				return SystemLanguage.Unknown;
+				return CultureInfo.CurrentUICulture.Name == "" ? SystemLanguage.English : SystemLanguage.Unknown;
 			}
 		}
 		public static NetworkReachability internetReachability {
@@ -196,8 +196,16 @@ namespace UnityEngine {
 				if (loaded.TryGetValue(key, out Object cached) && cached != null) return cached;
 				Type type = systemTypeInstance == typeof(Object) ? typeof(ScriptableObject) : systemTypeInstance;
 				try {
-					var obj = (Object)Activator.CreateInstance(type, true);
-					JsonConvert.PopulateObject(File.ReadAllText(file), obj);
+					string json = File.ReadAllText(file);
+					Object obj;
+					if (type == typeof(Texture2D)) {
+						// art ships as a blank placeholder of its size: {"width": W, "height": H}
+						var size = Newtonsoft.Json.Linq.JObject.Parse(json);
+						obj = new Texture2D((int)size["width"], (int)size["height"]);
+					} else {
+						obj = (Object)Activator.CreateInstance(type, true);
+						JsonConvert.PopulateObject(json, obj, Serialized);
+					}
 					obj.name = Path.GetFileName(path);
 					if (obj is ScriptableObject) Messages.Call(obj, "OnEnable");
 					return loaded[key] = obj;
@@ -210,6 +218,16 @@ namespace UnityEngine {
 		}
 
 		internal static void Reset() { loaded.Clear(); }
+
+		// like Unity's serializer, makes objects whose class has no parameterless constructor without calling one
+		static readonly JsonSerializerSettings Serialized = new JsonSerializerSettings { ContractResolver = new SerializedFields() };
+		sealed class SerializedFields : Newtonsoft.Json.Serialization.DefaultContractResolver {
+			protected override Newtonsoft.Json.Serialization.JsonObjectContract CreateObjectContract(Type t) {
+				var contract = base.CreateObjectContract(t);
+				if (contract.DefaultCreator == null && !t.IsAbstract) contract.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+				return contract;
+			}
+		}
 
 		public static Object[] FindObjectsOfTypeAll(Type type) { return Host.AllObjects().FindAll(type.IsInstanceOfType).ToArray(); }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_done = true }; }

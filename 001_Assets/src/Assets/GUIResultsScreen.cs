@@ -329,6 +329,7 @@ public class GUIResultsScreen : MonoBehaviour
 			if(!playedSound1)
 			{
 				MUISounds.instance.PlayUISound(MUISounds.instance.resultsItemAppear,1.0f,1.0f);
+				playedSound1 = true;
 			}
 			if(SoundManager.instance != null && MUISounds.instance != null && !soundClamp)
 			{
@@ -429,10 +430,10 @@ public class GUIResultsScreen : MonoBehaviour
 		{	
 			int score = (int) ((float) jailorsScore * (DisplayTime-tempTime) / DisplayTime);
 			
-			totalScoreText.text = " = " + (countScore + destructionScore + (jailorsScore - score)).ToString();
+			totalScoreText.text = " = " + (countScore + (jailorsScore - score)).ToString();
 			if(!GUIMain.isTwoPlayer)
 			{
-				totalScoreTextShadow.text = " = " + (countScore + destructionScore + (jailorsScore - score)).ToString();
+				totalScoreTextShadow.text = " = " + (countScore + (jailorsScore - score)).ToString();
 			}
 			
 			if(!gameObject.audio.isPlaying)
@@ -474,10 +475,10 @@ public class GUIResultsScreen : MonoBehaviour
 			// count up number of destroyed enemies!
 			int score = (int) ((float) destructionScore * (DisplayTime-tempTime) / DisplayTime);
 			
-			totalScoreText.text = " = " + (countScore + destructionScore-score).ToString();
+			totalScoreText.text = " = " + (countScore + jailorsScore + destructionScore-score).ToString();
 			if(!GUIMain.isTwoPlayer)
 			{
-				totalScoreTextShadow.text = " = " + (countScore + destructionScore - score).ToString();
+				totalScoreTextShadow.text = " = " + (countScore + jailorsScore + destructionScore - score).ToString();
 			}
 			
 			if(!gameObject.audio.isPlaying && jailorsScore > 0)
@@ -495,6 +496,7 @@ public class GUIResultsScreen : MonoBehaviour
 			{
 				audio.pitch += pitchIncrease;
 			}
+			return;
 		}
 
 
@@ -545,6 +547,7 @@ public class GUIResultsScreen : MonoBehaviour
 		{
 			audio.pitch += pitchIncrease;
 		}
+		return;
 		}
 		
 		tempTime -= DisplayTime;
@@ -572,10 +575,10 @@ public class GUIResultsScreen : MonoBehaviour
 		{	
 			int score = (int) ((float) totalBonusScore * (DisplayTime-tempTime) / DisplayTime);
 			
-			totalScoreText.text = " = " + (countScore + destructionScore + jailorsScore + (totalBonusScore-score)).ToString();
+			totalScoreText.text = " = " + (countScore + destructionScore + jailorsScore + diamondsScore + (totalBonusScore-score)).ToString();
 			if(!GUIMain.isTwoPlayer)
 			{
-				totalScoreTextShadow.text = " = " + (countScore + destructionScore + jailorsScore + (totalBonusScore-score)).ToString();
+				totalScoreTextShadow.text = " = " + (countScore + destructionScore + jailorsScore + diamondsScore + (totalBonusScore-score)).ToString();
 			}
 
 			if(!gameObject.audio.isPlaying && timeScore > 0)

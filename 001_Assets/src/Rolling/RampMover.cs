@@ -30,7 +30,7 @@ public class RampMover : MonoBehaviour {
 		if(objToPlaySound == null) {
 			objToPlaySound = gameObject;
 		}
-		if(moveLoop != null && gameObject.GetComponent(typeof(AudioSource)) == null) {
+		if(moveLoop != null && objToPlaySound.GetComponent(typeof(AudioSource)) == null) {
 			objToPlaySound.AddComponent (typeof(AudioSource));
 			objToPlaySound.audio.rolloffMode = AudioRolloffMode.Linear;
 			objToPlaySound.audio.minDistance = minDistance;

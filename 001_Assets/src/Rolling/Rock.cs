@@ -199,7 +199,7 @@ public class Rock : MonoBehaviour {
 	}
 
 	void OnCollisionExit(Collision coll) {
-		if (bonkObj = coll.gameObject) {
+		if (bonkObj == coll.gameObject) {
 			bonkObj = null;
 		}
 	}

@@ -38,8 +38,8 @@ public class JailerBehavior : MonoBehaviour {
 		}
 		
 		lerpTime -= waitTime;
-		if (lerpTime > waitTime && lerpTime < (waitTime + secondLerp)) {
-			float lerp = time / (secondLerp);
+		if (lerpTime < secondLerp) {
+			float lerp = lerpTime / (secondLerp);
 			transform.position = Camera.main.transform.position + Vector3.Lerp (offset, offset2, lerp);
 		}
 		

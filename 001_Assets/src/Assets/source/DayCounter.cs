@@ -39,7 +39,7 @@ public class DayCounter : Saveable
     /**wrapper for time right now - debug overrides maintained here*/
     public DateTime GetCurrentTime()
     {
-        if (debugOverrideNow != string.Empty)
+        if (!string.IsNullOrEmpty(debugOverrideNow))
         {
             return DateTime.Parse(debugOverrideNow);
         }

@@ -247,7 +247,7 @@ public class DialogManagerBase : MonoBehaviour
     {
         if (activeDialog != null && activeDialog.id == id && activeDialog.animState != null)
         {
-            return Mathf.Clamp01(activeDialog.animState.time);
+            return Mathf.Clamp01(activeDialog.animState.normalizedTime);
         }
 
         return 0f;

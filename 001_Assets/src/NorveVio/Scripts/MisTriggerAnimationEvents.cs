@@ -12,7 +12,7 @@ public class MovingWallAnimationEvents : MonoBehaviour {
 		//AudioSource check
 		if( ObjToPlayFrom.audio == null)
 		{
-			ObjToPlayFrom.AddComponent<AudioSource>();
+			ObjToPlayFrom.AddComponent<AudioSource>().clip = moveLoop;
 			GeneratedPlugin.DebugLog("MOVING WALL: NO AUDIO SOURCE ATTACHED CREATING ONE WITH NO PARAMS");
 		}
 		else
@@ -29,7 +29,7 @@ public class MovingWallAnimationEvents : MonoBehaviour {
 	
 	public void PlayMoveLoop()
 	{
-		if( ObjToPlayFrom.audio.clip != null)
+		if( moveLoop != null)
 		{
 			if( ObjToPlayFrom.audio.clip != moveLoop)
 			{

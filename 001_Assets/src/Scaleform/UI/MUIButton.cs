@@ -20,15 +20,33 @@ public class MUIButton : MUIElement
     }
 
     public bool isInDisabledState;
+    public bool isToggledOn;
 
     MUICallback clickCallback;
     bool isHovered;
     bool isPressed;
+    string shownMode;
 
     public override void Start()
     {
         base.Start();
-        UpdateButtonMode();
+        ShowButtonMode();
+    }
+
+    // a state set from outside (isInDisabledState, isToggledOn) shows from the next frame on
+    public void Update()
+    {
+        ShowButtonMode();
+    }
+
+    void ShowButtonMode()
+    {
+        string mode = GetButtonModeName();
+        if (mode != shownMode)
+        {
+            shownMode = mode;
+            UpdateButtonMode();
+        }
     }
 
     public void SetClickCallback(MUICallback callback)
@@ -43,7 +61,6 @@ public class MUIButton : MUIElement
             return false;
         }
 
-        string oldMode = GetButtonModeName();
         switch (ev)
         {
             case MUIEvent.MouseOver:
@@ -60,10 +77,7 @@ public class MUIButton : MUIElement
                 isPressed = false;
                 break;
         }
-        if (GetButtonModeName() != oldMode)
-        {
-            UpdateButtonMode();
-        }
+        ShowButtonMode();
 
         bool consumed = base.DoEvent(ev);
         if (ev == MUIEvent.Click && clickCallback != null)
@@ -92,18 +106,19 @@ public class MUIButton : MUIElement
     // the MUISimpleButtonStyle field for the current state
     public string GetButtonModeName()
     {
+        string toggled = isToggledOn ? "ToggledOn" : string.Empty;
         if (isInDisabledState)
         {
-            return "Disabled";
+            return toggled + "Disabled";
         }
         if (isPressed)
         {
-            return "Active";
+            return toggled + "Active";
         }
         if (isHovered)
         {
-            return "Hover";
+            return toggled + "Hover";
         }
-        return "Normal";
+        return toggled + "Normal";
     }
 }

@@ -191,7 +191,7 @@ public class MUIImage : Replaceable
         {
             if (texture != null)
             {
-                MUIMaterialManager.ReleaseMaterial(new MUISpriteMaterialDesc(texture, isOpaque));
+                MUIMaterialManager.ReleaseMaterial(new MUISpriteMaterialDesc(texture, isOpaque, isGray));
             }
         }
     }
@@ -537,11 +537,11 @@ public class MUIImage : Replaceable
     {
         if (gray != isGray)
         {
+            ReleaseMaterial();
             isGray = gray;
 
             if (Application.isPlaying)
             {
-                ReleaseMaterial();
                 mr.sharedMaterial = MUIMaterialManager.GetMaterial(new MUISpriteMaterialDesc(texture, isOpaque, isGray));
             }
         }

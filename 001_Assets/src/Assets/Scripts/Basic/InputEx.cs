@@ -570,7 +570,7 @@ public class InputEx : MonoBehaviour
 
     public static bool GetKeyDown(KeyCode key)
     {
-        if(overrideKeysPressed.Contains(key))
+        if(overrideKeysDown.Contains(key))
         {
             return true;
         }
@@ -579,6 +579,10 @@ public class InputEx : MonoBehaviour
 
     public static bool GetKeyUp(KeyCode key)
     {
+        if(overrideKeysUp.Contains(key))
+        {
+            return true;
+        }
         return Input.GetKeyUp(key);
     }
 
@@ -715,5 +719,6 @@ public class InputEx : MonoBehaviour
 
     void Awake()
     {
+        SetSensitivity();
     }
 }

@@ -55,11 +55,11 @@ public class SplineRockSpawner : MonoBehaviour
             CreateHudCam("Player1", new Rect(0, 0, 0.5f, 1f));
             CreateHudCam("Player2", new Rect(0.5f,0,0.5f,1f));
 			
-			Transform sp1 = spawnPoint;
+			Transform sp1 = new GameObject("SpawnPoint1").transform;
 			sp1.position = spawnPoint.position + spawnOffset;
 			cam.SendMessage("SetTarget", sp1);
 			
-			Transform sp2 = spawnPoint;
+			Transform sp2 = new GameObject("SpawnPoint2").transform;
 			sp2.position = spawnPoint.position - spawnOffset;
 			cam2.SendMessage("SetTarget", sp2);
 			

@@ -252,6 +252,8 @@ public class BitmapTextRenderer : Replaceable
 			txt = stringEntry.GetLocalizedString();
 		if( string.IsNullOrEmpty(txt) )
 			txt = text;
+		bitmapText.styles = BitmapText.ParseFormatting(txt, bitmapText.DefaultStyle);
+		txt = BitmapText.RemoveFormatting(txt);
 		
 		// resize buffers, update mesh buffers, set mesh
 		ResizeBuffers(txt);

@@ -292,7 +292,7 @@ public class GUIHudScreen : MonoBehaviour
                 AudioClip clip = AssetManager.instance.GetAsset<AudioClip>(entry.music);
             }        
         }
-        else
+        else if (LevelLogic.instance == null || !LevelLogic.instance.GameIsPaused())
         {
             PrismGlassesClicked = null;
             JailKeyClicked = null;
@@ -306,7 +306,7 @@ public class GUIHudScreen : MonoBehaviour
         Util.SetActive(quickRecoveryScreen.gameObject, false);
 
         Util.SetActive(freedText.gameObject, false);
-        Util.SetActive(freedText.gameObject, false);
+        Util.SetActive(freedTextShadow.gameObject, false);
         
         if (firstPlaceIndicator != null) 
 		{

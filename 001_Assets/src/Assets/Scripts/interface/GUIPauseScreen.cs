@@ -98,7 +98,6 @@ public class GUIPauseScreen : MonoBehaviour
         AnalyticsManager.ReportLevel();
         
         MusicManager.Pause(true);
-        AnalyticsManager.ReportLevel();
         
         if (LevelLogic.instance.playTutorial)
         {

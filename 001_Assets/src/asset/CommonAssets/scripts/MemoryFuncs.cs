@@ -49,7 +49,7 @@ public class MemoryFuncs
             int largestSize = Mathf.ClosestPowerOfTwo(t.width);
             int height = Mathf.ClosestPowerOfTwo(t.height);
             
-            textureSize = GetTextureSize(t.format, t.width, t.height, Mathf.Max(largestSize, height));
+            textureSize = GetTextureSize(t.format, t.width, t.height, t.mipmapCount);
             textureSize = textureSize *6;
             textureSize = textureSize / 1024.0f / 1024.0f;
         }
@@ -540,7 +540,7 @@ public class MemoryFuncs
         case TextureFormat.PVRTC_RGB2: //	 PowerVR (iOS) 2 bits/pixel compressed color texture format.
             return 0.25f;
         case TextureFormat.PVRTC_RGB4: //	 PowerVR (iOS) 4 bits/pixel compressed color texture format.
-            return 1.0f;
+            return 0.5f;
         case TextureFormat.PVRTC_RGBA2: //	 PowerVR (iOS) 2 bits/pixel compressed with alpha channel texture format.
             return 0.25f;
         case TextureFormat.PVRTC_RGBA4: //	 PowerVR (iOS) 4 bits/pixel compressed with alpha channel texture format.

@@ -67,12 +67,13 @@ public class SystemIdentifier : MonoBehaviour
 	
 	public virtual bool IsLowEndGraphicsDevice()
 	{
-		return false;
+		CheckGraphicsOverride();
+		return graphicsOverrideSet && !graphicsOverrideToHighEnd;
 	}
 	
 	public virtual void SetupShaderLOD()
 	{
-		Shader.globalMaximumLOD = int.MaxValue;		// no max LOD, that's what it is in the default settings.
+		Shader.globalMaximumLOD = IsLowEndGraphicsDevice() ? 200 : int.MaxValue;		// no max LOD, that's what it is in the default settings.
 	}
 
 	public virtual bool IsLowMemoryDevice()

@@ -463,7 +463,7 @@ public class BitmapText
 
                         for (; i < text.Length; ++i)
                         {
-                            if (c == ' ')
+                            if (text[i] == ' ')
                             {    //we just have a space(or multiple), where line has no enough room
                                 linePool[currentLineIndex].Init(width);
                                 currentLine = linePool[currentLineIndex];

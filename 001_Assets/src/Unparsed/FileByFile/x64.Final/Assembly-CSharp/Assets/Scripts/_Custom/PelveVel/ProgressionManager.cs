@@ -283,6 +283,7 @@ public class ProgressionManager : Saveable
 	public override void AddDefaults()
 	{
 		progressionSaveData = new Hashtable();
+		foreach (ProgressionItemEntry entry in progression.Values) { entry.score = 0; entry.stars = 0; }
 		popluateProgression();
 		
 		AddDictionaryValue(SAVE_DATA_KEY, progressionSaveData);

@@ -38,10 +38,10 @@ public class ProgressionItemEntry : ListEntryData
 	    replacementTable["stars_required"] = starsRequired.ToString();	
 		Util.DoReplacements(t, replacementTable);
 		
-		GameObject star1 = GameObject.Find("Star1");
-		GameObject star2 = GameObject.Find("Star2");
-		GameObject star3 = GameObject.Find("Star3");
-		GameObject locked = GameObject.Find("Locked");		
+		GameObject star1 = t.Find("Star1").gameObject;
+		GameObject star2 = t.Find("Star2").gameObject;
+		GameObject star3 = t.Find("Star3").gameObject;
+		GameObject locked = t.Find("Locked").gameObject;		
 		
 		bool isUnlocked = this.isUnlocked || ProgressionManager.instance.IsUnlocked(this.id);
 		
