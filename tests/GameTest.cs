@@ -1,3 +1,4 @@
+global using GUIMain = GUIMainScreen;
 using System;
 using System.IO;
 using UnityEngine;
@@ -35,6 +36,24 @@ public abstract class GameTest : IDisposable
 			Host.Frame();
 		}
 		return condition();
+	}
+
+	// frames at real pace (network waits are in real time) until the condition holds or the seconds pass
+	protected static bool RealFramesUntil(Func<bool> condition, float seconds)
+	{
+		DateTime end = DateTime.Now.AddSeconds(seconds);
+		while (!condition() && DateTime.Now < end) Program.Frame();
+		return condition();
+	}
+
+	// the example's start up to MasterObject.initialized, answering the login dialogs with Cancel (guest mode)
+	protected static void StartAsGuest()
+	{
+		Boot();
+		Assert.True(RealFramesUntil(() => {
+			if (!MasterObject.initialized) Click("cancel_button");
+			return MasterObject.initialized;
+		}, 60), "the start did not finish");
 	}
 
 	// the example's boot scene, loaded as the example does it

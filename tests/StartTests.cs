@@ -19,6 +19,50 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void StartReachesTheMainScreenAndAClickOpensLevelSelect()
+	{
+		StartAsGuest();
+		Assert.True(LoginMasterObject.instance.guest);
+		Assert.True(GUIMainScreen.instance.gameObject.activeInHierarchy);
+		Assert.DoesNotContain("no build set", log.ToString());
+		Assert.Contains("SystemInfo.deviceModel", log.ToString());
+		Assert.NotNull(PurchaseManager.instance);
+		Assert.True(DebugMenu.instance.initialized);
+		Assert.Equal("Shell", Application.loadedLevelName);
+
+		Assert.True(Click("ButtonPlay"));
+		Assert.True(GUILevelSelectScreen.instance.gameObject.activeInHierarchy);
+		Assert.False(GUIMainScreen.instance.gameObject.activeInHierarchy);
+	}
+
+	// the debug menu's entry whose button text is name
+	static MUIButton DebugEntry(string name)
+	{
+		foreach (BitmapTextRenderer t in DebugMenu.instance.GetComponentsInChildren<BitmapTextRenderer>(true))
+			if (t.text == name) return t.transform.parent.GetComponent<MUIButton>();
+		return null;
+	}
+
+	[Fact]
+	public void SavedBalanceComesBackAfterARestartAndDeleteBringsBackTheDefaults()
+	{
+		StartAsGuest();
+		int start = InventoryManager.instance.GetBaseCurrency();
+		DebugEntry("Add Currency").DoEvent(MUIEvent.Click);
+		SaveDataInterface.Save();
+		Assert.Equal(start + 1000, SaveDataInterface.Get("SimpleInventoryManager_baseCurrency"));
+
+		Host.Reset();
+		Host.persistentDataPath = saveFolder;
+		MasterObject.initialized = false;
+		StartAsGuest();
+		Assert.Equal(start + 1000, InventoryManager.instance.GetBaseCurrency());
+
+		DebugEntry("Delete Save Data").DoEvent(MUIEvent.Click);
+		Assert.Equal(start, InventoryManager.instance.GetBaseCurrency());
+	}
+
+	[Fact]
 	public void SingletonFindsSubclassOfAbstractTypeAndNullWhenNone()
 	{
 		Assert.Null(Singleton<InventoryManager>.instance);
