@@ -47,7 +47,7 @@ public static class Build
 		return t;
 	}
 
-	static int buttonSlot;
+	public static int buttonSlot;	// Scenes.Boot starts it again, so every boot lays the buttons out alike
 	static MUISimpleButtonStyle buttonStyle;
 
 	// a button at its own place on the screen, so a click at its centre reaches it: an image of 90x60 that shows the
@@ -94,11 +94,12 @@ public static class Build
 		T screen = Add<T>(go);
 		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)) {
 			object value = null;
-			if (typeof(MUIButton).IsAssignableFrom(f.FieldType)) value = Button(go.transform, f.Name);
-			if (f.Name == "ButtonBack") Add<AndroidBackButton>(((MUIButton)value).gameObject);
-			else if (f.FieldType == typeof(BitmapTextRenderer)) value = Text(go.transform, f.Name);
+			if (typeof(MUIButton).IsAssignableFrom(f.FieldType)) {
+				value = Button(go.transform, f.Name);
+				if (f.Name == "ButtonBack") Add<AndroidBackButton>(((MUIButton)value).gameObject);
+			} else if (f.FieldType == typeof(BitmapTextRenderer)) value = Text(go.transform, f.Name);
 			else if (f.FieldType == typeof(GameObject)) value = Obj(f.Name, go.transform);
-			else if (typeof(SliderBase).IsAssignableFrom(f.FieldType)) value = Element(f.Name, go.transform, 0, -200 + 100 * f.Name.Length % 3, 0, 500, 150, f.FieldType).GetComponent(f.FieldType);
+			else if (typeof(SliderBase).IsAssignableFrom(f.FieldType)) value = Element(f.Name, go.transform, 0, -200 + 100 * (f.Name.Length % 3), 0, 500, 150, f.FieldType).GetComponent(f.FieldType);
 			if (value != null) f.SetValue(screen, value);
 		}
 		return screen;
@@ -134,7 +135,7 @@ public static class Build
 			GameObject bar = Obj("loading_bar", go.transform, typeof(Animation), typeof(Replaceable));
 			bar.GetComponent<Replaceable>().replacementKey = "loading_bar";
 			AnimationClip clip = new AnimationClip { name = "LoadingBar" };
-			clip.SetCurve("", typeof(Transform), "localScale.x", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
+			clip.SetCurve("", typeof(Transform), "localScale.x", new AnimationCurve(new Keyframe(0, 0), new Keyframe(2, 1)));
 			bar.GetComponent<Animation>().AddClip(clip, "LoadingBar");
 		}
 		return go.transform;

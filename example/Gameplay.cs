@@ -20,6 +20,9 @@ public static class Gameplay
 		ball.GetComponent<Rigidbody>().drag = 0.2f;
 		SplineRock rock = ball.GetComponent<SplineRock>();
 		rock.speedEffect = Build.Obj("SpeedEffect", ball.transform).transform;
+		rock.speedEffect.gameObject.SetActive(false);
+		rock.extraGravity = 30;
+		rock.recoverBoost = new Vector3(20, 5, 0);
 		rock.bumpForces = new float[] { 8f };
 		rock.bumpEffects = new Transform[] { Build.Obj("BumpEffect", templates, typeof(ParticleEmitter)).transform };
 		RockSound sound = ball.GetComponent<RockSound>();
@@ -47,7 +50,10 @@ public static class Gameplay
 	// left lane (+z), a bumper and the powerups in the right lane (-z), the jailer, and the contact delivery
 	public static void Level(Vector3 spawn)
 	{
-		Build.Obj("Contacts", null, typeof(Contacts));
+		Build.Obj("Contacts", null, typeof(Contacts), typeof(BallTrace));
+		SplineRockCam cam = GameObject.Find("Main Camera").GetComponent<SplineRockCam>();
+		cam.minZ = -10; // the camera keeps within the track's width
+		cam.maxZ = 10;
 		Vector3 ground = spawn - Vector3.up;
 		Vector3 left = new Vector3(0, 0, 5), right = new Vector3(0, 0, -5);
 
@@ -88,9 +94,12 @@ public static class Gameplay
 		track.laneSpacing = 5;
 		track.minObstacles = 1;
 		track.maxObstacles = 3;
+		track.maxBlocking = 2; // at most one blocking obstacle a row
 		track.numberOfObstaclesAheadToSpawn = 3;
 
-		Build.Obj("Jailer", null, typeof(JailerBehavior)).GetComponent<JailerBehavior>().offset2 = new Vector3(0, 20, 0);
+		JailerBehavior jailer = Build.Obj("Jailer", null, typeof(JailerBehavior)).GetComponent<JailerBehavior>();
+		jailer.offset = new Vector3(6, 2, 0); // in front of the camera, then up and away
+		jailer.offset2 = new Vector3(6, 20, 0);
 		GameObject sparkle = Build.Obj("GoalSparkle", null, typeof(ParticleEmitter), typeof(DelayedEmitterStart));
 		sparkle.GetComponent<DelayedEmitterStart>().delay = 1f;
 	}
@@ -108,6 +117,30 @@ public static class Gameplay
 		GameObject go = Box(powerup + "Pickup", position, new Vector3(1, 2, 4), typeof(PowerupPickup));
 		go.GetComponent<Collider>().isTrigger = true;
 		go.GetComponent<PowerupPickup>().powerup = powerup;
+	}
+}
+
+// the example's window on the ball: each player's position, velocity, rider animation and state, printed once a
+// second of game time and whenever the animation changes
+public class BallTrace : MonoBehaviour
+{
+	string[] anims = new string[2];
+	float next;
+
+	void Update()
+	{
+		var players = SplineRockSpawner.GetSpawnedPlayers();
+		for (int i = 0; players != null && i < players.Count; i++) {
+			SplineRock rock = players[i];
+			if (rock.body == null) continue; // not started yet
+			string anim = rock.GetComponent<RockCharacter>().curAnim;
+			if (anim == anims[i] && Time.time < next) continue;
+			anims[i] = anim;
+			Debug.Log(rock.name + " at " + rock.transform.position + " velocity " + rock.velocity + " rider " + anim
+				+ (rock.speedEffect.gameObject.activeSelf ? " speed effect" : "") + (rock.stunned ? " stunned" : "")
+				+ (rock.invincible ? " invincible" : "") + (rock.powerup.activePowerup != Powerup.None ? " " + rock.powerup.activePowerup : ""));
+		}
+		if (Time.time >= next) next = Time.time + 1;
 	}
 }
 

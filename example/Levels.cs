@@ -26,6 +26,11 @@ public static class Levels
 		BoxCollider ground = Build.Obj("Ground", level, typeof(BoxCollider)).GetComponent<BoxCollider>();
 		ground.transform.position = new Vector3(200, -0.5f, 0);
 		ground.size = new Vector3(500, 1, 20);
+		BoxCollider goal = Build.Obj("Goal", level, typeof(BoxCollider), typeof(Trigger)).GetComponent<BoxCollider>();
+		goal.transform.position = new Vector3(440, 2, 0);
+		goal.size = new Vector3(2, 4, 20);
+		goal.isTrigger = true;
+		level.GetComponentInChildren<LevelLogic>().goal = goal.GetComponent<Trigger>();
 		Gameplay.Level(spawn.position);
 	}
 
@@ -39,13 +44,25 @@ public static class Levels
 	// the screens' parts the level flow looks up, added to the boot scene's screens before they are turned off
 	public static void Screens(Transform parent, Transform playerSelect)
 	{
+		// the UI sounds (buttons, the results' tally), found on the UI system's object
+		MUISounds sounds = Build.Add<MUISounds>(parent.parent.Find("MUISystem").gameObject);
+		sounds.uiSelect = Build.Clip("ui_select", 0.2f);
+		sounds.uiMouseOver = Build.Clip("ui_mouse_over", 0.1f);
+		sounds.resultsCounterLoop = Build.Clip("results_counter_loop", 0.5f);
+		sounds.resultsItemAppear = Build.Clip("results_item_appear", 0.3f);
+		sounds.oneStar = Build.Clip("one_star", 0.5f);
+		sounds.twoStars = Build.Clip("two_stars", 0.5f);
+		sounds.threeStars = Build.Clip("three_stars", 0.5f);
+
 		Build.Button(playerSelect, "one_button", "one_button", -20);
 		Build.Button(playerSelect, "two_button", "two_button", -20);
 
 		Transform select = parent.Find("GUILevelSelectScreen");
 		Label(select, "title", 50001);
 		Label(select, "starsLabel", 50002);
-		Build.Element("LevelList", select, 0, -50, 0, 600, 400, typeof(MUIList));
+		MUIList list = Build.Element("LevelList", select, 0, -50, 0, 600, 400, typeof(MUIList)).GetComponent<MUIList>();
+		list.width = 600 * MUISystem.UI_WORLD_SCALE;
+		list.height = 400 * MUISystem.UI_WORLD_SCALE;
 		Transform options = parent.Find("GUIOptionsScreen");
 		Label(options, "title", 50005);
 		Label(options, "musicLabel", 50006);
@@ -66,7 +83,7 @@ public static class Levels
 			hud.hudIndex = i;
 			hud.pinballAnimation = Build.Add<Animation>(hud.pinball);
 			foreach (GameObject item in new[] { hud.jailKeyScreen, hud.prismGlassesScreen, hud.secondChanceScreen, hud.quickRecoveryScreen }) {
-				Build.Button(item.transform, item.name.Replace("Screen", ""));
+				Build.Button(item.transform, char.ToUpper(item.name[0]) + item.name.Substring(1).Replace("Screen", ""));
 				Build.Text(item.transform, "count", "text");
 			}
 
@@ -86,6 +103,7 @@ public static class Levels
 		GameObject row = Build.Element("ProgressionEntry", templates, 0, 0, 0, 500, 80, typeof(MUIButton), typeof(RowName));
 		row.GetComponent<MUIButton>().replacementKey = "button";
 		Build.Text(row.transform, "header", "header");
+		Label(row.transform, "starsNeeded", 50003);
 		Build.Text(row.transform, "stars_required", "stars_required");
 		foreach (string child in new[] { "Star1", "Star2", "Star3" }) Build.Text(Build.Obj(child, row.transform).transform, "star", null, "*");
 		Label(Build.Obj("Locked", row.transform).transform, "text", 50004);

@@ -79,12 +79,12 @@ public static class Program
 		return true;
 	}
 
-	// a tap over the active UI element named name, through the UI camera and MUISystem's raycast: a touch (what
+	// a tap over the active UI element named name (or labelled so), through the UI camera and MUISystem's raycast: a touch (what
 	// InputEx reads where Input.multiTouchEnabled, as on a phone) with the mouse down and up that Unity simulates from it
 	public static bool Click(string name, Action frame)
 	{
 		foreach (MUIElement e in UnityEngine.Object.FindObjectsOfType(typeof(MUIElement))) {
-			if (e.name != name || e.collider == null || !e.collider.enabled) continue;
+			if (e.name != name && !Labelled(e, name) || e.collider == null || !e.collider.enabled) continue;
 			Vector3 at = MUISystem.instance.camera.WorldToScreenPoint(e.collider.bounds.center);
 			Host.mousePosition = at;
 			frame();
@@ -97,6 +97,15 @@ public static class Program
 			Host.SetTouches();
 			return true;
 		}
+		return false;
+	}
+
+	// a button that shows the text label (a debug menu entry, a list row)
+	static bool Labelled(MUIElement e, string label)
+	{
+		if (!(e is MUIButton)) return false;
+		foreach (BitmapTextRenderer t in e.GetComponentsInChildren<BitmapTextRenderer>())
+			if (t.text == label) return true;
 		return false;
 	}
 

@@ -18,11 +18,16 @@ public static class Scenes
 	// the boot scene: MasterObject with the managers and everything kept across scenes, then the level loader
 	public static void Boot()
 	{
-		GameObject master = Build.Obj("MasterObject", null, typeof(MasterObject), typeof(GameData), typeof(SimpleInventoryManager),
+		Build.buttonSlot = 0;
+		GameObject master = Build.Obj("MasterObject", null);
+		Transform m = master.transform;
+		// the assets are registered (ResourceReferencer.Start) before MasterObject starts and spawns its prefabs
+		ResourceReferencer refs = Build.Obj("ResourceReferencer", m, typeof(ResourceReferencer)).GetComponent<ResourceReferencer>();
+		foreach (System.Type manager in new[] { typeof(MasterObject), typeof(GameData), typeof(SimpleInventoryManager),
 			typeof(EquipmentManager), typeof(ProgressionManager), typeof(DayCounter), typeof(InterstitialManager),
 			typeof(SocialManager), typeof(ReviewManager), typeof(AndroidBackButtonManager), typeof(SystemIdentifier), typeof(QualityMonitor),
-			typeof(ParseInterface), typeof(ParseInboxMessageInterface));
-		Transform m = master.transform;
+			typeof(ParseInterface), typeof(ParseInboxMessageInterface) })
+			master.AddComponent(manager);
 
 		Transform templates = Build.Obj("Templates", m).transform;
 		templates.gameObject.SetActive(false);
@@ -71,7 +76,7 @@ public static class Scenes
 		MUIList debugList = Build.Element("DebugList", debug.transform, 0, 0, -30, 400, 500, typeof(MUIList)).GetComponent<MUIList>();
 		debugList.width = 400 * MUISystem.UI_WORLD_SCALE;
 		debugList.height = 500 * MUISystem.UI_WORLD_SCALE;
-		if (System.Environment.GetEnvironmentVariable("DIALOG_TESTER") == "1") Build.Obj("DialogTester", null, typeof(DialogTester));
+		if (System.Environment.GetEnvironmentVariable("DIALOG_TESTER") == "1") Build.Obj("DialogTester", m, typeof(DialogTester));
 		Build.Add<BundleManagerDebug>(master).enabled = false;
 		GameObject fps = Build.Obj("FPSCounter", m, typeof(SimpleFPSCounter));
 		fps.layer = Build.HudLayer;
@@ -83,7 +88,6 @@ public static class Scenes
 		GameObject screens = Build.Obj("ParentOfDisabled", m, typeof(ParentOfDisabled));
 		Screens(screens.transform, playerSelect);
 
-		ResourceReferencer refs = Build.Obj("ResourceReferencer", m, typeof(ResourceReferencer)).GetComponent<ResourceReferencer>();
 		refs.allAssets = new Object[] { purchaseManager }.Concat(MusicClips()).Concat(Levels.Assets(templates)).Concat(Gameplay.Skins(templates)).Concat(StoreScene.Assets(templates)).ToArray();
 
 		MainCamera();
@@ -106,20 +110,10 @@ public static class Scenes
 		Build.Screen<GUIInGameCurrencyStoreScreen>(parent);
 		Build.Screen<GUIRealCurrencyStoreScreen>(parent);
 		Build.Screen<GUIPauseScreen>(parent);
-		ResumeCountdown(Build.Screen<GUIResumeScreen>(parent).gameObject);
+		Build.Screen<GUIResumeScreen>(parent);
 		Levels.Screens(parent, playerSelect);
 		StoreScene.Screens(parent);
 		foreach (Transform screen in parent) screen.gameObject.SetActive(false);
-	}
-
-	// the resume screen's "321Go": a three-second clip its MUIAnimator plays
-	static void ResumeCountdown(GameObject resume)
-	{
-		Animation animation = Build.Add<Animation>(resume);
-		AnimationClip clip = new AnimationClip { name = "321Go" };
-		clip.SetCurve("", typeof(Transform), "localScale.x", new AnimationCurve(new Keyframe(0, 1), new Keyframe(3, 1)));
-		animation.AddClip(clip, clip.name);
-		Build.Add<MUIAnimator>(resume).animationData.Add(new MUIAnimationData { name = "321Go", animation = animation, animationClip = clip });
 	}
 
 	static void MainCamera()

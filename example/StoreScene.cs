@@ -16,20 +16,21 @@ public static class StoreScene
 		}
 	}
 
-	// the row templates, for the ResourceReferencer: a button (named for the row's kind) over the whole row, its texts and images
+	// the row templates, for the ResourceReferencer: a button over the whole row, its texts and
+	// images (with the mesh renderer that MUIImage gives itself in the editor)
 	public static Object[] Assets(Transform templates)
 	{
 		Transform heading = Row(templates, "ListHeadingEntry", null, "heading");
-		Transform count = Row(templates, "PurchasableCountEntry", "BuyItem", "header", "description", "price", "count");
-		Transform upgrade = Row(templates, "UpgradableItemEntry", "BuyUpgrade", "header", "description", "price");
+		Transform count = Row(templates, "PurchasableCountEntry", "Buy", "header", "description", "price", "count");
+		Transform upgrade = Row(templates, "UpgradableItemEntry", "Buy", "header", "description", "price");
 		Images(upgrade, "money_icon", "upgrade0", "upgrade1", "upgrade2");
-		Transform single = Row(templates, "UpgradableSingleItemEntry", "BuyUpgrade", "header", "description", "price", "purchasedText");
+		Transform single = Row(templates, "UpgradableSingleItemEntry", "Buy", "header", "description", "price", "purchasedText");
 		Images(single, "money_icon", "upgrade0");
-		Transform skin = Row(templates, "EquippableEntry", "BuySkin", "header", "description", "price", "selected");
+		Transform skin = Row(templates, "EquippableEntry", "Buy", "header", "description", "price", "selected");
 		Images(skin, "money_icon", "locked");
-		Transform free = Row(templates, "FreeCurrencyEntry", "GetFree", "heading", "description");
+		Transform free = Row(templates, "FreeCurrencyEntry", "Get", "heading", "description");
 		Build.Text(free, "Complete", null, "COMPLETE");
-		Transform pack = Row(templates, "RealCurrencyPurchaseEntry", "BuyPack", "heading", "description");
+		Transform pack = Row(templates, "RealCurrencyPurchaseEntry", "Buy", "heading", "description");
 		return new Object[] { heading, count, upgrade, single, skin, free, pack };
 	}
 
@@ -37,13 +38,28 @@ public static class StoreScene
 	{
 		Transform row = Build.Obj(name, templates).transform;
 		GameObject area = Build.Element(button ?? "row", row, 0, 0, 0, 600, 60);
-		if (button != null) Build.Add<MUIButton>(area).replacementKey = "button";
+		if (button != null) {
+			Build.Add<MUIButton>(area).replacementKey = "button";
+			Build.Add<EntryButtonName>(area).prefix = button;
+		}
 		foreach (string text in texts) Build.Text(row, text, text);
 		return row;
 	}
 
 	static void Images(Transform row, params string[] keys)
 	{
-		foreach (string key in keys) Build.Add<MUIImage>(Build.Obj(key, row)).replacementKey = key;
+		foreach (string key in keys) Build.Add<MUIImage>(Build.Obj(key, row, typeof(MeshFilter), typeof(MeshRenderer))).replacementKey = key;
+	}
+}
+
+// names a store row's button after its entry once the row is filled, so the example can `click Buy Goji`
+public class EntryButtonName : MonoBehaviour
+{
+	public string prefix;
+
+	void Start()
+	{
+		ManagedEntry entry = GetComponent<MUIButton>().customData as ManagedEntry;
+		if (entry != null) name = prefix + " " + entry.displayName;
 	}
 }

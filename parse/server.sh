@@ -52,13 +52,13 @@ start() {
 	[ "$(id -u)" = 0 ] && chown -R postgres "$state"
 	as_pg "$pgbin/initdb" -D "$state/pg" -A trust -U postgres --no-sync >"$state/initdb.log"
 	as_pg "$pgbin/pg_ctl" -D "$state/pg" -l "$state/pg.log" -w \
-		-o "-c listen_addresses=127.0.0.1 -p $pgport -k $state" start >/dev/null
+		-o "-c listen_addresses=127.0.0.1 -p $pgport -k $state" start >/dev/null 9>&-
 	(cd "$state" && exec setsid node "$here/node_modules/parse-server/bin/parse-server" \
 		--appId "$appid" --restAPIKey "$restkey" --masterKey "$masterkey" \
 		--databaseURI "postgres://postgres@127.0.0.1:$pgport/postgres" \
 		--mountPath "$mount" --port "$port" --host 127.0.0.1 --serverURL "$url" --logsFolder "$state/logs" \
 		--allowClientClassCreation true --enforcePrivateUsers false \
-		</dev/null >"$state/parse.log" 2>&1) &
+		</dev/null >"$state/parse.log" 2>&1 9>&-) &
 	echo $! >"$state/parse.pid"
 	for _ in $(seq 1 150); do
 		if answers; then echo "Parse server answers at $url (logs in $state)"; return; fi
@@ -71,7 +71,7 @@ start() {
 	exit 1
 }
 
-# one start or stop at a time (tests of several runs may ask at once)
+# one start or stop at a time (tests of several runs may ask at once); the servers do not keep the lock (9>&-)
 exec 9>"${TMPDIR:-/tmp}/rollingball-parse.lock"
 flock 9
 case "${1:-}" in

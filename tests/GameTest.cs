@@ -19,6 +19,8 @@ public abstract class GameTest : IDisposable
 		Host.persistentDataPath = saveFolder;
 		Console.SetOut(log);
 		MasterObject.initialized = false;
+		// shared materials counted by images of earlier tests that were never woken (so never destroyed) go too
+		((System.Collections.IDictionary)typeof(MUIMaterialManager).GetField("materials", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 	}
 
 	public virtual void Dispose()

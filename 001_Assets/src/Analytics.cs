@@ -238,7 +238,7 @@ public class Analytics
 		{
 			return "< " + buckets[0].ToString();
 		}
-		for (int i=0; i<buckets.Length-1; ++i)
+		for (int i=0; i<buckets.Length; ++i)
 		{
 			int prev_high = buckets[i];
 			int low = prev_high;

@@ -12,6 +12,7 @@ public static class AmazonIAP
 
 	public static void initiateItemDataRequest(string[] skus)
 	{
+		Debug.Log("AmazonIAP stand-in: item data request for " + string.Join(", ", skus));
 		var items = new List<AmazonItem>();
 		foreach (var sku in skus) items.Add(new AmazonItem { sku = sku });
 		PluginCallbacks.Later(() => AmazonIAPManager.ItemDataFinished(items));

@@ -1,4 +1,5 @@
 // Stand-in for the Facebook sign-in binding: one test user and their friends, answers on the next frame.
+// The session is kept on the device (in PlayerPrefs) as the SDK keeps its token, so a later start signs in directly.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -9,7 +10,12 @@ public static class DALVEROFacebookBinding
 	public static string userId = "100000000000", userName = "Test User";
 	public static string[][] friends = { new[] { "100000000001", "Test Friend" }, new[] { "100000000002", "Other Friend" } };
 	public static string loginError;
-	public static bool sessionValid;
+	const string SessionKey = "DALVEROFacebookBinding_session";
+	static bool sessionValid
+	{
+		get { return PlayerPrefs.GetInt(SessionKey) == 1; }
+		set { PlayerPrefs.SetInt(SessionKey, value ? 1 : 0); }
+	}
 	public static string appId;
 
 	public static void init(string facebookAppId)

@@ -12,8 +12,8 @@ namespace UnityEngine
 		// min inclusive, max exclusive; min when they are equal; (max, min] when max < min.
 		public static int Range(int min, int max)
 		{
-			if (min < max) return min + s_Rng.Next(max - min);
-			if (min > max) return max + 1 + s_Rng.Next(min - max);
+			if (min < max) return (int)(min + s_Rng.NextInt64((long)max - min));
+			if (min > max) return (int)(max + 1 + s_Rng.NextInt64((long)min - max));
 			return min;
 		}
 	}

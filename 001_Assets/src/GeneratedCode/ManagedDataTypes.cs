@@ -534,6 +534,7 @@ public class ParseData : ManagedEntry
 {
 	public string applicationId;
 	public string restApiKey;
+	public string serverURL;
 }
 [Serializable]
 public class PurchaseStringData

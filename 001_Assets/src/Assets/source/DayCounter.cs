@@ -39,7 +39,7 @@ public class DayCounter : Saveable
     /**wrapper for time right now - debug overrides maintained here*/
     public DateTime GetCurrentTime()
     {
-        if (!string.IsNullOrEmpty(debugOverrideNow))
+        if (debugOverrideNow != string.Empty)
         {
             return DateTime.Parse(debugOverrideNow);
         }

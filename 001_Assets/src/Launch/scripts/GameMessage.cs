@@ -72,7 +72,8 @@ public class GameMessage
 			expires = DateTime.Parse(split[5]), 
 			unread = bool.Parse(split[6]),
 			message = split[7],
-			messageData = ParseInboxMessageInterface.instance.StringToHash(split[8])
+			messageData = ParseInboxMessageInterface.instance.StringToHash(split[8]),
+			refreshed = true // kept until the refresh of its sender's messages finds it gone from the server
 		};
 		
 		return gameMessage;

@@ -115,6 +115,7 @@ public class InboxManager : LoginObject
 		if (allmessages[index].unread)
 		{
 			allmessages[index].unread = false;
+			if (message.srcGameMessage != null) message.srcGameMessage.unread = false;
 			changed = true;
 		}
 		
@@ -526,6 +527,11 @@ public class InboxManager : LoginObject
 				yield break;
 			}
 			yield return 0;
+		}
+		if (load.error != null)
+		{
+			GeneratedPlugin.DebugLogError("WWW error: "+load.error);
+			yield break;
 		}
 		
 		GeneratedPlugin.DebugLog("message successfully sent: "+json);

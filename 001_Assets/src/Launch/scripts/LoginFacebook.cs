@@ -155,7 +155,31 @@ public class LoginFacebookFriends : LoginObject
 	protected override IEnumerator LoginCoroutine()
 	{
 		LoginMasterObject.instance.DoStatusDialog(Util.GetLocalizedString("Facebook_Trying_To_Log_In"));
+		DALVEROFacebookBinding.graphRequest("me/friends", RecordFriends);
 		yield return 0;
+	}
+	
+	void RecordFriends(string error, object obj)
+	{
+		Hashtable result = obj as Hashtable;
+		if (error != null || result == null || !(result["data"] is ArrayList))
+		{
+			GeneratedPlugin.DebugLogError(error ?? "expecting a list of friends!");
+			LoginMasterObject.instance.Error();
+			return;
+		}
+		facebookEntries = new Dictionary<string, FacebookEntry>();
+		foreach (Hashtable friend in (ArrayList)result["data"])
+		{
+			FacebookEntry entry = new FacebookEntry();
+			entry.id = friend["id"].ToString();
+			entry.name = friend["name"].ToString();
+			facebookEntries[entry.id] = entry;
+		}
+		facebookEntriesSorted = new List<FacebookEntry>(facebookEntries.Values);
+		facebookEntriesSorted.Sort((a, b) => string.Compare(a.name, b.name));
+		GeneratedPlugin.DebugLog("got friends: " + facebookEntries.Count);
+		loginInitialized = true;
 	}
 }
 
@@ -178,6 +202,7 @@ public class LoginFacebookMe : LoginObject
 	protected override IEnumerator LoginCoroutine()
 	{
 		LoginMasterObject.instance.DoStatusDialog(Util.GetLocalizedString("Facebook_Trying_To_Log_In"));
+		DALVEROFacebookBinding.graphRequest("me", RecordSelf);
 		yield return 0;
 	}
 	
@@ -314,7 +339,7 @@ public class LoginFacebookToParse : LoginObject
 		{
 			GeneratedPlugin.DebugLogError("Facebook is messed up, that shouldn't happen");
 			failed = true;
-			yield return 0;
+			yield break;
 		}
 		
 		user = new ParseUser();
@@ -535,6 +560,7 @@ public class LoginFriendParseSaveData : LoginObject
 					if (www.error != null)
 					{
 						GeneratedPlugin.DebugLogError("www error: "+www.error);
+						continue;
 					}
 					
 					

@@ -197,6 +197,8 @@ public class LoginMasterObject : MonoBehaviour {
 									lastStatusMessage, 
 									KillCallback, "Cancel"
 			);
+			doingStatusDialog = false;
+			statusDialogTimer = 0.0f;
 	    }
 	}
 	

@@ -141,6 +141,7 @@ public class LoginParseSaveDataInterface : LoginObject {
 			data = SaveDataInterface.DictionaryToHashtable(SaveGameDefaults.dictionary);
 			
 			data["validation"] = CreateValidationKey(data);
+			data.Remove("objectId"); data.Remove("createdAt"); data.Remove("updatedAt"); // set by the server
 			
 			tries = 0;
 			

@@ -139,7 +139,7 @@ public class GoogleBinding {
 			label = data["stackTrace"].Substring(0, Mathf.Min(60, data["stackTrace"].Length));
 		}
 		
-		string utme = "5(" + category + "*" + action + "*" + label + ")";
+		string utme = "5(" + WWW.EscapeURL(category) + "*" + WWW.EscapeURL(action) + "*" + WWW.EscapeURL(label) + ")";
 		
 		SaveEvent(utme);
 	}
@@ -160,6 +160,7 @@ public class GoogleBinding {
 		}
 		
 		for(int i = 0; i < count; ++i) {
+			if (i > 0) { utme2 += "*"; utme3 += "*"; utme4 += "*"; }
 			utme2 += WWW.EscapeURL(customVars[i]["name"]);
 			utme3 += WWW.EscapeURL(customVars[i]["value"]);
 			utme4 += WWW.EscapeURL(customVars[i]["scope"]);

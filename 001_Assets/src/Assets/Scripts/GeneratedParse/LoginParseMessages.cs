@@ -57,7 +57,7 @@ public class LoginParseMessages : LoginObject
             LoginMasterObject.instance.Error();
             yield break;
         }
-        UnrefreshGameMessages();
+        // the official sender's messages (those for everyone too) are refreshed by LoginParseSystemMessages, the friends' by LoginParseFriendsMessages
         PopulateInboxWithParseMessages();
         RemoveUnrefreshedMessages();
         RemoveMissingIdsFromDeletedList();

@@ -38,13 +38,16 @@ public class ParseInterface : MonoBehaviour
         ParseData parseData = (ParseData)JsonManager.GetJsonData(typeof(ParseData));
         applicationId = parseData.applicationId;
         restApiKey = parseData.restApiKey;
+        baseUri = parseData.serverURL + "/classes/";
+        userUri = parseData.serverURL + "/users";
+        loginUri = parseData.serverURL + "/login";
         GameObject.DontDestroyOnLoad(this);
     }
 
     //our base URI
-    private const string baseUri = "https://api.parse.com/1/classes/";
-    private const string userUri = "https://api.parse.com/1/users";
-    private const string loginUri = "https://api.parse.com/1/login";
+    private static string baseUri = "https://api.parse.com/1/classes/";
+    private static string userUri = "https://api.parse.com/1/users";
+    private static string loginUri = "https://api.parse.com/1/login";
     public static string parseAccessToken = string.Empty;
     public static Hashtable ACL = new Hashtable();
 
@@ -170,6 +173,7 @@ public class ParseInterface : MonoBehaviour
             retreiveResponse.success = true;
             retreiveResponse.errorMessage = "no error";
             retreiveResponse.obj = result;
+            retreiveResponse.timeStamp = (string)result["updatedAt"];
         }
         else
         {

@@ -106,7 +106,7 @@ public class LoginParseFriendsMessages : LoginObject
     {
         for (int inboxindex = 0; inboxindex < InboxManager.instance.gamemessages.Count; inboxindex++)
         {
-            if (InboxManager.instance.gamemessages[inboxindex].fromPlayerId != "SYSTEM_SENDER_FACEBOOK_ID")
+            if (InboxManager.instance.gamemessages[inboxindex].fromPlayerId != "OFFICIAL_SENDER_ID_PLACEHOLDER")
             {
                 InboxManager.instance.gamemessages[inboxindex].refreshed = false;
             }
