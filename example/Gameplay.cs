@@ -47,7 +47,7 @@ public static class Gameplay
 
 	// the level objects along the track from the spawn point (the ball runs along +x on a ground whose top is at
 	// spawn.y - 1): a pit with a kill zone, a ramp and its trigger, rows of obstacles, a wall, a laser and a wave in the
-	// left lane (+z), a bumper and the powerups in the right lane (-z), the jailer, and the contact delivery
+	// left lane (+z), the powerups and a bumper in the right lane (-z), the jailer, and the contact delivery
 	public static void Level(Vector3 spawn)
 	{
 		Build.Obj("Contacts", null, typeof(Contacts), typeof(BallTrace));
@@ -72,10 +72,10 @@ public static class Gameplay
 		Box("Laser", ground + new Vector3(70, 1.5f, 0) + left, new Vector3(1, 3, 4));
 		Transform wave = Build.Obj("Wave", null).transform;
 		Box("Crest", ground + new Vector3(100, 1.5f, 0) + left, new Vector3(2, 3, 4)).transform.parent = Build.Obj("Water", wave).transform;
-		Box("Bumper", ground + new Vector3(40, 1.5f, 0) + right, new Vector3(2, 3, 4), typeof(Bumper));
-		Pickup(Powerup.SpeedBoost, ground + new Vector3(60, 1, 0) + right);
-		Pickup(Powerup.HighJump, ground + new Vector3(80, 1, 0) + right);
-		Pickup(Powerup.Blaster, ground + new Vector3(100, 1, 0) + right);
+		Pickup(Powerup.SpeedBoost, ground + new Vector3(50, 1, 0) + right);
+		Pickup(Powerup.HighJump, ground + new Vector3(65, 1, 0) + right);
+		Pickup(Powerup.Blaster, ground + new Vector3(80, 1, 0) + right);
+		Box("Bumper", ground + new Vector3(120, 1.5f, 0) + right, new Vector3(2, 3, 4), typeof(Bumper));
 		Box("Pit", ground + new Vector3(0, -20, 0), new Vector3(4000, 2, 4000), typeof(KillZone)).GetComponent<Collider>().isTrigger = true;
 
 		Transform templates = Build.Obj("TrackTemplates", null).transform;
@@ -120,8 +120,8 @@ public static class Gameplay
 	}
 }
 
-// the example's window on the ball: each player's position, velocity, rider animation and state, printed once a
-// second of game time and whenever the animation changes
+// the example's window on the level: each player's position, velocity, rider animation and state, printed once a
+// second of game time and whenever the animation changes, and a moving ramp's height
 public class BallTrace : MonoBehaviour
 {
 	string[] anims = new string[2];
@@ -129,6 +129,9 @@ public class BallTrace : MonoBehaviour
 
 	void Update()
 	{
+		foreach (RampMover ramp in FindObjectsOfType(typeof(RampMover)))
+			if (Time.time >= next && ramp.GetComponentInChildren<Trigger>().triggered)
+				Debug.Log(ramp.name + " at height " + ramp.transform.position.y.ToString("F2") + (ramp.audio != null && ramp.audio.isPlaying ? ", playing " + ramp.audio.clip.name : ""));
 		var players = SplineRockSpawner.GetSpawnedPlayers();
 		for (int i = 0; players != null && i < players.Count; i++) {
 			SplineRock rock = players[i];
@@ -138,7 +141,8 @@ public class BallTrace : MonoBehaviour
 			anims[i] = anim;
 			Debug.Log(rock.name + " at " + rock.transform.position + " velocity " + rock.velocity + " rider " + anim
 				+ (rock.speedEffect.gameObject.activeSelf ? " speed effect" : "") + (rock.stunned ? " stunned" : "")
-				+ (rock.invincible ? " invincible" : "") + (rock.powerup.activePowerup != Powerup.None ? " " + rock.powerup.activePowerup : ""));
+				+ (rock.invincible ? " invincible" : "") + (rock.powerup.activePowerup != Powerup.None ? " " + rock.powerup.activePowerup : "")
+				+ (rock.powerup.bullets.Count > 0 ? " bullets " + rock.powerup.bullets.Count : ""));
 		}
 		if (Time.time >= next) next = Time.time + 1;
 	}
@@ -150,7 +154,9 @@ public class KillZone : MonoBehaviour
 	void OnTriggerEnter(Collider other)
 	{
 		SplineRock rock = other.GetComponent<SplineRock>();
-		if (rock != null) rock.FallToDeath();
+		if (rock == null) return;
+		GeneratedPlugin.DebugLog(rock.name + " falls to its death at " + rock.transform.position);
+		rock.FallToDeath();
 	}
 }
 

@@ -8,6 +8,9 @@ public static class Levels
 	{
 		Host.SetLayerName(11, "Player1");
 		Host.SetLayerName(12, "Player2");
+		// the gamepads the host has connected (GAMEPADS=2 offers two-player games)
+		string pads = System.Environment.GetEnvironmentVariable("GAMEPADS");
+		if (pads != null) GreenThrottle.controllersConnected = int.Parse(pads);
 		foreach (ProgressionItemEntry level in ((ProgressionItemData)JsonManager.GetJsonData(typeof(ProgressionItemData))).entries)
 			Host.RegisterScene(level.scene, Level);
 	}
@@ -91,6 +94,7 @@ public static class Levels
 			results.playerIndex = i;
 			foreach (MUIButton b in new[] { results.ButtonRetry, results.ButtonMainMenu, results.ButtonNext })
 				b.transform.parent = results.buttonParent.transform;
+			foreach (GameObject star in new[] { results.star1, results.star2, results.star3 }) Build.Text(star.transform, "star", null, "*");
 			Label(results.YouWin.transform, "text", 50010);
 			Label(results.YouLose.transform, "text", 50011);
 		}

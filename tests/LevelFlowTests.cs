@@ -7,8 +7,6 @@ using Xunit;
 public class LevelFlowTests : GameTest
 {
 	const int QuickRecoveryId = 888789564;
-	protected readonly Xunit.Abstractions.ITestOutputHelper output;
-	public LevelFlowTests(Xunit.Abstractions.ITestOutputHelper o) { output = o; }
 
 	public override void Dispose()
 	{
@@ -18,7 +16,7 @@ public class LevelFlowTests : GameTest
 	}
 
 	// the example's start without the online login (the online issue's), up to the main menu, start-up notices closed
-	protected void Start()
+	void Start()
 	{
 		Boot();
 		GameObject.Find("LoginMasterObject").SetActive(false);
@@ -26,7 +24,7 @@ public class LevelFlowTests : GameTest
 		while (Click("ok_button")) Host.Frame();
 	}
 
-	protected void Restart()
+	void Restart()
 	{
 		Host.Reset();
 		Host.persistentDataPath = saveFolder;
@@ -46,6 +44,7 @@ public class LevelFlowTests : GameTest
 		return typeof(InventoryManager).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Singleton<InventoryManager>.instance, args);
 	}
 
+	// reads the loading screen's tip in the frame the loading scene lives (the stand-in loads the next scene at its end)
 	class HintProbe : MonoBehaviour
 	{
 		public LevelLoader loader;
@@ -59,7 +58,7 @@ public class LevelFlowTests : GameTest
 
 	static LevelData Data { get { return GameData.instance.curLevelData; } }
 
-	protected static bool On(Component screen) { return screen != null && screen.gameObject.activeInHierarchy; }
+	static bool On(Component screen) { return screen != null && screen.gameObject.activeInHierarchy; }
 
 	static string Text(Component parent, string name)
 	{
@@ -99,7 +98,6 @@ public class LevelFlowTests : GameTest
 		}
 
 		// the loading scene shows one of LevelLoader's tips before the Shell comes back
-		// (the stand-in loads the next scene at the end of the frame the loader asks, so a probe reads the tip in that frame)
 		HintProbe probe = new GameObject("probe").AddComponent<HintProbe>();
 		Object.DontDestroyOnLoad(probe.gameObject);
 		GameData.instance.LoadLevel("Shell");

@@ -201,6 +201,8 @@ public class OnlineTests : GameTest
 		LogIn(prompt: true);
 		int balance = InventoryManager.instance.GetBaseCurrency() + 1000;
 		InventoryManager.instance.AddBaseCurrency(1000);
+		ProgressionManager.instance.GetEntry(5001).score = 4321;
+		ProgressionManager.instance.GetEntry(5001).stars = 2;
 		SaveDataInterface.Save();
 		SaveToServer();
 		Assert.Contains("trying to save when already saving", log.ToString());
@@ -210,6 +212,8 @@ public class OnlineTests : GameTest
 		NewDevice();
 		LogIn(prompt: true);
 		Assert.Equal(balance, InventoryManager.instance.GetBaseCurrency());
+		Assert.Equal(4321, ProgressionManager.instance.GetScore(5001));
+		Assert.Equal(2, ProgressionManager.instance.GetStars(5001));
 		Assert.True(SaveDataInterfaceParse.instance.parsedNetworkTimestamp);
 	}
 

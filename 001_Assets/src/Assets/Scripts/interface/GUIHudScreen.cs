@@ -285,6 +285,8 @@ public class GUIHudScreen : MonoBehaviour
             freedText.text = string.Empty;
             freedTextShadow.text = string.Empty;
             timeText.text = string.Empty;
+            scoreTextShadow.text = string.Empty;
+            timeTextShadow.text = string.Empty;
 
             ProgressionItemEntry entry = ProgressionManager.instance.GetEntry(GameData.instance.curProgression.progressionId);
             if (entry != null)
