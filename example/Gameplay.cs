@@ -30,15 +30,16 @@ public static class Gameplay
 		sound.landingSound = new AudioClip[] { Build.Clip("rock_landing", 0.3f) };
 		ball.GetComponent<PowerupHolder>().powerupEffectPrefabs = new Transform[] {
 			Build.Obj("SpeedBoostEffect", templates).transform, Build.Obj("HighJumpEffect", templates).transform,
-			Build.Obj("BlasterBullet", templates, typeof(SphereCollider)).transform };
+			Build.Obj("BlasterBullet", templates).transform };
 
 		GameObject rider = Build.Obj(name + "Rider", templates, typeof(Animation));
 		Build.Obj("Body", rider.transform, typeof(SkinnedMeshRenderer));
 		Animation anim = rider.GetComponent<Animation>();
 		foreach (string clipName in riderClips) {
+			bool loop = clipName.Contains("loop") || clipName == "idle" || clipName == "run" || clipName == "jump_fly";
 			AnimationClip clip = new AnimationClip { name = clipName };
-			clip.SetCurve("", typeof(Transform), "localPosition.y", new AnimationCurve(new Keyframe(0, 0), new Keyframe(clipName.Contains("loop") || clipName == "idle" || clipName == "run" ? 1f : 0.5f, 0)));
-			if (clipName.Contains("loop") || clipName == "idle" || clipName == "run" || clipName == "jump_fly") clip.wrapMode = WrapMode.Loop;
+			clip.SetCurve("", typeof(Transform), "localPosition.y", new AnimationCurve(new Keyframe(0, 0), new Keyframe(loop ? 1f : 0.5f, 0)));
+			if (loop) clip.wrapMode = WrapMode.Loop;
 			anim.AddClip(clip, clipName);
 		}
 		ball.GetComponent<RockCharacter>().characterPrefab = rider.transform;

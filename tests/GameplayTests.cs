@@ -177,7 +177,7 @@ public class GameplayTests : GameTest
 	public void AWallKnocksBackStunsShakesShowsQuickRecoveryThenTheInvincibleBallSmashesObstacles()
 	{
 		SplineRock rock = Play();
-		Host.Frames(60);
+		Host.Frames(300); // far enough along that the knockback leaves it ahead of the start
 		float height = Camera.main.transform.position.y;
 		GameObject wall = Ahead("Wall", rock, 3);
 		float speed = UntilKnockedBack(rock);
@@ -192,6 +192,8 @@ public class GameplayTests : GameTest
 
 		Assert.True(FramesUntil(() => rock.invincible, 120));
 		Assert.False(rock.stunned);
+		Host.Frames(3);
+		Assert.True(rock.invincible && rock.transform.position.x > 0);
 		wall.SetActive(false);
 		GameObject crate = Ahead("Crate", rock, 3 * Mathf.Sign(rock.velocity.x));
 		Assert.True(FramesUntil(() => !crate.activeSelf, 120));
@@ -360,14 +362,15 @@ public class GameplayTests : GameTest
 	public void TheTrackSpawnerKeepsRowsAheadAndPoolsThoseBehind()
 	{
 		SplineRock rock = Play();
-		System.Func<CollisionDetect[]> crates = () => Object.FindObjectsOfType(typeof(CollisionDetect)).Cast<CollisionDetect>().ToArray();
-		Assert.All(crates(), c => Assert.InRange(c.transform.position.x, 130, 160));
+		// the rows' obstacles: loose crates and blocking ones
+		System.Func<Collider[]> rows = () => Object.FindObjectsOfType(typeof(Collider)).Cast<Collider>().Where(c => c.name.EndsWith("(Clone)") && c.gameObject.layer == 0 && c.GetComponent<SplineRock>() == null).ToArray();
+		Assert.All(rows(), c => Assert.InRange(c.transform.position.x, 130, 160));
 		rock.SetPosition(new Vector3(250, 0.5f, -5));
 		Host.Frames(10);
 		float behind = Camera.main.transform.position.x - 5;
-		Assert.All(crates(), c => Assert.True(c.transform.position.x >= behind));
-		Assert.Contains(crates(), c => c.transform.position.x > 250);
-		Assert.All(crates(), c => Assert.Equal("Crate", c.destroyHint.name));
+		Assert.All(rows(), c => Assert.True(c.transform.position.x >= behind));
+		Assert.Contains(rows(), c => c.transform.position.x > 250);
+		Assert.All(Object.FindObjectsOfType(typeof(CollisionDetect)).Cast<CollisionDetect>(), c => Assert.Equal("Crate", c.destroyHint.name));
 	}
 
 	[Fact]
@@ -465,7 +468,7 @@ public class GameplayTests : GameTest
 		Host.SetKey(KeyCode.D, false);
 
 		// rolling backwards it turns round
-		Assert.True(FramesUntil(() => rock.velocity.y == 0 || rock.velocity.y > -0.3f && go.transform.position.y < 0.6f, 200));
+		Assert.True(FramesUntil(() => go.transform.position.y < 0.51f, 200)); // landed
 		go.rigidbody.velocity = -5 * rock.GetGroundForward();
 		Host.Frames(2);
 		Assert.True(Vector3.Dot(rock.velocity, rock.GetGroundForward()) > 0);

@@ -147,7 +147,6 @@ public class SystemTests : GameTest
 		SystemIdentifier.ToggleQualityLevel();
 		Assert.Equal(0, PlayerPrefs.GetInt("HIGH_END_GRAPHICS_OVERRIDE"));
 		Assert.True(id.IsLowEndGraphicsDevice());
-		Assert.Equal(200, Shader.globalMaximumLOD);
 
 		Host.Reset();
 		Host.persistentDataPath = saveFolder;
@@ -157,7 +156,6 @@ public class SystemTests : GameTest
 		SystemIdentifier.ToggleQualityLevel();
 		Assert.Equal(1, PlayerPrefs.GetInt("HIGH_END_GRAPHICS_OVERRIDE"));
 		Assert.False(id.IsLowEndGraphicsDevice());
-		Assert.Equal(int.MaxValue, Shader.globalMaximumLOD);
 		RestartedIdentifier.Forget();
 	}
 

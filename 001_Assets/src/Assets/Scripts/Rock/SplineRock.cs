@@ -81,7 +81,7 @@ public class SplineRock : MonoBehaviour
 	private GameObject lastBumper;
 	internal bool bumped;
 	private Vector3 bonkedPosition = Vector3.zero;
-	private Vector3 deathPosition = Vector3.zero;
+	private Vector3 deathPosition = new Vector3(float.MaxValue, 0, 0); // no fall yet: it ends no invincibility
 	private float bumpedTimer;
 	public float bumpEndTime;
 	internal float joggle;

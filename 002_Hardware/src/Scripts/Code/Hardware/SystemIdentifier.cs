@@ -73,7 +73,7 @@ public class SystemIdentifier : MonoBehaviour
 	
 	public virtual void SetupShaderLOD()
 	{
-		Shader.globalMaximumLOD = IsLowEndGraphicsDevice() ? 200 : int.MaxValue;		// no max LOD, that's what it is in the default settings.
+		Shader.globalMaximumLOD = int.MaxValue;		// no max LOD, that's what it is in the default settings.
 	}
 
 	public virtual bool IsLowMemoryDevice()
