@@ -14,6 +14,11 @@ public static class StoreScene
 			list.width = 640 * MUISystem.UI_WORLD_SCALE;
 			list.height = 480 * MUISystem.UI_WORLD_SCALE;
 		}
+		// the real-money store opens over the in-game store (BUY DIAMONDS): nearer the UI camera, its background
+		// takes the clicks meant for the screen under it
+		Transform real = parent.Find("GUIRealCurrencyStoreScreen");
+		real.position += new Vector3(0, 0, -0.5f);
+		Build.Element("background", real, 0, 0, -1, 960, 640, typeof(MUIElement));
 	}
 
 	// the row templates, for the ResourceReferencer: a button over the whole row, its texts and
