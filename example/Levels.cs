@@ -27,8 +27,8 @@ public static class Levels
 		for (int i = 1; i <= 3; i++)
 			Build.Obj("RespawnPoint" + i, level, typeof(RespawnPoint)).transform.position = new Vector3(100 * i, 1, 0);
 		BoxCollider ground = Build.Obj("Ground", level, typeof(BoxCollider)).GetComponent<BoxCollider>();
-		ground.transform.position = new Vector3(200, -0.5f, 0);
-		ground.size = new Vector3(500, 1, 20);
+		ground.transform.position = new Vector3(250, -0.5f, 0);
+		ground.size = new Vector3(600, 1, 20);
 		BoxCollider goal = Build.Obj("Goal", level, typeof(BoxCollider), typeof(Trigger)).GetComponent<BoxCollider>();
 		goal.transform.position = new Vector3(440, 2, 0);
 		goal.size = new Vector3(2, 4, 20);
@@ -47,10 +47,8 @@ public static class Levels
 	// the screens' parts the level flow looks up, added to the boot scene's screens before they are turned off
 	public static void Screens(Transform parent, Transform playerSelect)
 	{
-		// the UI sounds (buttons, the results' tally), found on the UI system's object
-		MUISounds sounds = Build.Add<MUISounds>(parent.parent.Find("MUISystem").gameObject);
-		sounds.uiSelect = Build.Clip("ui_select", 0.2f);
-		sounds.uiMouseOver = Build.Clip("ui_mouse_over", 0.1f);
+		// the results' tally sounds, on the UI system's MUISounds (its button sounds come from MUISystemOptions)
+		MUISounds sounds = parent.parent.Find("MUISystem").GetComponent<MUISounds>();
 		sounds.resultsCounterLoop = Build.Clip("results_counter_loop", 0.5f);
 		sounds.resultsItemAppear = Build.Clip("results_item_appear", 0.3f);
 		sounds.oneStar = Build.Clip("one_star", 0.5f);

@@ -237,7 +237,9 @@ public class GameplayTests : GameTest
 	public void AFallToDeathPlaysTheFallingSoundAndRespawnsAtTheBestPoint()
 	{
 		SplineRock rock = Play();
-		rock.SetPosition(new Vector3(460, 1, 0)); // past the ground's end (450)
+		rock.SetPosition(new Vector3(460, 1, 0)); // past the goal (440) the ground goes on
+		Assert.False(FramesUntil(() => rock.fallingToDeath, 120));
+		rock.SetPosition(new Vector3(460, 1, 15)); // off the ground's side
 		Assert.True(FramesUntil(() => rock.fallingToDeath, 300)); // into the pit's kill zone
 		Assert.Contains(Object.FindObjectsOfType(typeof(AudioSource)).Cast<AudioSource>(), a => a.isPlaying && a.clip != null && a.clip.name == "rock_falling");
 		Assert.True(FramesUntil(() => rock.rigidbody.isKinematic, 200));

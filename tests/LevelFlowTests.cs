@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -76,10 +77,11 @@ public class LevelFlowTests : GameTest
 		Assert.True(FramesUntil(() => Application.loadedLevelName == scene && Data.state == LevelState.Running, 600));
 	}
 
-	// the time runs out: the run ends and the results open; the tally runs to its end
-	void FinishRun()
+	// the ball reaches the goal as the time runs out (or only the time runs out): the run ends and the results open; the tally runs to its end
+	void FinishRun(bool reachGoal = true)
 	{
-		Data.timeRemaining = 0.5f;
+		Data.timeRemaining = reachGoal ? 0 : 0.5f;
+		if (reachGoal) LevelLogic.instance.goal.SendMessage("OnTriggerEnter", SplineRock.instance.collider);
 		Assert.True(FramesUntil(() => Data.state == LevelState.Complete, 120));
 		Assert.True(FramesUntil(() => GUIResultsScreen.instance[0].buttonParent.activeInHierarchy, 900));
 	}
@@ -271,6 +273,7 @@ public class LevelFlowTests : GameTest
 		// the tally counts up to the total: 10 blox (1000) + 6 diamonds (300), no time left
 		GUIResultsScreen results = GUIResultsScreen.instance[0];
 		Assert.Equal(" = 1300", results.totalScoreText.text);
+		Assert.Equal("results_counter_loop", results.audio.clip.name);
 		Assert.Equal("TOTAL", results.textName.text);
 		Assert.Equal(balance + 6, Singleton<InventoryManager>.instance.GetBaseCurrency());
 		// one star for the run, one for all (none) buddies freed; 1300 is short of the required 3000
@@ -291,14 +294,17 @@ public class LevelFlowTests : GameTest
 		Assert.Equal(balance + 6, Singleton<InventoryManager>.instance.GetBaseCurrency());
 		PlayLevel("Level1");
 		FinishRun();
+		Assert.Equal(new object[] { 5001, 5002, 5003 }, ProgressionManager.progressionSaveData.Keys.Cast<object>().OrderBy(k => k.ToString()));
 		Assert.True(Click("ButtonNext"));
 		Assert.True(FramesUntil(() => Application.loadedLevelName == "Level2", 10));
 
-		// Main Menu from the results
+		// Main Menu from the results: the level paused the menu music; the main menu plays it again
 		Assert.True(FramesUntil(() => Data.state == LevelState.Running, 600));
+		Assert.False(MusicManager.instance.audio.isPlaying);
 		FinishRun();
 		Assert.True(Click("ButtonMainMenu"));
 		Assert.True(FramesUntil(() => Application.loadedLevelName == "Shell" && On(GUIMainScreen.instance), 10));
+		Assert.True(FramesUntil(() => MusicManager.instance.audio.isPlaying && MusicManager.instance.audio.clip.name.StartsWith("music_menu_"), 300));
 	}
 
 	[Fact]
@@ -345,13 +351,14 @@ public class LevelFlowTests : GameTest
 	}
 
 	[Fact]
-	public void NextWithoutEnoughStarsOpensTheLevelSelect()
+	public void ALostRunEarnsNoStarsAndNextOpensTheLevelSelect()
 	{
 		Start();
 		PlayLevel("Level1");
-		Data.buddiesTotal = 1;
-		FinishRun();
-		Assert.Equal(1, ProgressionManager.instance.GetStars(5001));
+		Data.destruction[0] = 40;
+		FinishRun(false);
+		Assert.False(Data.victory);
+		Assert.Equal(0, ProgressionManager.instance.GetStars(5001));
 		Assert.True(Click("ButtonNext"));
 		Assert.True(FramesUntil(() => Application.loadedLevelName == "Shell" && On(DisabledSingleton<GUILevelSelectScreen>.instance), 10));
 		Assert.False(On(GUIMainScreen.instance));
@@ -392,8 +399,9 @@ public class LevelFlowTests : GameTest
 		Assert.False(p.CanLoadNextLevel(5003));	// the last level has no next
 		Assert.Equal(5002, p.GetNextLevelId(5001));
 
-		// stars: one for the run, one for all buddies freed (both players), one for the required score
+		// stars: one for the won run, one for all buddies freed (both players), one for the required score
 		GameData g = GameData.instance;
+		g.curLevelData.victory = true;
 		g.curLevelData.buddiesTotal = 3;
 		g.curLevelData.buddiesFreed[0] = 2;
 		Assert.Equal(1, g.GetStars(5002, 4999));

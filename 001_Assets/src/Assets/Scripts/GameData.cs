@@ -62,9 +62,13 @@ public class GameData : MonoBehaviour
 		StartLevel(ProgressionManager.instance.GetNextLevelId(curProgression.progressionId));
 	}
 
-	// the stars the results screen shows: one for the run, one for all buddies freed, one for the level's required score
+	// the stars the results screen shows: one for the won run, one for all buddies freed, one for the level's required score; none for a lost run
 	public int GetStars(int progressionId, int score)
 	{
+		if (!curLevelData.victory)
+		{
+			return 0;
+		}
 		int stars = 1;
 		if (curLevelData.buddiesFreed[0] + curLevelData.buddiesFreed[1] >= curLevelData.buddiesTotal)
 		{

@@ -53,6 +53,7 @@ public class GUIMainScreen : MonoBehaviour
 	public void Update(){
 		if(!playingMusic && MusicManager.instance != null){
 			playingMusic = true;
+			MusicManager.Pause(false);
 			MusicManager.Play("Menu");
 		}
         if (bMenuAdvance)

@@ -131,8 +131,34 @@ public static class SaveDataInterface
 					continue;
 				}
 			}
+			Hashtable table = value as Hashtable;
+			if (table != null && SaveGameDefaults.dictionary.TryGetValue(key, out current))
+			{
+				value = KeysLike(table, current as Hashtable);
+			}
 			SaveGameDefaults.dictionary[key] = value;
 		}
+	}
+	
+	// a table from a save (JSON's keys are strings) takes the key type of the table it replaces
+	static Hashtable KeysLike(Hashtable values, Hashtable current)
+	{
+		if (current == null || current.Count == 0)
+		{
+			return values;
+		}
+		Type keyType = null;
+		foreach (object key in current.Keys)
+		{
+			keyType = key.GetType();
+			break;
+		}
+		Hashtable table = new Hashtable();
+		foreach (DictionaryEntry entry in values)
+		{
+			table[Convert.ChangeType(entry.Key, keyType, CultureInfo.InvariantCulture)] = entry.Value;
+		}
+		return table;
 	}
 	
 	static void WriteLocal()
