@@ -209,12 +209,19 @@ public class OnlineTests : GameTest
 		Assert.Contains("Save again!", log.ToString());
 		Assert.NotNull(SaveRowOf(me));
 
-		NewDevice();
+		string device = NewDevice();
 		LogIn(prompt: true);
 		Assert.Equal(balance, InventoryManager.instance.GetBaseCurrency());
 		Assert.Equal(4321, ProgressionManager.instance.GetScore(5001));
 		Assert.Equal(2, ProgressionManager.instance.GetStars(5001));
-		Assert.True(SaveDataInterfaceParse.instance.parsedNetworkTimestamp);
+
+		// played there as a guest: the older cloud save is not laid over the newer local one at the next start
+		LoginMasterObject.instance.guest = true;
+		InventoryManager.instance.AddBaseCurrency(500);
+		SaveDataInterface.Save();
+		Restart(device);
+		LogIn(prompt: false);
+		Assert.Equal(balance + 500, InventoryManager.instance.GetBaseCurrency());
 	}
 
 	[Fact]
@@ -261,6 +268,7 @@ public class OnlineTests : GameTest
 		LogIn(prompt: true);
 		CreateResponse sent = ParseInboxMessageInterface.instance.SendParseMessage(null, "Test Friend", friend, me, "hello " + stamp, new byte[] { 1 }, "InboxElement");
 		Assert.True(RealFramesUntil(() => sent.ready, 5) && sent.success, sent.errorMessage);
+		string friendSession = ParseInterface.parseAccessToken;
 
 		DALVEROFacebookBinding.userId = me;
 		DALVEROFacebookBinding.friends = new[] { new[] { friend, "Test Friend" } };
@@ -272,15 +280,18 @@ public class OnlineTests : GameTest
 		Assert.True(hello >= 0);
 		int unread = InboxManager.instance.unreadMessageCount;
 		InboxManager.instance.ReadMessage(hello);
-		Assert.Equal(unread - 1, InboxManager.instance.unreadMessageCount);
-		SaveDataInterface.Save();
+		InboxManager.instance.ReadMessage(Inbox().IndexOf("for everyone " + stamp));
+		Assert.Equal(unread - 2, InboxManager.instance.unreadMessageCount);
+		SaveToServer();
 
+		// the next start loads the (newer) cloud save after the message steps: each message once, what the steps fetched
+		// stands (the messages deleted on the server go) and the read state lasts
 		Rest("DELETE", "classes/ParseInboxMessage/" + official["objectId"]);
+		Rest("DELETE", "classes/ParseInboxMessage/" + sent.id, null, friendSession);
 		Restart(saveFolder);
 		LogIn(prompt: false);
-		Assert.DoesNotContain("news " + stamp, Inbox());
-		Assert.Contains("for everyone " + stamp, Inbox());
-		Assert.False(InboxManager.instance.GetMessages().Find(m => m.message == "hello " + stamp).unread);
+		Assert.Equal(new[] { "for everyone " + stamp }, Inbox().FindAll(m => m.EndsWith(stamp)));
+		Assert.False(InboxManager.instance.GetMessages().Find(m => m.message == "for everyone " + stamp).unread);
 		Rest("DELETE", "classes/ParseInboxMessage/" + everyone["objectId"]);
 	}
 

@@ -17,6 +17,9 @@ public static class SaveDataInterface
 	
 	static GameObject host;
 	
+	// when the save that this start read was written (none: the oldest time)
+	static DateTime localSaveTime;
+	
 	static string SavePath
 	{
 		get { return Path.Combine(Application.persistentDataPath, SAVE_FILE); }
@@ -40,6 +43,7 @@ public static class SaveDataInterface
 		{
 			s.AddDefaults();
 		}
+		localSaveTime = (reset || !File.Exists(SavePath)) ? DateTime.MinValue : File.GetLastWriteTimeUtc(SavePath);
 		if (reset)
 		{
 			File.Delete(SavePath);
@@ -67,13 +71,23 @@ public static class SaveDataInterface
 		}
 	}
 	
-	// after a network load: the loaded values over the current ones, then every Saveable reads them
+	// after a network load: when the network save is newer than the local one, the loaded values over the current ones,
+	// then every Saveable reads them but the login steps (the inbox), whose data their steps have fetched already
 	public static void Load()
 	{
-		LayOver(SaveDataInterfaceParse.instance.loadedData);
+		SaveDataInterfaceParse network = SaveDataInterfaceParse.instance;
+		if (!network.parsedNetworkTimestamp || network.loadtimeTime.ToUniversalTime() <= localSaveTime)
+		{
+			GeneratedPlugin.DebugLog("the local save is newer than the network save, keeping it");
+			return;
+		}
+		LayOver(network.loadedData);
 		foreach (Saveable s in Saveables)
 		{
-			s.Load();
+			if (!(s is LoginObject))
+			{
+				s.Load();
+			}
 		}
 	}
 	

@@ -1,1 +1,0 @@
-namespace UnityEngine { public enum TextAlignment { Left, Center, Right } }
