@@ -6,18 +6,13 @@ namespace UnityEngine
 {
 	public class AndroidJavaObject : IDisposable
 	{
-		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-		internal string className { get; }
+		public AndroidJavaObject(string className, params object[] args) { }
 
 		static T Blank<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("java.lang.Object") : default(T); }
 		public void Call(string methodName, params object[] args) { }
 		public T Call<T>(string methodName, params object[] args) { return Blank<T>(); }
-		public void CallStatic(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) { return Blank<T>(); }
 		public T Get<T>(string fieldName) { return Blank<T>(); }
 		public T GetStatic<T>(string fieldName) { return Blank<T>(); }
-		public void Set<T>(string fieldName, T val) { }
-		public void SetStatic<T>(string fieldName, T val) { }
 		public void Dispose() { }
 	}
 

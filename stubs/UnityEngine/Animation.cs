@@ -7,13 +7,10 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
 	public sealed class AnimationClip : Object
 	{
 		float m_length;
-		public float frameRate = 60f;
 		public WrapMode wrapMode = WrapMode.Default;
 		public float length { get { return m_length; } }
 
@@ -23,7 +20,6 @@ namespace UnityEngine
 			Keyframe[] keys = curve != null ? curve.keys : new Keyframe[0];
 			if (keys.Length > 0) m_length = Math.Max(m_length, keys[keys.Length - 1].time);
 		}
-		public void ClearCurves() { m_length = 0; }
 	}
 
 	public sealed class AnimationState
@@ -36,7 +32,6 @@ namespace UnityEngine
 		public float weight;
 		public int layer;
 		public WrapMode wrapMode = WrapMode.Default;
-		public AnimationBlendMode blendMode = AnimationBlendMode.Blend;
 
 		internal AnimationState(Animation anim, AnimationClip clip, string name)
 		{
@@ -75,10 +70,6 @@ namespace UnityEngine
 			get { return m_speed; }
 			set { float t = time; m_speed = value; m_t0 = t; m_anchor = Now; }
 		}
-		public float normalizedSpeed {
-			get { return length > 0 ? m_speed * length : 0f; }
-			set { speed = length > 0 ? value / length : value; }
-		}
 		public float length { get { return clip != null ? clip.length : 0f; } }
 	}
 
@@ -87,18 +78,12 @@ namespace UnityEngine
 		List<AnimationState> m_states = new List<AnimationState>();
 		internal bool m_running;
 		AnimationClip m_clip;
-		public bool playAutomatically = true, animatePhysics;
+		public bool playAutomatically = true;
 		public WrapMode wrapMode = WrapMode.Default;
-
-		public AnimationClip clip {
-			get { return m_clip; }
-			set { m_clip = value; if (value != null && GetState(value.name) == null) AddClip(value, value.name); }
-		}
 
 		AnimationState GetState(string name) { return m_states.Find(s => s.name == name); }
 		public AnimationState this[string name] { get { return GetState(name); } }
 		public IEnumerator GetEnumerator() { return m_states.GetEnumerator(); }
-		public int GetClipCount() { return m_states.Count; }
 
 		public bool isPlaying { get { return m_states.Exists(s => s.enabled); } }
 		public bool IsPlaying(string name) { AnimationState s = GetState(name); return s != null && s.enabled; }
@@ -109,9 +94,6 @@ namespace UnityEngine
 			m_states.RemoveAll(s => s.name == newName);
 			m_states.Add(new AnimationState(this, clip, newName));
 		}
-		public void RemoveClip(string clipName) { m_states.RemoveAll(s => s.name == clipName); }
-		public void RemoveClip(AnimationClip clip) { m_states.RemoveAll(s => s.clip == clip); }
-		public AnimationClip GetClip(string name) { AnimationState s = GetState(name); return s != null ? s.clip : null; }
 
 		public bool Play() { return Play(PlayMode.StopSameLayer); }
 		public bool Play(PlayMode mode) { return m_clip != null && Play(m_clip.name, mode); }
@@ -132,23 +114,10 @@ namespace UnityEngine
 		// Fades are instant here: the other states stop, the faded-in one plays.
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
-		public void Blend(string animation) { Blend(animation, 1f); }
-		public void Blend(string animation, float targetWeight) { Blend(animation, targetWeight, 0.3f); }
-		public void Blend(string animation, float targetWeight, float fadeLength)
-		{
-			AnimationState s = GetState(animation);
-			if (s == null) return;
-			s.enabled = true;
-			s.weight = targetWeight;
-		}
 
 		public void Stop() { foreach (AnimationState s in m_states) StopState(s); }
 		public void Stop(string name) { AnimationState s = GetState(name); if (s != null) StopState(s); }
 		static void StopState(AnimationState s) { s.enabled = false; s.time = 0; s.weight = 0; }
-		public void Rewind() { foreach (AnimationState s in m_states) s.time = 0; }
-		public void Rewind(string name) { AnimationState s = GetState(name); if (s != null) s.time = 0; }
-		public void Sample() { }
 
 		internal override void EngineEnable()
 		{

@@ -18,14 +18,11 @@ namespace UnityEngine
 		List<Keyframe> m_Keys = new List<Keyframe>();
 		public WrapMode preWrapMode = WrapMode.ClampForever, postWrapMode = WrapMode.ClampForever;
 
-		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 		public Keyframe[] keys {
 			get { return m_Keys.ToArray(); }
 			set { m_Keys = new List<Keyframe>(value ?? new Keyframe[0]); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
 		}
-		public int length => m_Keys.Count;
-		public Keyframe this[int i] => m_Keys[i];
 		public float Evaluate(float time)
 		{
 			int n = m_Keys.Count;

@@ -22,8 +22,6 @@ namespace UnityEngine
 		public float length { get { return (float)m_samples / m_frequency; } }
 		public int samples { get { return m_samples; } }
 		public int channels { get { return m_channels; } }
-		public int frequency { get { return m_frequency; } }
-		public bool isReadyToPlay { get { return true; } }
 	}
 
 	public sealed class AudioSource : Behaviour
@@ -32,8 +30,8 @@ namespace UnityEngine
 		bool m_playing, m_paused;
 		float m_pos, m_anchor, m_pitch = 1f, m_oneShotEnd = float.NegativeInfinity;
 
-		public float volume = 1f, minDistance = 1f, maxDistance = 500f, dopplerLevel = 1f, spread, panLevel = 1f, pan;
-		public bool loop, mute, bypassEffects, ignoreListenerVolume, playOnAwake = true;
+		public float volume = 1f, minDistance = 1f, maxDistance = 500f, dopplerLevel = 1f, spread, panLevel = 1f;
+		public bool loop, bypassEffects, ignoreListenerVolume, playOnAwake = true;
 		public int priority = 128;
 		public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
 
@@ -62,10 +60,6 @@ namespace UnityEngine
 			}
 			set { Rebase(Mathf.Clamp(value, 0f, Length)); }
 		}
-		public int timeSamples {
-			get { return m_clip != null ? (int)(time * m_clip.frequency) : 0; }
-			set { if (m_clip != null) time = (float)value / m_clip.frequency; }
-		}
 
 		public void Play()
 		{
@@ -74,8 +68,6 @@ namespace UnityEngine
 			m_playing = m_clip != null;
 			Rebase(0f);
 		}
-		public void Play(ulong delay) { Play(); Rebase(-(float)delay / 44100f * Math.Abs(m_pitch)); }
-		public void PlayDelayed(float delay) { Play(); Rebase(-delay * Math.Abs(m_pitch)); }
 		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
@@ -98,24 +90,16 @@ namespace UnityEngine
 	public sealed class AudioListener : Behaviour
 	{
 		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	public sealed class AudioLowPassFilter : Behaviour
 	{
-		public float cutoffFrequency = 5000f, lowpassResonaceQ = 1f;
-	}
-
-	public sealed class AudioHighPassFilter : Behaviour
-	{
-		public float cutoffFrequency = 5000f, highpassResonaceQ = 1f;
+		public float cutoffFrequency = 5000f;
 	}
 
 	public sealed class AudioReverbFilter : Behaviour
 	{
 		public AudioReverbPreset reverbPreset = AudioReverbPreset.User;
-		public float dryLevel, room, roomHF, roomLF, decayTime = 1f, decayHFRatio = 0.5f, reflectionsLevel = -10000f, reflectionsDelay,
-			reverbLevel, reverbDelay = 0.04f, diffusion = 100f, density = 100f, hfReference = 5000f, lFReference = 250f;
 	}
 
 	public sealed class AudioChorusFilter : Behaviour

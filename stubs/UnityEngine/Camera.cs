@@ -1,7 +1,6 @@
 // Stand-in for Unity's Camera: nothing is rendered; the projections between world, viewport and screen are real for
 // orthographic and perspective cameras, with the viewport rect on Screen.width x Screen.height.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -15,7 +14,6 @@ namespace UnityEngine
 		public bool orthographic;
 		public int cullingMask = -1;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
 		public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
 
 		// The first enabled camera on an active object tagged "MainCamera".
@@ -26,14 +24,6 @@ namespace UnityEngine
 			}
 		}
 		public static Camera mainCamera { get { return main; } }
-		public static Camera[] allCameras {
-			get {
-				var list = new List<Camera>();
-				foreach (Object o in FindObjectsOfType(typeof(Camera))) if (((Camera)o).enabled) list.Add((Camera)o);
-				list.Sort((a, b) => a.depth.CompareTo(b.depth));
-				return list.ToArray();
-			}
-		}
 
 		// Normalized viewport rect, clamped to the screen.
 		public Rect rect {
@@ -53,7 +43,6 @@ namespace UnityEngine
 			get { if (m_aspect > 0) return m_aspect; Rect p = pixelRect; return p.height > 0 ? p.width / p.height : 1f; }
 			set { m_aspect = value; }
 		}
-		public void ResetAspect() { m_aspect = -1f; }
 
 		// Half extents of the view at distance z along the camera's forward axis.
 		Vector2 HalfSize(float z)

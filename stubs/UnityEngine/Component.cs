@@ -37,12 +37,9 @@ namespace UnityEngine {
 		public Camera camera { get { return m_go.camera; } }
 		public Animation animation { get { return m_go.animation; } }
 		public GUITexture guiTexture { get { return m_go.guiTexture; } }
-		public ParticleEmitter particleEmitter { get { return m_go.particleEmitter; } }
 
 		public void SendMessage(string methodName) { m_go.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { m_go.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { m_go.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_go.SendMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component {
@@ -70,13 +67,9 @@ namespace UnityEngine {
 			return Coroutine.Start(this, routine, methodName);
 		}
 		public void StopCoroutine(string methodName) { foreach (Coroutine c in m_coroutines.ToArray()) if (c.m_method == methodName) c.Stop(); }
-		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in m_coroutines.ToArray()) if (c.m_root == routine) c.Stop(); }
 		public void StopAllCoroutines() { foreach (Coroutine c in m_coroutines.ToArray()) c.Stop(); }
 
 		public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Host.invokes.RemoveAll(i => i.target == this); }
-		public void CancelInvoke(string methodName) { Host.invokes.RemoveAll(i => i.target == this && i.method == methodName); }
 	}
 
 	/// <summary>Message methods by name, found by reflection like Unity: public or private, the most derived

@@ -39,6 +39,8 @@ namespace UnityEngine {
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
+	public enum TextAlignment { Left, Center, Right }
+
 	public sealed class SleepTimeout {
 		public const int NeverSleep = -1;
 		public const int SystemSetting = -2;

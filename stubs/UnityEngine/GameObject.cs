@@ -87,7 +87,6 @@ namespace UnityEngine {
 			return all.Length > 0 ? all[0] : null;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive) {
 			var list = new List<Component>();
 			Collect(type, includeInactive, list);

@@ -12,11 +12,9 @@ namespace UnityEngine {
 		public static float time { get; internal set; }
 		public static float deltaTime { get { return m_inFixed ? m_fixedDelta : m_delta; } }
 		public static float fixedDeltaTime { get { return m_fixedDelta; } set { m_fixedDelta = value; } }
-		public static float fixedTime { get; internal set; }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
 		public static float realtimeSinceStartup { get { return (float)m_clock.Elapsed.TotalSeconds; } }
-		public static float timeSinceLevelLoad { get { return time - Host.levelLoadTime; } }
 	}
 
 	public static class Host {
@@ -29,7 +27,6 @@ namespace UnityEngine {
 		static List<Component> deferred = new List<Component>();
 		static int deferDepth;
 		static float fixedAccumulator;
-		internal static float levelLoadTime;
 
 		internal class InvokeEntry {
 			public MonoBehaviour target;
@@ -51,7 +48,6 @@ namespace UnityEngine {
 			fixedAccumulator += Time.m_delta;
 			while (Time.fixedDeltaTime > 0 && fixedAccumulator >= Time.fixedDeltaTime) {
 				fixedAccumulator -= Time.fixedDeltaTime;
-				Time.fixedTime += Time.fixedDeltaTime;
 				Time.m_inFixed = true;
 				try {
 					CallAll("FixedUpdate");
@@ -66,7 +62,6 @@ namespace UnityEngine {
 			foreach (var d in destroyQueue.ToArray())
 				if (d.Value <= Time.time) { destroyQueue.Remove(d); DestroyNow(d.Key); }
 			if (Application.pendingLoad != null) Application.DoLoad();
-			Input.EndFrame();
 		}
 
 		public static void Frames(int n, float deltaTime = 1f / 60f) { for (int i = 0; i < n; i++) Frame(deltaTime); }
@@ -247,14 +242,11 @@ namespace UnityEngine {
 		/// <summary>A key goes down or up; GetKeyDown/GetKeyUp report the edge for the next frame.</summary>
 		public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
 		public static void SetMouseButton(int button, bool down) { Input.SetKey(KeyCode.Mouse0 + button, down); }
-		public static void SetButton(string name, bool down) { Input.SetButton(name, down); }
 		public static Vector3 mousePosition { get { return Input.m_mouse; } set { Input.m_mouse = value; } }
 		/// <summary>The touches Input reports from the next frame on, until set again.</summary>
 		public static void SetTouches(params Touch[] touches) { Input.m_touches = touches; }
 		public static void SetAxis(string name, float value) { Input.m_axes[name] = value; }
 		public static Vector3 acceleration { get { return Input.m_accel; } set { Input.m_accel = value; } }
-		/// <summary>Characters typed, reported by Input.inputString for the next frame.</summary>
-		public static string inputString { get { return Input.m_pendingString; } set { Input.m_pendingString = value ?? ""; } }
 
 		public static void SetScreenSize(int width, int height) { Screen.m_width = width; Screen.m_height = height; }
 		public static void SetLayerName(int layer, string name) { LayerMask.names[layer] = name; }
@@ -279,9 +271,8 @@ namespace UnityEngine {
 			deferred.Clear();
 			deferDepth = 0;
 			fixedAccumulator = 0;
-			levelLoadTime = 0;
 			scenes.Clear();
-			Time.time = Time.fixedTime = 0;
+			Time.time = 0;
 			Time.frameCount = 0;
 			Time.m_delta = 0;
 			Time.m_fixedDelta = 0.02f;

@@ -6,48 +6,31 @@ namespace UnityEngine {
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
 	public sealed class Input {
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), pendingDown = new HashSet<KeyCode>(), pendingUp = new HashSet<KeyCode>();
 		static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-		static readonly HashSet<string> buttons = new HashSet<string>(), pendingButtonsDown = new HashSet<string>(), pendingButtonsUp = new HashSet<string>();
-		static HashSet<string> buttonsDown = new HashSet<string>(), buttonsUp = new HashSet<string>();
 		internal static readonly Dictionary<string, float> m_axes = new Dictionary<string, float>();
 		internal static Vector3 m_mouse, m_accel;
 		internal static Touch[] m_touches = new Touch[0];
-		internal static string m_pendingString = "";
-		static string m_string = "";
 
 		internal static void SetKey(KeyCode key, bool isDown) {
 			if (isDown && held.Add(key)) pendingDown.Add(key);
 			else if (!isDown && held.Remove(key)) pendingUp.Add(key);
 		}
-		internal static void SetButton(string name, bool isDown) {
-			if (isDown && buttons.Add(name)) pendingButtonsDown.Add(name);
-			else if (!isDown && buttons.Remove(name)) pendingButtonsUp.Add(name);
-		}
 
 		internal static void BeginFrame() {
 			down = new HashSet<KeyCode>(pendingDown); up = new HashSet<KeyCode>(pendingUp);
 			pendingDown.Clear(); pendingUp.Clear();
-			buttonsDown = new HashSet<string>(pendingButtonsDown); buttonsUp = new HashSet<string>(pendingButtonsUp);
-			pendingButtonsDown.Clear(); pendingButtonsUp.Clear();
-			m_string = m_pendingString;
-			m_pendingString = "";
 		}
-		internal static void EndFrame() { m_string = ""; }
 
 		internal static void Reset() {
 			held.Clear(); pendingDown.Clear(); pendingUp.Clear(); down.Clear(); up.Clear();
-			buttons.Clear(); pendingButtonsDown.Clear(); pendingButtonsUp.Clear(); buttonsDown.Clear(); buttonsUp.Clear();
 			m_axes.Clear();
 			m_mouse = m_accel = Vector3.zero;
 			m_touches = new Touch[0];
-			m_pendingString = m_string = "";
 			multiTouchEnabled = true;
 		}
 
@@ -60,9 +43,9 @@ namespace UnityEngine {
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 		public static Vector3 mousePosition { get { return m_mouse; } }
 
-		public static bool GetButton(string buttonName) { return buttons.Contains(buttonName) || buttonsDown.Contains(buttonName); }
-		public static bool GetButtonDown(string buttonName) { return buttonsDown.Contains(buttonName); }
-		public static bool GetButtonUp(string buttonName) { return buttonsUp.Contains(buttonName); }
+		public static bool GetButton(string buttonName) { return false; }
+		public static bool GetButtonDown(string buttonName) { return false; }
+		public static bool GetButtonUp(string buttonName) { return false; }
 		public static float GetAxis(string axisName) { return m_axes.TryGetValue(axisName, out float v) ? v : 0f; }
 		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
@@ -71,6 +54,6 @@ namespace UnityEngine {
 		public static Touch GetTouch(int index) { return m_touches[index]; }
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static Vector3 acceleration { get { return m_accel; } }
-		public static string inputString { get { return m_string; } }
+		public static string inputString { get { return ""; } }
 	}
 }

@@ -20,7 +20,6 @@ namespace UnityEngine {
 			set { if (this is Component c && c.m_go != null) c.m_go.m_name = value; else m_name = value; }
 		}
 		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return m_id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		static bool IsNull(Object o) { return (object)o == null || o.m_destroyed; }

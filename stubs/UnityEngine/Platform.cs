@@ -38,28 +38,18 @@ namespace UnityEngine {
 		}
 
 		public static void RegisterLogCallback(LogCallback handler) { m_logCallback = handler; }
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
 		// --- levels: the builders registered with Host.RegisterScene ---
 		public static string loadedLevelName { get; private set; } = "";
-		public static int loadedLevel { get; private set; }
-		public static int levelCount { get { return Host.scenes.Count; } }
-		public static bool isLoadingLevel { get { return pendingLoad != null; } }
 
 		/// <summary>Loads at the end of the current frame (or at the start of the next one when called outside a frame).</summary>
 		public static void LoadLevel(string name) { pendingLoad = name; pendingOp = null; }
-		public static void LoadLevel(int index) { LoadLevel(SceneName(index)); }
 		public static AsyncOperation LoadLevelAsync(string name) {
 			LoadLevel(name);
 			return pendingOp = new AsyncOperation();
 		}
-		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(SceneName(index)); }
 		public static bool CanStreamedLevelBeLoaded(string levelName) { return Host.scenes.Exists(s => s.Key == levelName); }
-		public static bool CanStreamedLevelBeLoaded(int levelIndex) { return levelIndex >= 0 && levelIndex < Host.scenes.Count; }
 		public static float GetStreamProgressForLevel(string levelName) { return CanStreamedLevelBeLoaded(levelName) ? 1f : 0f; }
-		public static float GetStreamProgressForLevel(int levelIndex) { return CanStreamedLevelBeLoaded(levelIndex) ? 1f : 0f; }
-
-		static string SceneName(int index) { return index >= 0 && index < Host.scenes.Count ? Host.scenes[index].Key : "#" + index; }
 
 		/// <summary>Destroys the objects not kept by DontDestroyOnLoad, then builds the level (Awake/OnEnable after the build).</summary>
 		internal static void DoLoad() {
@@ -74,8 +64,6 @@ namespace UnityEngine {
 			foreach (GameObject go in Host.objects.ToArray())
 				if (!go.m_destroyed && go.transform.m_parent == null && !go.m_dontDestroy) Host.DestroyNow(go);
 			loadedLevelName = name;
-			loadedLevel = index;
-			Host.levelLoadTime = Time.time;
 			Host.Defer(Host.scenes[index].Value);
 			Host.Broadcast("OnLevelWasLoaded", index);
 			if (op != null) op.m_done = true;
@@ -84,7 +72,7 @@ namespace UnityEngine {
 		internal static void Reset() {
 			m_logCallback = null;
 			pendingLoad = null; pendingOp = null;
-			loadedLevelName = ""; loadedLevel = 0;
+			loadedLevelName = "";
 			m_platform = RuntimePlatform.Android;
 			targetFrameRate = -1;
 		}
@@ -123,24 +111,17 @@ namespace UnityEngine {
 		public static int GetInt(string key, int defaultValue = 0) { return S.ints.TryGetValue(key, out int v) ? v : defaultValue; }
 		public static float GetFloat(string key, float defaultValue = 0f) { return S.floats.TryGetValue(key, out float v) ? v : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return S.strings.TryGetValue(key, out string v) ? v : defaultValue; }
-		public static bool HasKey(string key) { return S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key); }
-		public static void DeleteKey(string key) { DeleteKey(key, true); }
 		static void DeleteKey(string key, bool save) {
 			S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key);
 			if (save) Save();
 		}
-		public static void DeleteAll() { store = new Store(); Save(); }
 		public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(S, Formatting.Indented)); }
 	}
 
 	public sealed class Debug {
 		public static void Log(object message) { Write(message, LogType.Log, null); }
-		public static void Log(object message, Object context) { Write(message, LogType.Log, null); }
 		public static void LogWarning(object message) { Write(message, LogType.Warning, null); }
-		public static void LogWarning(object message, Object context) { Write(message, LogType.Warning, null); }
 		public static void LogError(object message) { Write(message, LogType.Error, null); }
-		public static void LogError(object message, Object context) { Write(message, LogType.Error, null); }
-		public static void LogException(Exception exception) { LogException(exception, null); }
 		public static void LogException(Exception exception, Object context) {
 			Write(exception.GetType().Name + ": " + exception.Message, LogType.Exception, exception.StackTrace ?? "");
 		}
@@ -183,8 +164,6 @@ namespace UnityEngine {
 
 	public sealed class Resources {
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
-
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
 		/// <summary>The object whose public fields are in "&lt;path&gt;.json" under a Resources folder of the data, or null.</summary>
 		public static Object Load(string path, Type systemTypeInstance) {

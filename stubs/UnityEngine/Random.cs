@@ -1,11 +1,10 @@
-// Stand-in for Unity's Random (a seedable generator shared by the whole engine).
+// Stand-in for Unity's Random (a generator shared by the whole engine).
 namespace UnityEngine
 {
 	public static class Random
 	{
 		static int s_Seed = System.Environment.TickCount;
 		static System.Random s_Rng = new System.Random(s_Seed);
-		public static int seed { get { return s_Seed; } set { s_Seed = value; s_Rng = new System.Random(value); } }
 		// 0 to 1, both inclusive.
 		public static float value => s_Rng.Next(0x1000001) / (float)0x1000000;
 		public static float Range(float min, float max) => min + (max - min) * value;

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34, ATC_RGB4 = 35, ATC_RGBA8 = 36 }
 	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 	public enum CubemapFace { PositiveX = 0, NegativeX = 1, PositiveY = 2, NegativeY = 3, PositiveZ = 4, NegativeZ = 5 }
 
 	public class Texture : Object
@@ -14,9 +13,6 @@ namespace UnityEngine
 		public int width { get { return w; } }
 		public int height { get { return h; } }
 		public FilterMode filterMode = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-		public int anisoLevel = 1;
-		public float mipMapBias;
 
 		// faces[face][mip]: the pixels of each mip level, row by row from the bottom.
 		internal Color[][][] faces;
@@ -76,34 +72,6 @@ namespace UnityEngine
 				for (int i = 0; i < bw; i++) dst[(y + j) * mw + x + i] = Store(colors[j * bw + i]);
 		}
 
-		internal Color PixelAt(int face, int x, int y, int mip)
-		{
-			int mw = MipW(mip), mh = MipH(mip);
-			if (wrapMode == TextureWrapMode.Repeat) { x = ((x % mw) + mw) % mw; y = ((y % mh) + mh) % mh; }
-			else { x = Mathf.Clamp(x, 0, mw - 1); y = Mathf.Clamp(y, 0, mh - 1); }
-			return Level(face, mip)[y * mw + x];
-		}
-
-		// Apply(true): each mip level is the 2x2 box average of the level above it.
-		internal void Apply(bool updateMipmaps)
-		{
-			if (!updateMipmaps) return;
-			foreach (Color[][] levels in faces)
-				for (int m = 1; m < levels.Length; m++) {
-					int pw = MipW(m - 1), ph = MipH(m - 1), mw = MipW(m), mh = MipH(m);
-					for (int y = 0; y < mh; y++)
-						for (int x = 0; x < mw; x++) {
-							float r = 0, g = 0, b = 0, a = 0; int n = 0;
-							for (int dy = 0; dy < 2; dy++)
-								for (int dx = 0; dx < 2; dx++) {
-									int sx = x * 2 + dx, sy = y * 2 + dy;
-									if (sx < pw && sy < ph) { Color c = levels[m - 1][sy * pw + sx]; r += c.r; g += c.g; b += c.b; a += c.a; n++; }
-								}
-							levels[m][y * mw + x] = Store(new Color(r / n, g / n, b / n, a / n));
-						}
-				}
-		}
-
 		internal int PixelBytes()
 		{
 			int n = 0;
@@ -129,36 +97,17 @@ namespace UnityEngine
 	{
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { fmt = format; Allocate(1, width, height, mipmap); }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
 
 		public TextureFormat format { get { return fmt; } }
 		public int mipmapCount { get { return Mips; } }
 
-		public Color GetPixel(int x, int y) { return PixelAt(0, x, y, 0); }
-		public Color[] GetPixels() { return GetPixels(0); }
 		public Color[] GetPixels(int miplevel) { return GetBlock(0, 0, 0, MipW(miplevel), MipH(miplevel), miplevel); }
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight) { return GetBlock(0, x, y, blockWidth, blockHeight, 0); }
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel) { return GetBlock(0, x, y, blockWidth, blockHeight, miplevel); }
-		public Color32[] GetPixels32() { return GetPixels32(0); }
-		public Color32[] GetPixels32(int miplevel) { return Array.ConvertAll(GetPixels(miplevel), c => (Color32)c); }
 
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x < 0 || y < 0 || x >= w || y >= h) return;
-			faces[0][0][y * w + x] = Store(color);
-		}
 		public void SetPixels(Color[] colors) { SetPixels(colors, 0); }
 		public void SetPixels(Color[] colors, int miplevel) { SetBlock(0, 0, 0, MipW(miplevel), MipH(miplevel), colors, miplevel); }
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors) { SetBlock(0, x, y, blockWidth, blockHeight, colors, 0); }
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel) { SetBlock(0, x, y, blockWidth, blockHeight, colors, miplevel); }
-		public void SetPixels32(Color32[] colors) { SetPixels(Array.ConvertAll(colors, c => (Color)c), 0); }
 
-		public void Apply() { Apply(true, false); }
 		public void Apply(bool updateMipmaps) { Apply(updateMipmaps, false); }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { base.Apply(updateMipmaps); }
-
-		public bool Resize(int width, int height) { Allocate(1, width, height, Mips > 1); return true; }
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { fmt = format; Allocate(1, width, height, hasMipMap); return true; }
+		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 	}
 
 	public class Cubemap : Texture
@@ -168,19 +117,10 @@ namespace UnityEngine
 		public TextureFormat format { get { return fmt; } }
 		public int mipmapCount { get { return Mips; } }
 
-		public Color GetPixel(CubemapFace face, int x, int y) { return PixelAt((int)face, x, y, 0); }
-		public void SetPixel(CubemapFace face, int x, int y, Color color)
-		{
-			if (x < 0 || y < 0 || x >= w || y >= h) return;
-			faces[(int)face][0][y * w + x] = Store(color);
-		}
-		public Color[] GetPixels(CubemapFace face) { return GetPixels(face, 0); }
 		public Color[] GetPixels(CubemapFace face, int miplevel) { return GetBlock((int)face, 0, 0, MipW(miplevel), MipH(miplevel), miplevel); }
-		public void SetPixels(Color[] colors, CubemapFace face) { SetPixels(colors, face, 0); }
 		public void SetPixels(Color[] colors, CubemapFace face, int miplevel) { SetBlock((int)face, 0, 0, MipW(miplevel), MipH(miplevel), colors, miplevel); }
 
-		public void Apply() { Apply(true, false); }
 		public void Apply(bool updateMipmaps) { Apply(updateMipmaps, false); }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { base.Apply(updateMipmaps); }
+		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 	}
 }

@@ -35,13 +35,10 @@ namespace UnityEngine {
 			get { return m_parent == null ? m_scale : Vector3.Scale(m_parent.lossyScale, m_scale); }
 		}
 		public Vector3 localEulerAngles { get { return m_rot.eulerAngles; } set { m_rot = Quaternion.Euler(value); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
 		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
 		/// <summary>Rotates by Euler angles about the local axes.</summary>
 		public void Rotate(Vector3 eulerAngles) { m_rot = m_rot * Quaternion.Euler(eulerAngles); }

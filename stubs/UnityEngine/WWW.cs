@@ -23,10 +23,8 @@ namespace UnityEngine
 		Texture2D m_texture;
 
 		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Hashtable headers)
 		{
-			this.url = url;
 			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) { ReadFile(url); return; }
 			var req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url);
 			if (postData != null) req.Content = new ByteArrayContent(postData);
@@ -70,13 +68,10 @@ namespace UnityEngine
 			m_done = true;
 		}
 
-		public string url { get; }
 		public bool isDone { get { return m_done; } }
 		bool IHostWait.HostDone { get { return m_done; } }
 		public float progress { get { return m_done ? 1f : 0f; } }
-		public float uploadProgress { get { return m_done ? 1f : 0f; } }
 		public string error { get { return m_done ? m_error : null; } }
-		public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
 		public string text { get { return m_done ? Encoding.UTF8.GetString(m_bytes) : ""; } }
 		public Dictionary<string, string> responseHeaders { get { return m_done ? m_headers : new Dictionary<string, string>(); } }
 		// Images are not decoded: a blank 2x2 texture stands in for the downloaded picture.
@@ -86,16 +81,9 @@ namespace UnityEngine
 
 		public static string EscapeURL(string s) { return EscapeURL(s, Encoding.UTF8); }
 		public static string EscapeURL(string s, Encoding e) { return HttpUtility.UrlEncode(s, e); }
-		public static string UnEscapeURL(string s) { return UnEscapeURL(s, Encoding.UTF8); }
-		public static string UnEscapeURL(string s, Encoding e) { return HttpUtility.UrlDecode(s, e); }
 	}
 
 	public sealed class AssetBundle : Object
 	{
-		public Object mainAsset;
-		public Object Load(string name) { return null; }
-		public Object Load(string name, Type type) { return null; }
-		public bool Contains(string name) { return false; }
-		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 }
