@@ -536,24 +536,6 @@ public class GameplayTests : GameTest
 	}
 
 	[Fact]
-	public void MouseSensitivityIsKeptAndMovesALockedCursor()
-	{
-		GameObject go = Build.Obj("Sensitivity", null, typeof(MouseSensitivity));
-		go.GetComponent<MouseSensitivity>().OnSliderUpdated(0.5f);
-		Assert.Equal(0.55f, PlayerPrefs.GetFloat("Mouse Sensitivity"), 3);
-		Assert.Equal(0.55f * 0.55f * 30, InputEx.mouseSensitivity, 3);
-		Input.multiTouchEnabled = false;
-		Screen.lockCursor = true;
-		try {
-			Host.Frame();
-			float x = InputEx.mousePosition.x;
-			Host.SetAxis("Mouse X", 1);
-			Host.Frame();
-			Assert.Equal(x + InputEx.mouseSensitivity, InputEx.mousePosition.x, 2);
-		} finally { Screen.lockCursor = false; }
-	}
-
-	[Fact]
 	public void MouseLookTurnsItsObjectAndDelayedEmitterStartsAfterItsDelay()
 	{
 		MouseLook look = Build.Obj("Look", null, typeof(MouseLook)).GetComponent<MouseLook>();

@@ -90,7 +90,10 @@ public class LevelFlowTests : GameTest
 	public void MainMenuPlaysMenuMusicAndEachScreenOpensAndReturns()
 	{
 		Start();
-		Assert.True(FramesUntil(() => MusicManager.instance.audio.isPlaying && MusicManager.instance.audio.clip.name.StartsWith("music_menu_"), 300));
+		Assert.True(FramesUntil(() => MusicManager.instance.audio.isPlaying && MusicManager.instance.audio.clip.name.StartsWith("music_menu_")
+			&& MusicManager.instance.GetState() == MusicManagerState.Playing, 300));
+		Assert.Equal(MusicManager.MaxVolume, MusicManager.instance.audio.volume);
+		Assert.DoesNotContain("from playlists", log.ToString());
 		foreach (var (button, screen) in new (string, Component)[] { ("ButtonPlay", DisabledSingleton<GUILevelSelectScreen>.instance),
 			("ButtonOption", GUIOptionsScreen.instance), ("ButtonStore", DisabledSingleton<GUIInGameCurrencyStoreScreen>.instance) }) {
 			Assert.True(Click(button));
@@ -113,11 +116,20 @@ public class LevelFlowTests : GameTest
 	public void OptionsChangeTheVolumesReportTheChangeOnBackAndKeepThemAcrossARestart()
 	{
 		Start();
+		Assert.True(FramesUntil(() => MusicManager.instance.GetState() == MusicManagerState.Playing, 300));
+		MusicManager.MaxVolume = 0.25f;
+		SoundManager.SetSFXVolume(0.5f);
 		Assert.True(Click("ButtonOption"));
 		GUIOptionsScreen options = GUIOptionsScreen.instance;
+		// the sliders show the volumes; the music's (at most 1) is applied at once, the effects' to the listener
+		Assert.Equal(0.25f, options.sliderMusic.GetComponent<MUISlider>().GetScrollValue(), 3);
+		Assert.Equal(0.5f, options.sliderSFX.GetComponent<MUISlider>().GetScrollValue(), 3);
+		MusicManager.MaxVolume = 1.5f;
+		Assert.Equal(1f, MusicManager.instance.audio.volume);
 		options.sliderMusic.OnSliderUpdated(0.3f);
 		options.sliderSFX.OnSliderUpdated(0.6f);
-		Assert.Equal(0.3f, MusicManager.MaxVolume, 3);
+		Assert.Equal(0.3f, MusicManager.instance.audio.volume, 3);
+		Assert.Equal(0.6f, AudioListener.volume, 3);
 		Assert.True(Click("ButtonBack"));
 		Assert.True(On(GUIMainScreen.instance));
 		AnalyticsManager.ReportSession();
@@ -127,6 +139,7 @@ public class LevelFlowTests : GameTest
 		Restart();
 		Assert.Equal(0.3f, PlayerPrefs.GetFloat("Music Volume"), 3);
 		Assert.Equal(0.6f, SoundManager.GetSFXVolume(), 3);
+		Assert.Equal(0.6f, AudioListener.volume, 3);
 	}
 
 	[Fact]

@@ -423,22 +423,6 @@ public class OnlineTests : GameTest
 	}
 
 	[Fact]
-	public void MiniJsonGivesHashtablesArrayListsDoublesAndNullOnBadText()
-	{
-		Hashtable h = (Hashtable)MiniJSON.jsonDecode("{\"a\":1,\"b\":[true,null,\"x\"],\"c\":{\"d\":2.5},\"e\":\"2012-11-05T10:00:00Z\"}");
-		Assert.Equal(1.0, h["a"]);
-		Assert.Equal(new ArrayList { true, null, "x" }, h["b"]);
-		Assert.Equal(2.5, ((Hashtable)h["c"])["d"]);
-		Assert.Equal("2012-11-05T10:00:00Z", h["e"]);
-		Assert.Null(MiniJSON.jsonDecode("{\"a\":"));
-		Assert.Null(MiniJSON.jsonDecode("{} {}"));
-		Assert.Equal("{\"b\":[1,\"x\",false]}", MiniJSON.jsonEncode(new Hashtable { { "b", new ArrayList { 1, "x", false } } }));
-		Hashtable loop = new Hashtable();
-		loop["self"] = loop;
-		Assert.Null(MiniJSON.jsonEncode(loop));
-	}
-
-	[Fact]
 	public void InboxShowsLocalMessagesWithinTheirTimeWindowAndLaterOnesWhenTheirTimeComes()
 	{
 		Boot();

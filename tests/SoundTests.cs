@@ -122,32 +122,6 @@ public class SoundTests : GameTest
 	}
 
 	[Fact]
-	public void EffectsVolumeIsKeptAcrossARestart()
-	{
-		Sounds();
-		Assert.Equal(1f, AudioListener.volume);
-		SoundManager.SetSFXVolume(0.4f);
-		Assert.Equal(0.4f, AudioListener.volume);
-
-		Host.Reset();
-		Host.persistentDataPath = saveFolder;
-		ForgetVolumes();
-		Sounds();
-		Assert.Equal(0.4f, AudioListener.volume);
-		Assert.Equal(0.4f, SoundManager.GetSFXVolume());
-	}
-
-	[Fact]
-	public void TheMainScreenPlaysTheMenuPlaylistAtTheStart()
-	{
-		Boot();
-		Assert.True(FramesUntil(() => MusicManager.instance.audio.clip != null && MusicManager.instance.audio.clip.name.StartsWith("music_menu_")
-			&& State == MusicManagerState.Playing, 600));
-		Assert.Equal(MusicManager.MaxVolume, MusicManager.instance.audio.volume);
-		Assert.DoesNotContain("from playlists", log.ToString());
-	}
-
-	[Fact]
 	public void MusicPlaysTheDefaultPlaylistFadingIn()
 	{
 		AudioSource src = Music(0.5f);
@@ -212,24 +186,6 @@ public class SoundTests : GameTest
 		Assert.Equal(MusicManagerState.Idling, State);
 		Assert.False(src.isPlaying);
 		Assert.Equal(0f, src.volume);
-	}
-
-	[Fact]
-	public void MusicVolumeIsAppliedAtOnceAndKeptAcrossARestart()
-	{
-		AudioSource src = Music(0.8f);
-		Host.Frames(70);
-		Assert.Equal(0.8f, src.volume);
-		MusicManager.MaxVolume = 0.3f;
-		Assert.Equal(0.3f, src.volume);
-		MusicManager.MaxVolume = 1.5f;
-		Assert.Equal(1f, src.volume);
-		MusicManager.MaxVolume = 0.3f;
-
-		Host.Reset();
-		Host.persistentDataPath = saveFolder;
-		ForgetVolumes();
-		Assert.Equal(0.3f, MusicManager.MaxVolume);
 	}
 
 	[Fact]

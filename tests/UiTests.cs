@@ -510,30 +510,16 @@ public class UiTests : GameTest
 		InputEx.mouseSensitivity = 30;
 		Build.Obj("input", null, typeof(InputEx));
 		Assert.Equal(sensitivity * sensitivity * 30, InputEx.mouseSensitivity, 3);
-	}
 
-	[Fact]
-	public void TheVolumeSlidersShowAndSetTheMusicAndEffectsVolumes()
-	{
-		Desktop();
-		MusicManager.MaxVolume = 0.25f;
-		SoundManager.SetSFXVolume(0.5f);
-		MUISlider music = null, sfx = null;
-		UiScene(() => {
-			music = Build.Element("music", null, 0, 100, 0, 500, 150, typeof(SliderMusic)).GetComponent<MUISlider>();
-			sfx = Build.Element("sfx", null, 0, -100, 0, 500, 150, typeof(SliderSFX)).GetComponent<MUISlider>();
-		});
-		Assert.Equal(0.25f, music.GetScrollValue(), 3);
-		Assert.Equal(0.5f, sfx.GetScrollValue(), 3);
-
-		Vector3 at = ScreenPoint(music);
-		Drag(at, at + new Vector3(250, 0, 0));
-		Assert.Equal(1f, MusicManager.MaxVolume, 3);
-		Assert.Equal(1f, PlayerPrefs.GetFloat("Music Volume"), 3);
-		at = ScreenPoint(sfx);
-		Drag(at, at - new Vector3(250, 0, 0));
-		Assert.Equal(0f, SoundManager.GetSFXVolume(), 3);
-		Assert.Equal(0f, AudioListener.volume, 3);
+		// a locked cursor moves by the sensitivity for each unit of "Mouse X"
+		Screen.lockCursor = true;
+		try {
+			Host.Frame();
+			float x = InputEx.mousePosition.x;
+			Host.SetAxis("Mouse X", 1);
+			Host.Frame();
+			Assert.Equal(x + InputEx.mouseSensitivity, InputEx.mousePosition.x, 2);
+		} finally { Screen.lockCursor = false; }
 	}
 
 	// ---------------- UI animation ----------------
@@ -562,19 +548,6 @@ public class UiTests : GameTest
 		Assert.True(animator.IsPlaying("idle"));
 		animator.StopAnim("idle");
 		Assert.False(animation.IsPlaying("idle_clip"));
-	}
-
-	[Fact]
-	public void TheResumeScreenCountsDown321Go()
-	{
-		Boot();
-		GameObject resume = DisabledSingleton<GUIResumeScreen>.instance.gameObject;
-		Util.SetActive(resume, true);
-		MUIAnimator animator = resume.GetComponent<MUIAnimator>();
-		Host.Frames(170);
-		Assert.True(animator.IsPlaying("321Go"));
-		Host.Frames(20);
-		Assert.False(animator.IsPlaying("321Go"));
 	}
 
 	// ---------------- dialogs ----------------

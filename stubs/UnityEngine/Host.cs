@@ -281,6 +281,7 @@ namespace UnityEngine {
 			Input.Reset();
 			LayerMask.ResetNames();
 			Screen.m_width = 960; Screen.m_height = 640;
+			AudioListener.volume = 1f;
 			Application.Reset();
 			Resources.Reset();
 			PlayerPrefs.Reload();

@@ -123,10 +123,6 @@ public static class JsonManager
 		}
 		for (Type t = entry.GetType(); t != typeof(ManagedEntry).BaseType; t = t.BaseType)
 		{
-			if (managedEntries[t].ContainsKey(entry.id) && managedEntries[t][entry.id] != entry)
-			{
-				GeneratedPlugin.DebugLogWarning("duplicate managed entry id " + entry.id + " (" + entry.GetType().Name + ")");
-			}
 			managedEntries[t][entry.id] = entry;
 		}
 	}
