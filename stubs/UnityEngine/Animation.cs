@@ -77,7 +77,6 @@ namespace UnityEngine
 	{
 		List<AnimationState> m_states = new List<AnimationState>();
 		internal bool m_running;
-		AnimationClip m_clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode = WrapMode.Default;
 
@@ -95,8 +94,6 @@ namespace UnityEngine
 			m_states.Add(new AnimationState(this, clip, newName));
 		}
 
-		public bool Play() { return Play(PlayMode.StopSameLayer); }
-		public bool Play(PlayMode mode) { return m_clip != null && Play(m_clip.name, mode); }
 		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
 		public bool Play(string animation, PlayMode mode)
 		{
@@ -124,7 +121,6 @@ namespace UnityEngine
 			if (m_running) return;
 			foreach (AnimationState s in m_states) s.Thaw();
 			m_running = true;
-			if (playAutomatically && m_clip != null && !isPlaying) Play();
 		}
 		internal override void EngineDisable()
 		{

@@ -67,8 +67,7 @@ namespace UnityEngine {
 		public Component AddComponent(Type componentType) {
 			if (m_destroyed) throw new InvalidOperationException("AddComponent on a destroyed GameObject");
 			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (req != null && !req.IsAbstract && GetComponent(req) == null) AddComponent(req);
+				if (!r.m_Type0.IsAbstract && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			if (typeof(Transform).IsAssignableFrom(componentType) && GetComponent(componentType) != null) return null;
 			Component c = CreateComponent(componentType);
 			if (activeInHierarchy) Host.Wake(c);

@@ -12,14 +12,13 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		Vector3 m_velocity, m_angularVelocity;
-		bool m_sleeping;
 		public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
 		public bool isKinematic, useGravity = true;
 		public RigidbodyConstraints constraints;
 		public Vector3 centerOfMass;
 
-		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; m_sleeping = false; } }
-		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; m_sleeping = false; } }
+		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; } }
+		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; } }
 		public bool freezeRotation {
 			get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
 			set { constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation; }
@@ -28,7 +27,7 @@ namespace UnityEngine
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 
-		public void WakeUp() { m_sleeping = false; }
+		public void WakeUp() { }
 
 		// Velocity change of a force applied over one fixed step.
 		Vector3 Change(Vector3 f, ForceMode mode, float m)
@@ -69,7 +68,7 @@ namespace UnityEngine
 
 		internal void Step(float dt)
 		{
-			if (isKinematic || m_sleeping) return;
+			if (isKinematic) return;
 			Vector3 v = m_velocity;
 			if (useGravity) v += Physics.gravity * dt;
 			v *= Mathf.Clamp01(1f - drag * dt);

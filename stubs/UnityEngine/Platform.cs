@@ -105,16 +105,13 @@ namespace UnityEngine {
 		}
 		internal static void Reload() { store = null; }
 
-		public static void SetInt(string key, int value) { DeleteKey(key, false); S.ints[key] = value; Save(); }
-		public static void SetFloat(string key, float value) { DeleteKey(key, false); S.floats[key] = value; Save(); }
-		public static void SetString(string key, string value) { DeleteKey(key, false); S.strings[key] = value; Save(); }
+		public static void SetInt(string key, int value) { DeleteKey(key); S.ints[key] = value; Save(); }
+		public static void SetFloat(string key, float value) { DeleteKey(key); S.floats[key] = value; Save(); }
+		public static void SetString(string key, string value) { DeleteKey(key); S.strings[key] = value; Save(); }
 		public static int GetInt(string key, int defaultValue = 0) { return S.ints.TryGetValue(key, out int v) ? v : defaultValue; }
 		public static float GetFloat(string key, float defaultValue = 0f) { return S.floats.TryGetValue(key, out float v) ? v : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return S.strings.TryGetValue(key, out string v) ? v : defaultValue; }
-		static void DeleteKey(string key, bool save) {
-			S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key);
-			if (save) Save();
-		}
+		static void DeleteKey(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); }
 		public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(S, Formatting.Indented)); }
 	}
 

@@ -132,7 +132,7 @@ public static class SaveDataInterface
 		{
 			string key = entry.Key.ToString();
 			object value = entry.Value;
-			object current;
+			object current = null;
 			if (value != null && SaveGameDefaults.dictionary.TryGetValue(key, out current) && current != null && !current.GetType().IsInstanceOfType(value))
 			{
 				try
@@ -145,10 +145,9 @@ public static class SaveDataInterface
 					continue;
 				}
 			}
-			Hashtable table = value as Hashtable;
-			if (table != null && SaveGameDefaults.dictionary.TryGetValue(key, out current))
+			if (value is Hashtable)
 			{
-				value = KeysLike(table, current as Hashtable);
+				value = KeysLike((Hashtable)value, current as Hashtable);
 			}
 			SaveGameDefaults.dictionary[key] = value;
 		}
