@@ -96,10 +96,14 @@ public class LevelFlowTests : GameTest
 		Assert.DoesNotContain("from playlists", log.ToString());
 		foreach (var (button, screen) in new (string, Component)[] { ("ButtonPlay", DisabledSingleton<GUILevelSelectScreen>.instance),
 			("ButtonOption", GUIOptionsScreen.instance), ("ButtonStore", DisabledSingleton<GUIInGameCurrencyStoreScreen>.instance) }) {
+			float musicTime = MusicManager.instance.audio.time;
 			Assert.True(Click(button));
 			Assert.True(On(screen) && !On(GUIMainScreen.instance), button);
 			Assert.True(Click("ButtonBack"));
 			Assert.True(On(GUIMainScreen.instance) && !On(screen), button);
+			// the menu clip that is playing goes on: it does not start over
+			Host.Frame();
+			Assert.True(MusicManager.instance.audio.time > musicTime, button);
 		}
 
 		// the loading scene shows one of LevelLoader's tips before the Shell comes back

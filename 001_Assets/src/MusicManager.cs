@@ -251,7 +251,7 @@ public class MusicManager : Saveable
 
 	private void _Pause(bool pause)
 	{
-		if (state != MusicManagerState.Idling)
+		if (state != MusicManagerState.Idling && isPaused != pause) // only music that is paused resumes: Play starts a playing clip over
 		{
 			isPaused = pause;
 			if (isPaused)
