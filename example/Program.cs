@@ -60,7 +60,10 @@ public static class Program
 		string arg = words.Length > 1 ? words[1].Trim() : "";
 		switch (words[0]) {
 			case "quit": return false;
-			case "frames": Frames(int.Parse(arg)); break;
+			case "frames":
+				if (!int.TryParse(arg, out int n)) goto default;
+				Frames(n);
+				break;
 			case "screen": Console.Write(Screen()); break;
 			case "click":
 				if (!Click(arg, Frame)) Console.WriteLine("no active UI element named " + arg);
@@ -68,9 +71,10 @@ public static class Program
 			case "key":
 			case "hold":
 				string[] parts = arg.Split(' ');
-				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), parts[0], true);
+				int count = 1;
+				if (!Enum.TryParse(parts[0], true, out KeyCode key) || words[0] == "hold" && parts.Length > 1 && !int.TryParse(parts[1], out count)) goto default;
 				Host.SetKey(key, true);
-				Frames(words[0] == "hold" && parts.Length > 1 ? int.Parse(parts[1]) : 1);
+				Frames(count);
 				Host.SetKey(key, false);
 				Frame();
 				break;

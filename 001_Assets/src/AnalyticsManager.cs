@@ -108,6 +108,7 @@ public class AnalyticsManager : MonoBehaviour
 	{
 		if (sessionData.Count == 0)
 		{
+			sessionStartTime = -1f;
 			return;
 		}
 		sessionData["Session Length"] = Analytics.FiveBucketRange(Time.realtimeSinceStartup - sessionStartTime, 3600f);

@@ -64,6 +64,7 @@ public class GUIResultsScreen : MonoBehaviour
 	{
 		instance[playerIndex] = this;
 		Analytics.Screen ("Results");
+		Activate();
 		string option = "Next level at " + new_stars.ToString() + ((new_stars > 1) ? "s" : string.Empty);
 		AnalyticsManager.SessionEvent ("Completion", option);
 		AnalyticsManager.LevelEvent ("Completion", option);
@@ -78,7 +79,6 @@ public class GUIResultsScreen : MonoBehaviour
 		{
 			Util.SetActive(YouLose, false);	
 		}
-		Activate();
 	}
 				
 	private void OnBtnRetryClicked(MUIElement elem)
@@ -236,7 +236,7 @@ public class GUIResultsScreen : MonoBehaviour
 			GeneratedPlugin.DebugLogError("mySplineRock is null for playerIndex: " + playerIndex);
 		}
 		
-		if(GUIMain.isTwoPlayer)
+		if(GUIMain.isTwoPlayer && mySplineRock != null)
 		{
 			if(levelData.score[playerIndex] >= levelData.score[(playerIndex+1)%2])
 			{
@@ -481,14 +481,14 @@ public class GUIResultsScreen : MonoBehaviour
 				totalScoreTextShadow.text = " = " + (countScore + jailorsScore + destructionScore - score).ToString();
 			}
 			
-			if(!gameObject.audio.isPlaying && jailorsScore > 0)
+			if(!gameObject.audio.isPlaying && destructionScore > 0)
 			{
 				audio.clip = MUISounds.instance.resultsCounterLoop;
 				audio.loop = true;
 				audio.pitch = initialPitch;
 				audio.Play();
 			}
-			if(jailorsScore <= 0)
+			if(destructionScore <= 0)
 			{
 				audio.Stop();
 			}

@@ -20,6 +20,11 @@ public class CreateHybridSignedDistanceTexture : MonoBehaviour
             enabled = false;
         }
 
+        if (!enabled)
+        {
+            return;
+        }
+
         normalMippedTexture.SetPixels(signedDistanceTexture.GetPixels(0));
         normalMippedTexture.Apply(false);
 
@@ -27,7 +32,7 @@ public class CreateHybridSignedDistanceTexture : MonoBehaviour
         Color white = new Color(1, 1, 1, 1);
         Color Null = new Color(0f, 0f, 0f, 0f);
         Color[] colorArray = null;
-        for (int i = 0; i < 8; ++i)
+        for (int i = 0; i < controlTex.mipmapCount; ++i)
         {
             colorArray = controlTex.GetPixels(i);
             for (int j = 0; j < colorArray.Length; ++j)

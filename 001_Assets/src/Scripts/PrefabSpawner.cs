@@ -15,7 +15,7 @@ public class PrefabSpawner : MonoBehaviour {
 		foreach(AssetManagerRef p in prefabs) {
 			Transform loaded = AssetManager.instance.GetAsset<Transform>((string) p, false);
 			if(loaded == null) {
-				GeneratedPlugin.DebugLogError("Unable to spawn " + loaded);
+				GeneratedPlugin.DebugLogError("Unable to spawn " + (string) p);
 				continue;
 			}
 			

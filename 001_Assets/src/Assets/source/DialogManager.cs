@@ -322,7 +322,7 @@ public class DialogManagerBase : MonoBehaviour
         for (int i = 0; i < anims.Length; ++i)
         {
             Replaceable replace = anims[i].GetComponent<Replaceable>();
-            if (replace.replacementKey == "loading_bar")
+            if (replace != null && replace.replacementKey == "loading_bar")
             {
                 data.animation = anims[i];
                 data.animState = anims[i]["LoadingBar"];

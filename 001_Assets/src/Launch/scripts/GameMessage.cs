@@ -23,9 +23,9 @@ public class GameMessage
 	
 	public override string ToString()
 	{
-		string hashstring = ParseInboxMessageInterface.instance.HashToString(messageData);
+		string hashstring = messageData == null ? string.Empty : ParseInboxMessageInterface.instance.HashToString(messageData);
 		
-		return fromPlayer + "|" + fromPlayerId + "|" + type + "|" + objectId + "|" + created.ToString() + "|" + expires.ToString() + "|" + unread + "|" + message + "|" + hashstring;
+		return Uri.EscapeDataString(fromPlayer) + "|" + fromPlayerId + "|" + type + "|" + objectId + "|" + created.ToString() + "|" + expires.ToString() + "|" + unread + "|" + Uri.EscapeDataString(message ?? string.Empty) + "|" + hashstring;
 	}
 	
 	public InboxMessage ToInboxMessage()
@@ -64,14 +64,14 @@ public class GameMessage
 		
 		GameMessage gameMessage = new GameMessage() 
 		{ 
-			fromPlayer = split[0], 
+			fromPlayer = Uri.UnescapeDataString(split[0]), 
 			fromPlayerId = split[1],
 			type = split[2],
 			objectId = split[3], 
 			created = DateTime.Parse(split[4]), 
 			expires = DateTime.Parse(split[5]), 
 			unread = bool.Parse(split[6]),
-			message = split[7],
+			message = Uri.UnescapeDataString(split[7]),
 			messageData = ParseInboxMessageInterface.instance.StringToHash(split[8]),
 			refreshed = true // kept until the refresh of its sender's messages finds it gone from the server
 		};

@@ -215,6 +215,7 @@ public class MUIImage : Replaceable
         width *= scale.x;
         height *= scale.y;
         transform.localScale = Vector3.one;
+        needsRebuild = true;
     }
 
     public void RebuildMesh()

@@ -199,14 +199,14 @@ public class GoogleBinding {
         utmzPartFirst = string.Concat(domainHash, ".", gaEpochTime, ".", NumPlays, ".1.", utmzPart);
 
 		Hashtable hashParams = new Hashtable();
-		hashParams["utmac"] = googleID; //google ID actual
+		hashParams["utmac"] = WWW.EscapeURL(googleID); //google ID actual
 		
 		hashParams["utmhn"] = WWW.EscapeURL(googleDomainName); //URL
-		hashParams["utmdt"] = buildNum; //buildNum
+		hashParams["utmdt"] = WWW.EscapeURL(buildNum); //buildNum
 		hashParams["utme"] = utme; //utme
 		hashParams["utmt"] = "event";
 		
-		hashParams["utmp"] = buildName; //buildName
+		hashParams["utmp"] = WWW.EscapeURL(buildName); //buildName
         
 
         hashParams["utmcr"] = "ISO-8859-1";
@@ -229,8 +229,8 @@ public class GoogleBinding {
 	}
 	
 	public static long GetEpochTime() {
-		System.DateTime currentTime = System.DateTime.Now;
-		System.DateTime epochTime = System.Convert.ToDateTime("1/1/1970 0:00:00 AM");
+		System.DateTime currentTime = System.DateTime.UtcNow;
+		System.DateTime epochTime = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 		
 		System.TimeSpan ts = currentTime.Subtract(epochTime);
 		long timeToReturn = ((ts.Days * 24 + ts.Hours) * 60 + ts.Minutes) * 60 + ts.Seconds;

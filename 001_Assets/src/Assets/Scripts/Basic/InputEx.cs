@@ -244,7 +244,7 @@ public class InputEx : MonoBehaviour
             float y =     Input.GetAxisRaw(stick.yAxis);
 
             stick.active = false;
-            stick.curPosition = new Vector2(x, y).normalized;
+            stick.curPosition = Vector3.ClampMagnitude(new Vector2(x, y), 1);
         }
 
         for(int i = 0; i < touches.Length; i++)
@@ -655,7 +655,7 @@ public class InputEx : MonoBehaviour
             return Vector2.zero;
         }
 
-        return touches[finger].downPosition;
+        return GetTouchPos(finger) - GetTouchDeltaPos(finger);
     }
 
     public static Vector2 GetTouchDeltaPos(int finger)

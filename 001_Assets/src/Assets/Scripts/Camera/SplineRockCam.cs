@@ -108,6 +108,10 @@ public class SplineRockCam : MonoBehaviour
 				{
                     downhillBonusAmount = Mathf.Lerp(downhillBonusAmount, mySplineRock.groundContactNormal.x, 3*Time.fixedDeltaTime);
 				}
+				else
+				{
+                    downhillBonusAmount = Mathf.Lerp(downhillBonusAmount, 0, 3*Time.fixedDeltaTime);
+				}
 			}
 			groundDownhillBonusAmount.y = downhillBonusAmount;
 			
@@ -162,6 +166,7 @@ public class SplineRockCam : MonoBehaviour
 				Vector3 dist = (targetPos - lagTargetPos) * lagCatchupSpeed * Time.fixedDeltaTime;
 				lagTargetPos.z += dist.z;
 				lagTargetPos.x = targetPos.x;
+				lagTargetPos.y = targetPos.y;
 			}
 			else
 			{

@@ -22,7 +22,8 @@ public class SplineRockSpawner : MonoBehaviour
         // Adjust the HUD cameras depth so this camera renders on top of the HUD cameras.
         camGameObject.camera.depth *= 0.5f;
         LayerMask layerMask = 0;
-        layerMask = 1 << LayerMask.NameToLayer(hudMask);
+        int hudLayer = LayerMask.NameToLayer(hudMask);
+        layerMask = hudLayer < 0 ? 0 : 1 << hudLayer;
         if ((int)layerMask == 0)
         {
             GeneratedPlugin.DebugLogError("You need to have a " + hudMask + " layer in tags");

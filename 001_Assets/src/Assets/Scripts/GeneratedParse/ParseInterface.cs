@@ -373,6 +373,7 @@ public class ParseInterface : MonoBehaviour
                 }
             }
             response.ready = true;
+            webRequest.Dispose();
         }
     }
 
@@ -400,6 +401,10 @@ public class ParseInterface : MonoBehaviour
                 if (h.ContainsKey(f.Name))
                 {
                     object hashObject = h[f.Name];
+                    if (hashObject == null)
+                    {
+                        continue;
+                    }
 
                     if (f.FieldType != hashObject.GetType())
                     {
@@ -445,6 +450,10 @@ public class ParseInterface : MonoBehaviour
                 if (h.ContainsKey(field.Name))
                 {
                     object hashObject = h[field.Name];
+                    if (hashObject == null)
+                    {
+                        continue;
+                    }
 
                     if (field.FieldType != hashObject.GetType())
                     {

@@ -84,7 +84,7 @@ public class ParseQuery
                 }
                 else
                 {
-                    Hashtable comparisonHash = new Hashtable();
+                    Hashtable comparisonHash = whereHash[constraint.variable] as Hashtable ?? new Hashtable();
                     whereHash[constraint.variable] = comparisonHash;
                     comparisonHash[jsonComparison] = constraint.value;
                 }

@@ -99,6 +99,9 @@ public class BitmapTextRenderer : Replaceable
 			filter = gameObject.AddComponent<MeshFilter>();
 		}
 		filter.hideFlags = HideFlags.HideInInspector;
+		if (textMesh != null) {
+			DestroyImmediate(textMesh);
+		}
 		textMesh = new Mesh();
 		textMesh.name = "fontMesh";
 		filter.sharedMesh = textMesh;
@@ -156,6 +159,7 @@ public class BitmapTextRenderer : Replaceable
 
 	protected void OnDestroy() 
 	{
+		Destroy(textMesh);
 		if (materialDescs != null)
 		{
 			for (int i = 0; i < materialDescs.Length; ++i) 
@@ -316,6 +320,7 @@ public class BitmapTextRenderer : Replaceable
 	{
 		stringEntry = null;
 		LocalizedStringRef = id;
+		oldLocalizedStringRef = 0;
 		HookUpStringEntry();
 	}
 

@@ -47,7 +47,7 @@ public class GUIInGameCurrencyStoreScreen : MonoBehaviour
         lastScreen = curScreen;
         if( lastScreen!=null)
         {
-            Util.SetActive( lastScreen.gameObject, on, false);
+            Util.SetActive( lastScreen.gameObject, !on, false);
         }
     }
 

@@ -13,6 +13,7 @@ public class MUIMultiBounds : UnityEngine.MonoBehaviour {
 			
 			bounds = new UnityEngine.Bounds(transform.position, UnityEngine.Vector3.zero);
 			lastPosition = transform.position;
+			lastScale = transform.lossyScale;
         }
 	}
 	
@@ -49,6 +50,7 @@ public class MUIMultiBounds : UnityEngine.MonoBehaviour {
 		UnityEngine.Collider[] colliders = obj.GetComponentsInChildren<UnityEngine.Collider>();
 		if (colliders.Length == 0) {
 			GeneratedPlugin.DebugLogError(obj.name + " needs a collider");
+			return new UnityEngine.Bounds(obj.transform.position, UnityEngine.Vector3.zero);
 		}
 		return MUIMultiBounds.GetBoundsFromColliderList(colliders);
 	}
@@ -85,6 +87,9 @@ public class MUIMultiBounds : UnityEngine.MonoBehaviour {
 	
 	void UpdateScaledBounds() {
 		UnityEngine.Vector3 currentScale = transform.lossyScale;
+		if (currentScale.x == 0 || currentScale.y == 0 || currentScale.z == 0) {
+			return;
+		}
 		UnityEngine.Vector3 scaleDelta = new UnityEngine.Vector3( currentScale.x / lastScale.x, currentScale.y / lastScale.y, currentScale.z / lastScale.z );
 		lastScale = currentScale;
 		

@@ -335,17 +335,19 @@ public class MemoryFuncs
         }
  
         System.Collections.Generic.List<AssetEntry> assetList = new System.Collections.Generic.List<AssetEntry>();
+        float totalSize = 0;
         foreach (KeyValuePair<string, float> kvp in dict.dictionary)
         {
             AssetEntry ae= new AssetEntry();
             ae.name = kvp.Key;
             ae.size = kvp.Value;
             assetList.Add(ae);
+            totalSize += kvp.Value;
         }
         // Sort the assets by size
         assetList.Sort(AssetEntryCompare);
 
-        FinishProcessingTextureAsset(typeof(Object), 0, assetList);
+        FinishProcessingTextureAsset(typeof(Object), totalSize, assetList);
     }
 
     public static void MemoryCheckCurrentPlaform()
@@ -690,6 +692,7 @@ public class MemoryFuncs
                 int thisCount = kvp.Value;
                 if (baselineDict.ContainsKey(kvp.Key) == false)
                 {
+                    hasErrors = true;
                     Debug.LogWarning(kvp.Key + " mismatch " + thisCount);
                 
                     continue;

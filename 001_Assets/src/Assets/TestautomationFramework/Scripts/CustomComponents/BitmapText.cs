@@ -412,6 +412,8 @@ public class BitmapText
         float baseFontSize = (float)font.fontSize;
         float baseScale = baseFontSize / 1000.0f;
         
+        if (text.Length >= linePool.Length)
+            InitBuffers(LineDesc.GetCharPoolSize(), text.Length + 1);
         linePool[currentLineIndex].Init(width);
         LineDesc currentLine = linePool[currentLineIndex];
         currentLineIndex++;
@@ -530,7 +532,7 @@ public class BitmapText
                     if (i != 0)
                         currentLineIndex -= cutoff;
                     else if (cutoff > 1)
-                        currentLineIndex -= (cutoff + 1);
+                        currentLineIndex -= (cutoff - 1);
 
                     break;
                 }

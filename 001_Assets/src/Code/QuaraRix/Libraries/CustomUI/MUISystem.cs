@@ -13,7 +13,8 @@ public class MUISystem : MonoBehaviour
         {
             if (_HudMask == 0)
             {
-                _HudMask = 1 << LayerMask.NameToLayer("Hud");
+                int hudLayer = LayerMask.NameToLayer("Hud");
+                _HudMask = hudLayer < 0 ? 0 : 1 << hudLayer;
                 if (_HudMask == 0)
                 {
                     GeneratedPlugin.DebugLogError("You need to have a Hud layer in tags");
@@ -45,6 +46,7 @@ public class MUISystem : MonoBehaviour
 
     private InputState inputState;
     Vector3 lastMouseLoc;
+    Vector3 mouseDownLoc;
 
     MUIElement mouseOverClick;
 
@@ -290,6 +292,7 @@ public class MUISystem : MonoBehaviour
         {
             lastClickElementCurrent = clickElementCurrent;
             activeClickable = clickElementCurrent;
+            mouseDownLoc = InputEx.mousePosition;
 
             if (activeClickable != null)
             {
@@ -310,12 +313,12 @@ public class MUISystem : MonoBehaviour
 
     void HandleScrollWheel(ref bool consumeWheel)
     {
-        if (activeDraggable != null) //activeDraggable is the innermost draggable - the one bubbled up to, so only it gets scroll message
+        if (dragElementCurrent != null) //dragElementCurrent is the innermost draggable under the mouse - the one bubbled up to, so only it gets scroll message
         {
             float scrollAmount = InputEx.GetAxis("Mouse ScrollWheel");
             if (scrollAmount < 0)
             {
-                bool consumed = activeDraggable.DoEvent(MUIEvent.ScrollDown);
+                bool consumed = dragElementCurrent.DoEvent(MUIEvent.ScrollDown);
                 if (consumed)
                 {
                     consumeWheel = true;
@@ -323,7 +326,7 @@ public class MUISystem : MonoBehaviour
             }
             else if (scrollAmount > 0)
             {
-                bool consumed = activeDraggable.DoEvent(MUIEvent.ScrollUp);
+                bool consumed = dragElementCurrent.DoEvent(MUIEvent.ScrollUp);
                 if (consumed)
                 {
                     consumeWheel = true;
@@ -343,7 +346,7 @@ public class MUISystem : MonoBehaviour
             {
                 consumeMouse = true;
 
-                Vector3 moveLocation = lastMouseLoc - InputEx.mousePosition;
+                Vector3 moveLocation = mouseDownLoc - InputEx.mousePosition;
                 if (moveLocation.sqrMagnitude > 4) // we've moved a bit
                 {
                     // Go to drag routine. OnDragBegin

@@ -361,6 +361,12 @@ public class MUIList : MUIElement
         if (!isInitialized || filledPill == null)
             return;
 
+        if (emptyPills.Count != Mathf.Max(0, boundsObject.boundsObjects.Count - 1))
+        {
+            DestroyPagePills();
+            CreatePagePills();
+        }
+
         int boundsObjectCount = boundsObject.boundsObjects.Count;
 
         float pillWidth = filledPill.width;
@@ -369,7 +375,7 @@ public class MUIList : MUIElement
             spacingWidth = 0.0f;
 
         float struePillWidth = boundsObjectCount * pillWidth + spacingWidth;
-        float pillDelta = struePillWidth / boundsObjectCount;
+        float pillDelta = pillWidth + pillSpacing;
 
         //place pill on the far left
         float currentPillPos = transform.position.x - (struePillWidth * 0.5f) + (pillWidth * 0.5f);
@@ -384,7 +390,7 @@ public class MUIList : MUIElement
                 pos.x = currentPillPos;
                 filledPill.transform.position = pos;
             }
-            else
+            else if (emptyPills[emptyPillCounter] != null)
             {
                 Vector3 pos = emptyPills[emptyPillCounter].transform.position;
                 pos.x = currentPillPos;
@@ -461,6 +467,12 @@ public class MUIList : MUIElement
         if (string.IsNullOrEmpty(pillFilledPrefabName) == false)
         {
             pillFilledPrefab = AssetManager.instance.GetAsset<Transform>(pillFilledPrefabName);
+        }
+
+        if (Application.isPlaying == true)
+        {
+            CreatePagePills();
+            UpdatePagePills();
         }
     }
 

@@ -8,6 +8,7 @@ public class AndroidBackButton : MonoBehaviour
 		if (AndroidBackButtonManager.instance == null) 
 		{
 			GeneratedPlugin.DebugLogError("AndroidBackButtonManager.instance is null?");	
+			return;
 		}
 		
 		AndroidBackButtonManager.instance.buttonStack.Add(this);
@@ -16,7 +17,8 @@ public class AndroidBackButton : MonoBehaviour
 	}
 	void OnDisable()
 	{
-		AndroidBackButtonManager.instance.buttonStack.Remove(this);
+		if (AndroidBackButtonManager.instance != null)
+			AndroidBackButtonManager.instance.buttonStack.Remove(this);
 	}
 	
 	public void Activate()

@@ -62,7 +62,7 @@ public class ProgressionItemEntry : ListEntryData
 	
 	public void LoadLevelCallback(MUIElement element)
 	{
-		if (!ProgressionManager.instance.IsUnlocked(id)) 
+		if (!isUnlocked && !ProgressionManager.instance.IsUnlocked(id)) 
 		{
 			return;
 		}

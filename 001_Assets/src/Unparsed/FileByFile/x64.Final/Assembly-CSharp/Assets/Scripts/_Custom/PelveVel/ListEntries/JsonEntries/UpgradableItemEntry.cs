@@ -136,7 +136,7 @@ public class UpgradableItemEntry : InGamePurchasableData
 	}
 	public int GetNextUpgradeCost()
 	{
-		int index = GetLevelIndex() + 1;
+		int index = GetLevelIndex();
 		
 		if (index < individualItems.Length)
 		{
