@@ -139,7 +139,9 @@ public class GameplayTests : GameTest
 	public void TheBallJumpsOnlyOnTheGroundAndTheCameraSmoothsTheHeight()
 	{
 		SplineRock rock = Play();
+		Camera.main.GetComponent<SplineRockCam>().cameraLag = true;
 		Host.Frames(30);
+		float cameraHeight = Camera.main.transform.position.y;
 		Host.SetKey(KeyCode.W, true);
 		Host.Frames(3);
 		Assert.InRange(rock.velocity.y, 15f, 20f); // jumpForce 20, less gravity
@@ -150,6 +152,7 @@ public class GameplayTests : GameTest
 		Hold(KeyCode.W, 3); // in the air: no second jump
 		Assert.True(rock.velocity.y < vy);
 		Assert.True(rock.transform.position.y - Camera.main.transform.position.y > 1); // the camera lags the height
+		Assert.True(Camera.main.transform.position.y > cameraHeight + 0.5f); // and follows it, with the lag on too
 		// A and D together, a swipe up and the gamepad's key jump as well
 		System.Action[] jumps = {
 			() => { Host.SetKey(KeyCode.A, true); Host.SetKey(KeyCode.D, true); Host.Frames(2); Host.SetKey(KeyCode.A, false); Host.SetKey(KeyCode.D, false); },
@@ -505,6 +508,14 @@ public class GameplayTests : GameTest
 		// injected buttons the same way
 		InputEx.SendButtonDown("Fire3");
 		Assert.True(InputEx.GetButtonDown("Fire3") && InputEx.GetButton("Fire3"));
+		// a virtual stick reads a partial tilt of its axes as it is
+		var sticks = (System.Collections.Generic.List<VirtualStick>)typeof(InputEx).GetField("sticks", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		sticks.Add(new VirtualStick { xAxis = "Stick X", yAxis = "Stick Y" });
+		Host.SetAxis("Stick X", 0.3f);
+		Host.Frame();
+		InputEx.UpdateInput();
+		Assert.Equal(0.3f, InputEx.GetAxis("Stick X"), 3);
+		InputEx.ClearVirtualSticks();
 	}
 
 	[Fact]

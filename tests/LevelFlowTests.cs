@@ -181,6 +181,25 @@ public class LevelFlowTests : GameTest
 		Assert.False(GUIMainScreen.isTwoPlayer);
 		Assert.True(FramesUntil(() => Application.loadedLevelName == "Level2", 10));
 		Assert.Equal(5002, GameData.instance.curProgression.progressionId);
+
+		// back at the menu, a level that its data marks unlocked starts whatever the stars
+		GreenThrottle.controllersConnected = 0;
+		ProgressionItemEntry level3 = ProgressionManager.instance.GetEntry(5003);
+		level3.isUnlocked = true;
+		try {
+			Assert.True(FramesUntil(() => Data.state == LevelState.Running, 600));
+			Assert.True(Click("ButtonPause"));
+			Assert.True(Click("ButtonMainMenu"));
+			Assert.True(Click("ok_button"));
+			Assert.True(FramesUntil(() => On(GUIMainScreen.instance), 10));
+			Assert.True(Click("ButtonPlay"));
+			Host.Frame();
+			Assert.True(Click("Level3"));
+			Assert.True(FramesUntil(() => Application.loadedLevelName == "Level3", 600));
+			Assert.Equal(5003, GameData.instance.curProgression.progressionId);
+		} finally {
+			level3.isUnlocked = false;
+		}
 	}
 
 	[Fact]
@@ -297,6 +316,7 @@ public class LevelFlowTests : GameTest
 		Assert.True(results.star2.activeSelf && !results.star3.activeSelf);
 		Assert.Equal(1300, ProgressionManager.instance.GetScore(5001));
 		Assert.Equal(2, ProgressionManager.instance.GetStars(5001));
+		Assert.Contains("Completion=Next level at 2s", log.ToString());
 
 		// Retry plays the level again; a lower score keeps the best
 		Assert.True(Click("ButtonRetry"));
@@ -394,8 +414,12 @@ public class LevelFlowTests : GameTest
 		Assert.True(FramesUntil(() => Application.loadedLevelName == "Level1" && Data.state == LevelState.Running, 600));
 		Assert.True(On(GUIHudScreen.instance[0]) && On(GUIHudScreen.instance[1]));
 		Data.destruction[1] = 5;
+		// the second ball gone from the spawned players: its results still set up, and the run is saved
+		SplineRockSpawner.GetSpawnedPlayers().RemoveAt(1);
 		FinishRun();
 		Assert.True(FramesUntil(() => GUIResultsScreen.instance[1].buttonParent.activeInHierarchy, 10));
+		Assert.Contains("mySplineRock is null for playerIndex: 1", log.ToString());
+		Assert.DoesNotContain("NullReferenceException", log.ToString());
 		Assert.True(GUIResultsScreen.instance[0].YouLose.activeSelf && !GUIResultsScreen.instance[0].YouWin.activeSelf);
 		Assert.True(GUIResultsScreen.instance[1].YouWin.activeSelf);
 	}

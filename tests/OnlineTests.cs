@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -409,6 +410,7 @@ public class OnlineTests : GameTest
 		query.AddConstraint("username", ParseQueryComparison.Equal, "FB1");
 		query.AddConstraint("targetId", ParseQueryComparison.In, new ArrayList { "a", "b" });
 		query.AddConstraint("level", ParseQueryComparison.GreaterThanOrEqual, 3);
+		query.AddConstraint("level", ParseQueryComparison.LessThan, 7);
 		query.limit = 0;
 		query.order = "-createdAt";
 		query.count = true;
@@ -417,9 +419,36 @@ public class OnlineTests : GameTest
 		Assert.Equal("FB1", where["username"]);
 		Assert.Equal(new ArrayList { "a", "b" }, ((Hashtable)where["targetId"])["$in"]);
 		Assert.Equal(3.0, ((Hashtable)where["level"])["$gte"]);
+		Assert.Equal(7.0, ((Hashtable)where["level"])["$lt"]);
 		Assert.Equal(0.0, h["limit"]);
 		Assert.Equal("-createdAt", h["order"]);
 		Assert.Equal(1.0, h["count"]);
+	}
+
+	[Fact]
+	public void ParseRecordsWithANullFieldConvertLeavingItsDefault()
+	{
+		Hashtable record = new Hashtable { { "username", "FB1" }, { "objectId", null } };
+		ParseUser user = ParseInterface.ConvertHashtableToObject<ParseUser>(record);
+		Assert.Equal("FB1", user.username);
+		Assert.Equal(string.Empty, user.objectId);
+		user = (ParseUser)ParseInterface.ConvertHashtableToObject(record, typeof(ParseUser));
+		Assert.Equal("FB1", user.username);
+		Assert.Equal(string.Empty, user.objectId);
+	}
+
+	[Fact]
+	public void TimestampsAndJsonNumbersDoNotDependOnTheLocale()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try {
+			CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+			Assert.InRange(GoogleBinding.GetEpochTime() - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), -2, 2);
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			Assert.Equal("[1.5,0.25]", BGJson.toJSON(new object[] { 1.5f, 0.25 }));
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]
@@ -432,6 +461,16 @@ public class OnlineTests : GameTest
 		Assert.Contains("Welcome! Smash the Blue Blox and free your buddies.", Inbox());
 		DayCounter.instance.debugOverrideNow = "2030-06-01 12:30:00";
 		Assert.True(FramesUntil(() => Inbox().Contains("The summer event has begun!"), 60));
+		// a friend's message with the separator in its texts, and a help request (it has no data), are kept by the save
+		InboxManager.instance.gamemessages.Add(new GameMessage { fromPlayer = "Ann | Bo", fromPlayerId = "2", type = "InboxElement", objectId = "m1",
+			created = DateTime.Now, expires = DateTime.Now.AddHours(1), unread = true, message = "a|b", messageData = ParseInboxMessageInterface.instance.StringToHash("AQI=") });
+		InboxManager.instance.AddHelpFriendMessage("Ann", "2", "g1", 8);
+		SaveDataInterface.Save();
+		Restart(saveFolder);
+		Boot();
+		Assert.True(RealFramesUntil(() => InboxManager.instance.futuremessages != null, 5));
+		Assert.Contains(InboxManager.instance.gamemessages, m => m.fromPlayer == "Ann | Bo" && m.message == "a|b" && m.objectId == "m1");
+		Assert.Contains(InboxManager.instance.gamemessages, m => m.type == "HelpFriendRequest" && m.objectId == "g1");
 
 		Restart(saveFolder);
 		Boot();

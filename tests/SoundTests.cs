@@ -393,5 +393,12 @@ public class SoundTests : GameTest
 		Assert.True(src.isPlaying);
 		Host.Frames(20);
 		Assert.False(src.isPlaying);
+
+		// stopped while it still fades in, it fades out and stops
+		laser.SendMessage("PlayLaserLoop");
+		Host.Frames(5);
+		laser.SendMessage("StopLaserLoop");
+		Host.Frames(40);
+		Assert.False(src.isPlaying);
 	}
 }

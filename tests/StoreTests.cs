@@ -74,6 +74,12 @@ public class StoreTests : GameTest
 	public void StorePurchaseTakesThePriceWhenTheBalanceIsEnoughAndOffersDiamondsWhenShort()
 	{
 		Start();
+		// opened over a screen, the store hides it until Back
+		GameObject main = GUIMainScreen.instance.gameObject;
+		GUIInGameCurrencyStoreScreen.instance.SetEnabled(true, main);
+		Assert.False(main.activeSelf);
+		Assert.True(Click("ButtonBack"));
+		Assert.True(main.activeSelf);
 		OpenStore();
 		Assert.Equal("500", Text("GUIInGameCurrencyStoreScreen", "coinsText"));
 		Assert.Equal("150", Text("Buy Quick Recovery", "price"));
@@ -104,10 +110,12 @@ public class StoreTests : GameTest
 		Inventory.baseCurrency = 5000;
 		OpenStore();
 		Assert.Equal("250", Text("Buy Iron Skin", "price"));
+		Assert.Equal(250, Inventory.GetNextUpgradeCost(861820905));
 		Assert.False(Shows("Buy Iron Skin", "upgrade0"));
 
 		Assert.True(Click("Buy Iron Skin"));
 		Assert.Equal(1, Inventory.GetUpgradableItemLevel(861820905));
+		Assert.Equal(750, Inventory.GetNextUpgradeCost(861820905));
 		Assert.Equal("750", Text("Buy Iron Skin", "price"));
 		Assert.Equal("Tougher still.", Text("Buy Iron Skin", "description"));
 		Assert.True(Shows("Buy Iron Skin", "upgrade0"));

@@ -69,6 +69,14 @@ public class SystemTests : GameTest
 		Assert.Equal(1f, control.GetPixels(0)[0].a);
 		Assert.Equal(0f, control.GetPixels(1)[0].a);
 		Assert.Equal(0f, control.GetPixels(7)[0].a);
+
+		// a smaller field has fewer mip levels, each of them set
+		h.signedDistanceTexture = Texture("sdf64", 64, TextureFormat.RGBA32, new Color(0.2f, 0.4f, 0.6f, 0.8f));
+		h.normalMippedTexture = Texture("normal64", 64, TextureFormat.RGBA32, new Color(0, 0, 0, 1));
+		h.SendMessage("Start");
+		control = (Texture2D)r.material.GetTexture("_ControlTex");
+		Assert.Equal(64, control.width);
+		Assert.Equal(0f, control.GetPixels(control.mipmapCount - 1)[0].a);
 	}
 
 	[Fact]

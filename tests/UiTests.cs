@@ -107,6 +107,11 @@ public class UiTests : GameTest
 		Assert.Equal(new[] { MUIEvent.MouseUp, MUIEvent.Click }, Events(() => Mouse(false)));
 		Assert.Equal(new[] { MUIEvent.MouseDown, MUIEvent.MouseLeave, MUIEvent.DragBegin, MUIEvent.DragEnd },
 			Events(() => Drag(centre, centre + new Vector3(20, 0, 0), 2)));
+		Assert.Contains(MUIEvent.DragBegin, Events(() => Drag(centre, centre + new Vector3(10, 0, 0), 10)));
+		Host.mousePosition = new Vector3(5, 5, 0);
+		Host.SetAxis("Mouse ScrollWheel", 1);
+		Assert.DoesNotContain(MUIEvent.ScrollUp, Events(() => Host.Frame()));
+		Host.mousePosition = centre;
 		Host.SetAxis("Mouse ScrollWheel", 1);
 		Assert.Contains(MUIEvent.ScrollUp, Events(() => Host.Frame()));
 		Host.SetAxis("Mouse ScrollWheel", -1);
@@ -203,6 +208,12 @@ public class UiTests : GameTest
 		Assert.Equal(6, mesh.triangles.Length);
 		Assert.All(mesh.colors, c => Assert.Equal(new Color(1, 0, 0, 0.5f), c));
 		Assert.True(new Vector3(0.9f, 0.6f, 0) == b.collider.bounds.size);
+
+		// a scale applied to the image is built into its quad
+		image.transform.localScale = new Vector3(2, 2, 1);
+		image.ApplyTransform();
+		Host.Frame();
+		Assert.True(new Vector3(0.9f, 0.6f, 0) == image.mf.sharedMesh.vertices[2]);
 	}
 
 	[Fact]
@@ -331,6 +342,22 @@ public class UiTests : GameTest
 	}
 
 	[Fact]
+	public void AHeightLimitKeepsATallFirstLineAndAnyNumberOfLinesLaysOut()
+	{
+		UiScene();
+		BitmapText text = new BitmapText { font = BitmapFonts.instance.GetFont("Default"), height = 1 };
+		text.UpdateMeshBuffers("A\nB\nC", 0, 0);
+		Assert.NotEqual(text.vertices[0], text.vertices[2]);
+		Assert.Equal(text.vertices[8], text.vertices[10]);
+
+		text.height = 0;
+		text.UpdateMeshBuffers(string.Concat(Enumerable.Repeat("A\n", 100)) + "B", 0, 0);
+		Assert.True(text.vertices[0].y > text.vertices[400].y);
+		BitmapTextRenderer t = Text("AVA");
+		Assert.Equal(3 * 4, Vertices(t).Length);
+	}
+
+	[Fact]
 	public void KerningPullsPairsTogether()
 	{
 		UiScene();
@@ -378,6 +405,11 @@ public class UiTests : GameTest
 		t.SetText(9003);
 		Host.Frame();
 		Assert.Equal("Not Connected".Length * 4, Vertices(t).Length);
+		t.SetText("Plain");
+		Host.Frame();
+		t.SetText(9003);
+		Host.Frame();
+		Assert.NotEqual(0, t.GetComponent<MeshFilter>().sharedMesh.triangles[31]); // a sixth letter is drawn again
 		Util.DoReplacements(t.transform, "message", new ManagedEntryRef(9002));
 		Assert.Equal("Unable to connect. Would you like to try again?", t.text);
 	}
@@ -442,6 +474,7 @@ public class UiTests : GameTest
 		MUIList list = List(MUIListDirection.Horizontal, 400, 100, 3, "pill");
 		int page = -1;
 		list.MUIListPageChanged += p => page = p;
+		Assert.Contains(list.GetComponentsInChildren<MUIImage>(), i => i.name.StartsWith("pill_on"));
 		list.gameObject.SetActive(false);
 		list.gameObject.SetActive(true);
 		Transform filled = list.GetComponentsInChildren<MUIImage>().First(i => i.name.StartsWith("pill_on")).transform;
@@ -453,6 +486,32 @@ public class UiTests : GameTest
 		Assert.Equal(0f, filled.position.x, 3);
 		Host.Frames(300);
 		Assert.InRange(list.GetDynamicElement(1).transform.position.x, -0.05f, 0.05f);
+
+		// a page added later gets its pill when the page changes
+		list.AddListElement(Build.Element("row3", null, 0, 0, 0, 400, 100));
+		list.SetPage(3);
+		Assert.Equal(4, list.GetComponentsInChildren<MUIImage>().Count(i => i.name.StartsWith("pill_")));
+		Assert.Equal(0.3f, list.GetComponentsInChildren<MUIImage>().First(i => i.name.StartsWith("pill_on")).transform.position.x, 3);
+	}
+
+	[Fact]
+	public void ListBoundsFollowTheWorldScaleOfTheirParent()
+	{
+		UiScene();
+		GameObject parent = Build.Obj("scaled", null);
+		MUIMultiBounds bounds = Build.Add<MUIMultiBounds>(Build.Obj("bounds", parent.transform));
+		parent.transform.localScale = new Vector3(2, 2, 1);
+		GameObject row = Build.Element("row", null, 0, 0, 0, 400, 100);
+		bounds.AddBoundsObject(row);
+		Host.Frame();
+		Assert.Equal(row.collider.bounds.size.x, bounds.bounds.size.x, 3);
+
+		// scaled to nothing and back again
+		parent.transform.localScale = new Vector3(0, 2, 1);
+		Host.Frame();
+		parent.transform.localScale = new Vector3(2, 2, 1);
+		Host.Frame();
+		Assert.Equal(row.collider.bounds.size.x, bounds.bounds.size.x, 3);
 	}
 
 	// a row per entry, made from the data by each entry's Setup
@@ -629,6 +688,13 @@ public class UiTests : GameTest
 		dialogs.UpdateLoadingBar(id, -1f);
 		Assert.Equal(0f, dialogs.GetLoadingBarProgress(id), 3);
 		Assert.Equal(0f, dialogs.GetLoadingBarProgress(id + 1));
+
+		// a dialog with an animation of its own, not a loading bar, opens as well
+		Transform animated = Build.Dialog("AnimatedDialog", dialogs.transform, false, false);
+		Build.Add<Animation>(animated.gameObject);
+		animated.gameObject.SetActive(false);
+		dialogs.DoDialog(animated, new Dictionary<string, object> { ["message"] = "Animated" });
+		Assert.True(dialogs.DialogActive());
 	}
 
 	[Fact]
