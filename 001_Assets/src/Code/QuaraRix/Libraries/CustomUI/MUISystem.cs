@@ -45,7 +45,6 @@ public class MUISystem : MonoBehaviour
     MUIElement dragElementCurrent;
 
     private InputState inputState;
-    Vector3 lastMouseLoc;
     Vector3 mouseDownLoc;
 
     MUIElement mouseOverClick;
@@ -242,8 +241,6 @@ public class MUISystem : MonoBehaviour
         {
             InputEx.ConsumeMouseWheel();
         }
-
-        lastMouseLoc = InputEx.mousePosition;
     }
 
     public void CheckNothing(ref bool consumeMouse, ref bool consumeWheel)
