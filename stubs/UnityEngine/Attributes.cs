@@ -13,7 +13,7 @@ namespace UnityEngine {
 		public AddComponentMenu(string menuName) { }
 	}
 
-	[AttributeUsage(AttributeTargets.All)]
+	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteInEditMode : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Field)]

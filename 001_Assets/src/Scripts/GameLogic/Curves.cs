@@ -1,6 +1,5 @@
 using UnityEngine;
 
-[ExecuteInEditMode] 
 public enum TimeCurve
 {
 	Linear,
