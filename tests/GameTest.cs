@@ -1,4 +1,3 @@
-global using GUIMain = GUIMainScreen;
 using System;
 using System.IO;
 using UnityEngine;

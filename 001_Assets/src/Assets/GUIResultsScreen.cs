@@ -236,7 +236,7 @@ public class GUIResultsScreen : MonoBehaviour
 			GeneratedPlugin.DebugLogError("mySplineRock is null for playerIndex: " + playerIndex);
 		}
 		
-		if(GUIMain.isTwoPlayer && mySplineRock != null)
+		if(GUIMainScreen.isTwoPlayer && mySplineRock != null)
 		{
 			if(levelData.score[playerIndex] >= levelData.score[(playerIndex+1)%2])
 			{
@@ -282,7 +282,7 @@ public class GUIResultsScreen : MonoBehaviour
 			levelCompleted.text = string.Empty;
 			buddiesFreedText.text = string.Empty;
 			freedCountText.text = string.Empty;
-			if(!GUIMain.isTwoPlayer)
+			if(!GUIMainScreen.isTwoPlayer)
 			{
 				if(textNameShadow != null)
 				{
@@ -320,7 +320,7 @@ public class GUIResultsScreen : MonoBehaviour
 		if(tempTime < DisplayTime && mySplineRock != null)
 		{	
 			levelCompleted.text = "LEVEL COMPLETED!";
-			if(!GUIMain.isTwoPlayer)
+			if(!GUIMainScreen.isTwoPlayer)
 			{
 				levelCompletedShadow.text = "LEVEL COMPLETED!";
 			}
@@ -368,7 +368,7 @@ public class GUIResultsScreen : MonoBehaviour
 			freedCountText.text = levelData.buddiesFreed[playerIndex].ToString() + " / " + levelData.buddiesTotal.ToString();
 			buddiesFreedText.text = "BUDDIES";
 			
-			if(!GUIMain.isTwoPlayer)
+			if(!GUIMainScreen.isTwoPlayer)
 			{
 				buddiesFreedTextShadow.text = "BUDDIES";
 				freedCountTextShadow.text = levelData.buddiesFreed[playerIndex].ToString() + " / " + levelData.buddiesTotal.ToString();
@@ -410,7 +410,7 @@ public class GUIResultsScreen : MonoBehaviour
 		if(tempTime < DisplayTime)
 		{
 			textName.text = "Buddies";
-			if(!GUIMain.isTwoPlayer)
+			if(!GUIMainScreen.isTwoPlayer)
 			{
 				textNameShadow.text = "Buddies";
 			}
@@ -431,7 +431,7 @@ public class GUIResultsScreen : MonoBehaviour
 			int score = (int) ((float) jailorsScore * (DisplayTime-tempTime) / DisplayTime);
 			
 			totalScoreText.text = " = " + (countScore + (jailorsScore - score)).ToString();
-			if(!GUIMain.isTwoPlayer)
+			if(!GUIMainScreen.isTwoPlayer)
 			{
 				totalScoreTextShadow.text = " = " + (countScore + (jailorsScore - score)).ToString();
 			}
@@ -455,7 +455,7 @@ public class GUIResultsScreen : MonoBehaviour
 		if(tempTime < DisplayTime)
 		{	
 			textName.text = "Blox Busted";
-			if(!GUIMain.isTwoPlayer)
+			if(!GUIMainScreen.isTwoPlayer)
 			{
 				textNameShadow.text = "Blox Busted";
 			}
@@ -476,7 +476,7 @@ public class GUIResultsScreen : MonoBehaviour
 			int score = (int) ((float) destructionScore * (DisplayTime-tempTime) / DisplayTime);
 			
 			totalScoreText.text = " = " + (countScore + jailorsScore + destructionScore-score).ToString();
-			if(!GUIMain.isTwoPlayer)
+			if(!GUIMainScreen.isTwoPlayer)
 			{
 				totalScoreTextShadow.text = " = " + (countScore + jailorsScore + destructionScore - score).ToString();
 			}
@@ -505,7 +505,7 @@ public class GUIResultsScreen : MonoBehaviour
 		if(tempTime < DisplayTime)
 		{	
 			textName.text = "Diamonds";
-			if(!GUIMain.isTwoPlayer)
+			if(!GUIMainScreen.isTwoPlayer)
 			{
 				textNameShadow.text = "Diamonds";
 			}
@@ -526,7 +526,7 @@ public class GUIResultsScreen : MonoBehaviour
 			
 			textName.text = " + " + score.ToString();
 			totalScoreText.text = " = " + (countScore + (destructionScore) + jailorsScore + (diamondsScore-score)).ToString();
-			if(!GUIMain.isTwoPlayer)
+			if(!GUIMainScreen.isTwoPlayer)
 			{
 				textNameShadow.text = " + " + score.ToString();
 				totalScoreTextShadow.text = " = " + (countScore + (destructionScore) + jailorsScore + (diamondsScore-score)).ToString();
@@ -555,7 +555,7 @@ public class GUIResultsScreen : MonoBehaviour
 		if(tempTime < DisplayTime)
 		{	
 			textName.text = "Time Bonus";
-			if(!GUIMain.isTwoPlayer)
+			if(!GUIMainScreen.isTwoPlayer)
 			{
 				textNameShadow.text = "Time Bonus";
 			}
@@ -576,7 +576,7 @@ public class GUIResultsScreen : MonoBehaviour
 			int score = (int) ((float) totalBonusScore * (DisplayTime-tempTime) / DisplayTime);
 			
 			totalScoreText.text = " = " + (countScore + destructionScore + jailorsScore + diamondsScore + (totalBonusScore-score)).ToString();
-			if(!GUIMain.isTwoPlayer)
+			if(!GUIMainScreen.isTwoPlayer)
 			{
 				totalScoreTextShadow.text = " = " + (countScore + destructionScore + jailorsScore + diamondsScore + (totalBonusScore-score)).ToString();
 			}
@@ -602,7 +602,7 @@ public class GUIResultsScreen : MonoBehaviour
 			effectPlayed = false;
 			textName.text = "TOTAL";
 			totalScoreText.text = " = " + (countScore + destructionScore + jailorsScore + diamondsScore + timeScore + levelData.powerUpPoints).ToString();
-			if(!GUIMain.isTwoPlayer)
+			if(!GUIMainScreen.isTwoPlayer)
 			{
 				textNameShadow.text = "TOTAL";
 				totalScoreTextShadow.text = " = " + (countScore + destructionScore + jailorsScore + diamondsScore + timeScore + levelData.powerUpPoints).ToString();
@@ -652,7 +652,7 @@ public class GUIResultsScreen : MonoBehaviour
 			return;
 		}
 		
-		if(GUIMain.isTwoPlayer)
+		if(GUIMainScreen.isTwoPlayer)
 		{
 			if(levelData.score[playerIndex] >= levelData.score[(playerIndex+1)%2])
 			{

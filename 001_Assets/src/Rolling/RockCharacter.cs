@@ -47,19 +47,13 @@ public class RockCharacter : MonoBehaviour {
 			spawnedCharacter.animation[curAnim].normalizedTime >= 1;
 	}
 
-	static Dictionary<string, int> cr;
-	static Dictionary<string, int> cs;
-	static Dictionary<string, int> ct;
-	static Dictionary<string, int> cu;
-	static Dictionary<string, int> cv;
-	
 	void Update() {
 	
 		drawBall = false;
 		
 		if (GameData.instance.curLevelData.state == LevelState.Complete) {
 			if (GameData.instance.curLevelData.victory) {
-				if (GUIMain.isTwoPlayer) {
+				if (GUIMainScreen.isTwoPlayer) {
 					
 					if (mySplineRock.won) {
 						switch (curAnim) {
@@ -99,9 +93,7 @@ public class RockCharacter : MonoBehaviour {
 						break;
 					case "victory_start":
 						if (AnimFinished()) {
-							int delmePleaseStars = GameData.instance.curStars;
-							
-							switch (delmePleaseStars)
+							switch (GameData.instance.curStars)
 							{
 							case 1: 
 								DoAnim("victory_loop3");

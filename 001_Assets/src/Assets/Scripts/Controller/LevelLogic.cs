@@ -17,7 +17,7 @@ public class LevelLogic : MonoBehaviour
 	private bool paused;
 	private bool timeLimited;
 
-	private int players { get { return GUIMain.isTwoPlayer ? 2 : 1; } }
+	private int players { get { return GUIMainScreen.isTwoPlayer ? 2 : 1; } }
 
 	void Start()
 	{

@@ -41,7 +41,7 @@ public class SplineRockSpawner : MonoBehaviour
         cams.Clear();
 		cams.Add(cam);
 		
-		if (GUIMain.isTwoPlayer)
+		if (GUIMainScreen.isTwoPlayer)
 		{		
 			Vector3 spawnOffset = new Vector3(0,0,twoPlayerSpawnOffset);
 			
@@ -105,7 +105,7 @@ public class SplineRockSpawner : MonoBehaviour
             EquippableSkin skin_json = (EquippableSkin)JsonManager.ManagedEntriesDictionary[typeof(EquippableSkin)][item];
 			
 			Vector3 spawnOffset = Vector3.zero;
-			if (GUIMain.isTwoPlayer)
+			if (GUIMainScreen.isTwoPlayer)
 				spawnOffset = new Vector3(0,0,twoPlayerSpawnOffset);
 			
 			GameObject obj = AssetManager.instance.GetAsset<GameObject>(skin_json.skin);
@@ -118,7 +118,7 @@ public class SplineRockSpawner : MonoBehaviour
 			
 			players.Add(newPlayer);
 			
-			if (GUIMain.isTwoPlayer)
+			if (GUIMainScreen.isTwoPlayer)
 			{				
                 EquippableSkin skin_json2 = (EquippableSkin)JsonManager.ManagedEntriesDictionary[typeof(EquippableSkin)][item2];
 

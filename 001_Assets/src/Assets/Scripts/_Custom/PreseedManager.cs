@@ -1,5 +1,5 @@
 /*
-The number of players of the level being started (1 or 2), set with GUIMain.isTwoPlayer.
+The number of players of the level being started (1 or 2), set with GUIMainScreen.isTwoPlayer.
 */
 public static class PreseedManager
 {

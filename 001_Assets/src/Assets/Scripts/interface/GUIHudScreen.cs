@@ -173,7 +173,7 @@ public class GUIHudScreen : MonoBehaviour
         }
         
 
-        if (GUIMain.isTwoPlayer)
+        if (GUIMainScreen.isTwoPlayer)
         {
             if ((GameData.instance.curLevelData.score[0] > GameData.instance.curLevelData.score[1] && hudIndex == 0) 
                 || (GameData.instance.curLevelData.score[1] > GameData.instance.curLevelData.score[0] && hudIndex == 1) )

@@ -1,4 +1,3 @@
-global using GUIMain = GUIMainScreen; // the main GUI class's old name, kept by its callers
 using UnityEngine;
 using System.Collections;
 
@@ -19,8 +18,8 @@ public class GUIMainScreen : MonoBehaviour
         ButtonPlay.SetClickCallback(this.OnBtnPlayClicked);
         ButtonOption.SetClickCallback(this.OnBtnOptionsClicked);
         ButtonStore.SetClickCallback(this.OnBtnStoreClicked);
-        ButtonGojiLogin.SetClickCallback(this.OnBtnQuaveRexClicked);
-        ButtonGojiLoggedIn.SetClickCallback(this.OnBtnQuaveRexClicked);
+        ButtonGojiLogin.SetClickCallback(this.OnBtnGojiClicked);
+        ButtonGojiLoggedIn.SetClickCallback(this.OnBtnGojiClicked);
     }
 
     bool bMenuAdvance = false;
@@ -91,7 +90,7 @@ public class GUIMainScreen : MonoBehaviour
         Util.SetActive(GUIInGameCurrencyStoreScreen.instance.gameObject, true);
     }
 
-    private void OnBtnQuaveRexClicked(MUIElement elem)
+    private void OnBtnGojiClicked(MUIElement elem)
     {
     }
 }

@@ -14,8 +14,8 @@ public class GUIPauseScreen : MonoBehaviour
         ButtonPause.SetClickCallback(this.OnBtnPauseClicked);
         ButtonRetry.SetClickCallback(this.OnBtnRetry);
         ButtonMainMenu.SetClickCallback(this.OnBtnExit);
-        ButtonGojiLogin.SetClickCallback(this.OnBtnQuaveRexClicked);
-        ButtonGojiLoggedIn.SetClickCallback(this.OnBtnQuaveRexClicked);
+        ButtonGojiLogin.SetClickCallback(this.OnBtnGojiClicked);
+        ButtonGojiLoggedIn.SetClickCallback(this.OnBtnGojiClicked);
     }
 
     public MUIButton ButtonPause;
@@ -132,7 +132,7 @@ public class GUIPauseScreen : MonoBehaviour
         }
     }
 
-    private void OnBtnQuaveRexClicked(MUIElement elem)
+    private void OnBtnGojiClicked(MUIElement elem)
     {
     }
 

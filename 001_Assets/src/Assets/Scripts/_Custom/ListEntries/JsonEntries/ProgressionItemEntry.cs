@@ -90,7 +90,7 @@ public class ProgressionItemEntry : ListEntryData
 	{
 			DialogManager.instance.CloseDialog(dialogHandle);
 			
-			GUIMain.isTwoPlayer = false;
+			GUIMainScreen.isTwoPlayer = false;
 			PreseedManager.PreseedMultiplier = 1; 
 			
 			MusicManager.Pause(true);
@@ -103,7 +103,7 @@ public class ProgressionItemEntry : ListEntryData
 	{
 			DialogManager.instance.CloseDialog(dialogHandle);
 			
-			GUIMain.isTwoPlayer = true;
+			GUIMainScreen.isTwoPlayer = true;
 			PreseedManager.PreseedMultiplier = 2; 
 
 			MusicManager.Pause(true);
