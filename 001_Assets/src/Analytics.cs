@@ -195,8 +195,8 @@ public class Analytics
 	{
 		if (google != null)
 		{
-			google.TimeFirstPlayed = (long)firstTimePlayed;
-			google.TimeLastPlayed = (long)lastTimePlayed;
+			google.TimeFirstPlayed = firstTimePlayed;
+			google.TimeLastPlayed = lastTimePlayed;
 			google.NumPlays = numPlays;
 		}
 	}

@@ -128,9 +128,7 @@ public class InboxManager : LoginObject
 		if (changed && messagesChanged != null)
 			messagesChanged();
 		
-		string analyticsSend = message.type;
-
-		AnalyticsManager.GlobalEvent(analyticsSend);
+		AnalyticsManager.GlobalEvent(message.type);
 	}
 				 
 	public bool hasNewMessages

@@ -91,7 +91,7 @@ public class LoginParseSaveDataInterface : LoginObject {
 			}
 			
 			if(retreiveresponse.success) {
-				Hashtable responsedata = (Hashtable) retreiveresponse.obj;
+				Hashtable responsedata = retreiveresponse.obj;
 				
 				if(responsedata == null) {
 					GeneratedPlugin.DebugLogError("failed to deserialize data!");
@@ -117,7 +117,7 @@ public class LoginParseSaveDataInterface : LoginObject {
 				SaveDataInterfaceParse.instance.loadedData = responsedata;
 				SaveDataInterfaceParse.instance.parsedNetworkTimestamp = DateTime.TryParse(
 					retreiveresponse.timeStamp, 
-					out SaveDataInterfaceParse.instance.loadtimeTime);
+					out SaveDataInterfaceParse.instance.networkTimestamp);
 				SaveDataInterface.Load();
 				
 			} else {

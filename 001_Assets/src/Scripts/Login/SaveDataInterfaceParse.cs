@@ -10,5 +10,5 @@ public class SaveDataInterfaceParse {
 	
 	public Hashtable loadedData;
 	public bool parsedNetworkTimestamp;
-	public DateTime loadtimeTime;
+	public DateTime networkTimestamp;
 }

@@ -51,7 +51,7 @@ public class GoogleBinding {
         long b = 0;
 		
         for (int i = name.Length-1; i >= 0; --i) {
-            int ch = (int)name[i];
+            int ch = name[i];
             a = ((a << 6) & 268435455) + ch + (ch << 14);
             b = a & 266338304;
             a = (b != 0) ? (a ^ (b >> 21)) : a;
@@ -185,18 +185,15 @@ public class GoogleBinding {
 	public string GetUrlParamString(string utme) {		
 		long gaEpochTime = GetEpochTime();
 
-		string utmaPart = "";
-        utmaPart = string.Concat(domainHash, ".", playerID, ".", TimeFirstPlayed, ".", TimeLastPlayed, ".", epochStartSessionTime, ".", NumPlays,
+        string utmaPart = string.Concat(domainHash, ".", playerID, ".", TimeFirstPlayed, ".", TimeLastPlayed, ".", epochStartSessionTime, ".", NumPlays,
                                  WWW.EscapeURL(";"), WWW.EscapeURL("+")
 		);
 	
-		string utmzPart = "";
-        utmzPart = "utmcsr" + WWW.EscapeURL("=") + "(direct)" + WWW.EscapeURL("|") +
+        string utmzPart = "utmcsr" + WWW.EscapeURL("=") + "(direct)" + WWW.EscapeURL("|") +
                 "utmccn" + WWW.EscapeURL("=") + "(direct)" + WWW.EscapeURL("|") +
                 "utmcmd" + WWW.EscapeURL("=") + "(none)" + WWW.EscapeURL(";");
 		
-		string utmzPartFirst = "";
-        utmzPartFirst = string.Concat(domainHash, ".", gaEpochTime, ".", NumPlays, ".1.", utmzPart);
+        string utmzPartFirst = string.Concat(domainHash, ".", gaEpochTime, ".", NumPlays, ".1.", utmzPart);
 
 		Hashtable hashParams = new Hashtable();
 		hashParams["utmac"] = WWW.EscapeURL(googleID); //google ID actual
@@ -233,9 +230,7 @@ public class GoogleBinding {
 		System.DateTime epochTime = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 		
 		System.TimeSpan ts = currentTime.Subtract(epochTime);
-		long timeToReturn = ((ts.Days * 24 + ts.Hours) * 60 + ts.Minutes) * 60 + ts.Seconds;
-		
-		return timeToReturn;
+		return ((ts.Days * 24 + ts.Hours) * 60 + ts.Minutes) * 60 + ts.Seconds;
 	}
 	
 	IEnumerator WaitForRequest(WWW www) {

@@ -317,9 +317,9 @@ public class ParseInterface : MonoBehaviour
         if (result.Contains("results"))
         {
             ArrayList resultArray = (ArrayList)result["results"];
-            foreach (object blah in resultArray)
+            foreach (object resultEntry in resultArray)
             {
-                if (blah.GetType() != typeof(Hashtable))
+                if (resultEntry.GetType() != typeof(Hashtable))
                 {
                     GeneratedPlugin.DebugLogError("we are expection a hashtable!");
                 }

@@ -44,8 +44,7 @@ public class InterstitialManager : Saveable
             location = defaultLocation;
         }
 
-        bool cached = cachedInterstitialLocations.Contains(location);
-        return cached;
+        return cachedInterstitialLocations.Contains(location);
     }
 
     public void ShowInterstitial()

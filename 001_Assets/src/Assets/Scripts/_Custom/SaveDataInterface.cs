@@ -76,7 +76,7 @@ public static class SaveDataInterface
 	public static void Load()
 	{
 		SaveDataInterfaceParse network = SaveDataInterfaceParse.instance;
-		if (!network.parsedNetworkTimestamp || network.loadtimeTime.ToUniversalTime() <= localSaveTime)
+		if (!network.parsedNetworkTimestamp || network.networkTimestamp.ToUniversalTime() <= localSaveTime)
 		{
 			GeneratedPlugin.DebugLog("the local save is newer than the network save, keeping it");
 			return;

@@ -50,8 +50,7 @@ public class LoginParseFriendsMessages : LoginObject
 
         ParseQuery query = new ParseQuery();
 
-        string facebookId = string.Empty;
-        facebookId = LoginFacebookMe.myFacebookEntry.id;
+        string facebookId = LoginFacebookMe.myFacebookEntry.id;
 
         query.AddConstraint("targetId", ParseQueryComparison.Equal, facebookId);
         query.limit = 50; //max number of records you are going to retreive
@@ -115,7 +114,7 @@ public class LoginParseFriendsMessages : LoginObject
 
     public void RemoveUnrefreshedMessages()
     {
-        bool needtosave = false;
+        bool notify = false;
 
         InboxManager.instance.allmessages.RemoveAll(obj => obj.srcGameMessage != null && !obj.srcGameMessage.refreshed);
 
@@ -126,11 +125,11 @@ public class LoginParseFriendsMessages : LoginObject
             {
                 InboxManager.instance.gamemessages.RemoveAt(inboxindex);
                 inboxindex--;
-                needtosave = true;
+                notify = true;
                 GeneratedPlugin.DebugLog("removing msg with id " + msg.objectId);
             }
         }
-        if (needtosave)
+        if (notify)
         {
             InboxManager.instance.NotifyChanged();
         }
