@@ -172,7 +172,7 @@ public class GUIResultsScreen : MonoBehaviour
 		
 		diamondsScore = levelData.diamondsCollected[playerIndex] * LevelData.diamondsScore;
 		
-		timeScore = (int)((float)levelData.timeRemaining * LevelData.extraTimeScore);
+		timeScore = (int)(levelData.timeRemaining * LevelData.extraTimeScore);
 		powerUpBonusScore = levelData.powerUpPoints;
 		InventoryManager.instance.AddBaseCurrency(levelData.diamondsCollected[playerIndex]);
 		

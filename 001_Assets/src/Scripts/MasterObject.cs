@@ -78,7 +78,7 @@ public class MasterObject : MonoBehaviour {
 			DialogManager.instance.Init();
 		}
 		
-		if((int)GeneratedBuildData.instance.type != 0) {
+		if(GeneratedBuildData.instance.type != BuildMode.final) {
 			Application.RegisterLogCallback(Analytics.HandleLog);
 		}
 

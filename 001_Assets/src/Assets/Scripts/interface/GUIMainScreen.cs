@@ -36,7 +36,6 @@ public class GUIMainScreen : MonoBehaviour
     public void OnEnable()
     {
         playingMusic = false;
-        bool bGojiUserLoggedIn = false;
 
         Util.SetActive(ButtonGojiLogin.gameObject, false);
         Util.SetActive(ButtonGojiLoggedIn.gameObject, false);

@@ -46,9 +46,6 @@ public class MemoryFuncs
         {
             Cubemap t = (Cubemap)o;
             
-            int largestSize = Mathf.ClosestPowerOfTwo(t.width);
-            int height = Mathf.ClosestPowerOfTwo(t.height);
-            
             textureSize = GetTextureSize(t.format, t.width, t.height, t.mipmapCount);
             textureSize = textureSize *6;
             textureSize = textureSize / 1024.0f / 1024.0f;
@@ -391,11 +388,7 @@ public class MemoryFuncs
             // convert stream reader to string
             string logText = textReader.ReadToEnd();
 
-             char[] chrArray = logText.ToCharArray();
-            string str = new string(chrArray) as string;
-
-
-            string[] lineArray = str.Split(new char[] { '\r','\n'});
+            string[] lineArray = logText.Split(new char[] { '\r','\n'});
             System.Array.Reverse(lineArray);
                         
             int baseLineOfCalculation = -1;
