@@ -78,10 +78,10 @@ public class SoundManager : MonoBehaviour
 		tsource.minDistance = dataIn.minDistance;
 		tsource.maxDistance = dataIn.maxDistance;
 
-		PooledAudioOneShot pos = t.GetComponent<PooledAudioOneShot>();
+		PooledAudioOneShot oneShot = t.GetComponent<PooledAudioOneShot>();
 		if (dataIn.poolObjectOverride != null)
 		{
-			pos.SetPrefabOverride(dataIn.poolObjectOverride);
+			oneShot.SetPrefabOverride(dataIn.poolObjectOverride);
 		}
 		else
 		{
@@ -89,14 +89,14 @@ public class SoundManager : MonoBehaviour
 
 			if (dataIn.cutoffFreq != 0f)
 			{
-				pos.lpf.enabled = true;
-				pos.lpf.cutoffFrequency = dataIn.cutoffFreq;
+				oneShot.lpf.enabled = true;
+				oneShot.lpf.cutoffFrequency = dataIn.cutoffFreq;
 			}
 			tsource.dopplerLevel = 0f;
 		}
 
 		PlayAudioSource(tsource);
-		pos.killTime = dataIn.clip.length / tsource.pitch;
+		oneShot.killTime = dataIn.clip.length / tsource.pitch;
 
 		if (dataIn.master != null)
 		{
@@ -143,9 +143,9 @@ public class SoundManager : MonoBehaviour
 		if (bunny != null && clip == bunny.audio.clip)
 		{
 			bunny.audio.Stop();
-			PooledAudioOneShot pos = bunny.GetComponent<PooledAudioOneShot>();
-			pos.killTime = 0f;
-			pos.Update();
+			PooledAudioOneShot oneShot = bunny.GetComponent<PooledAudioOneShot>();
+			oneShot.killTime = 0f;
+			oneShot.Update();
 		}
 	}
 

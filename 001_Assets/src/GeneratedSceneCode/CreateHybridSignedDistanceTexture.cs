@@ -30,7 +30,7 @@ public class CreateHybridSignedDistanceTexture : MonoBehaviour
 
         controlTex = new Texture2D(signedDistanceTexture.width, signedDistanceTexture.height, TextureFormat.Alpha8, true);
         Color white = new Color(1, 1, 1, 1);
-        Color Null = new Color(0f, 0f, 0f, 0f);
+        Color clear = new Color(0f, 0f, 0f, 0f);
         Color[] colorArray = null;
         for (int i = 0; i < controlTex.mipmapCount; ++i)
         {
@@ -43,7 +43,7 @@ public class CreateHybridSignedDistanceTexture : MonoBehaviour
                 }
                 else
                 {
-                    colorArray[j] = Null;
+                    colorArray[j] = clear;
                 }
             }
             controlTex.SetPixels(colorArray, i);

@@ -93,7 +93,7 @@ public class RandomTrackSpawner : MonoBehaviour {
 			Transform item = currentArray[(int)(Random.value * currentArray.Length)];
 			Vector3 position = new Vector3(dist, 0, i * laneSpacing);
 			Quaternion rotation = Quaternion.identity;
-			Transform newObstacle = (Transform) Pool.Instantiate(item, position, rotation);
+			Transform newObstacle = Pool.Instantiate(item, position, rotation);
 			
 			CollisionDetect script = newObstacle.GetComponent<CollisionDetect>();
 			if (script != null)

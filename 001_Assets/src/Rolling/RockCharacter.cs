@@ -25,7 +25,7 @@ public class RockCharacter : MonoBehaviour {
 				ballRendererList.Add(r);
 		}
 		characterOffset = new Vector3(0,  - GetComponent<SphereCollider>().radius * transform.localScale.y, 0);
-  		spawnedCharacter  = (Transform) Pool.Instantiate(characterPrefab, transform.position + characterOffset, SplineRock.GetGroundRotation());
+  		spawnedCharacter  = Pool.Instantiate(characterPrefab, transform.position + characterOffset, SplineRock.GetGroundRotation());
 		characterRenderers = spawnedCharacter.GetComponentsInChildren<Renderer>();
 		runAnim = spawnedCharacter.animation["run"];
 		bonkAnim = spawnedCharacter.animation["impact_hard"];

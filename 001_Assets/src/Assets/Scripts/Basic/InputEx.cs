@@ -177,8 +177,7 @@ public class InputEx : MonoBehaviour
             mouseDownPos = Input.mousePosition;
         }
 
-        bool multiSupported = false;
-        multiSupported = Input.multiTouchEnabled;
+        bool multiSupported = Input.multiTouchEnabled;
 
         if(multiSupported)
         {

@@ -11,8 +11,8 @@ public class SplineRockSpawner : MonoBehaviour
 	public float twoPlayerSpawnOffset = 2f;
 	private int ron_id = 73439859;
     private int goji_id = 337697514;
-    private int item;
-    private int item2;
+    private int skinId;
+    private int secondSkinId;
     private bool initialized;
 
     public static void CreateHudCam(string hudMask, Rect rect)
@@ -34,7 +34,7 @@ public class SplineRockSpawner : MonoBehaviour
 	
 	public void Init()
 	{
-        item = 0;
+        skinId = 0;
 		// spawn both players, set up system
 		SplineRockCam cam = (SplineRockCam)Util.FindExpensivelyObjectOfType(typeof(SplineRockCam));
 
@@ -84,25 +84,25 @@ public class SplineRockSpawner : MonoBehaviour
 
     private void Update()
     {
-        if (initialized && item == 0 && JsonManager.ManagedEntriesDictionary.ContainsKey(typeof(EquippableSkin)))
+        if (initialized && skinId == 0 && JsonManager.ManagedEntriesDictionary.ContainsKey(typeof(EquippableSkin)))
         {
 
             foreach (int keyId in EquipmentManager.instance.equipmentSlots.Values)
             {
-                item = keyId;
+                skinId = keyId;
             }
 
-            if (item == ron_id)
+            if (skinId == ron_id)
             {
-                item2 = goji_id;
+                secondSkinId = goji_id;
             }
             else
             {
-                item2 = ron_id;
+                secondSkinId = ron_id;
             }
             
 
-            EquippableSkin skin_json = (EquippableSkin)JsonManager.ManagedEntriesDictionary[typeof(EquippableSkin)][item];
+            EquippableSkin skin_json = (EquippableSkin)JsonManager.ManagedEntriesDictionary[typeof(EquippableSkin)][skinId];
 			
 			Vector3 spawnOffset = Vector3.zero;
 			if (GUIMainScreen.isTwoPlayer)
@@ -120,7 +120,7 @@ public class SplineRockSpawner : MonoBehaviour
 			
 			if (GUIMainScreen.isTwoPlayer)
 			{				
-                EquippableSkin skin_json2 = (EquippableSkin)JsonManager.ManagedEntriesDictionary[typeof(EquippableSkin)][item2];
+                EquippableSkin skin_json2 = (EquippableSkin)JsonManager.ManagedEntriesDictionary[typeof(EquippableSkin)][secondSkinId];
 
                 GameObject obj2 = AssetManager.instance.GetAsset<GameObject>(skin_json2.skin);
                 GeneratedPlugin.DebugLog("about to Instantiate " + obj2.name);

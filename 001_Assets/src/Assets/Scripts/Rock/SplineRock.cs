@@ -188,7 +188,7 @@ public class SplineRock : MonoBehaviour
 	public bool groundContact { get { return (groundContactObjects.Count > 0) || (Time.time - lastGroundContactTime) < groundContactExtraTime; } }
 	
 	internal Vector3 worldtouchPos = Vector3.zero;
-	internal Vector2 screenTouchPos = (Vector2)Vector3.zero;
+	internal Vector2 screenTouchPos = Vector2.zero;
     private Vector3 deviceAccel;
     public static ControlType controlType = ControlType.OneTouch;
     private Vector2 touch0_delta = new Vector2(), touch1_delta = new Vector2();
@@ -214,22 +214,22 @@ public class SplineRock : MonoBehaviour
 		GUIHudScreen.SecondChanceClicked += SecondChance;
 		GUIHudScreen.JailKeyClicked += JailKey;
 		GUIHudScreen.PrismGlassesClicked += PrismGlasses;
-		if (InventoryManager.instance.GetUpgradableItemLevel(861820905) > 0)
+		if (InventoryManager.instance.GetUpgradableItemLevel(IRON_SKIN_ID) > 0)
 		{
 			GeneratedPlugin.DebugLog("Iron Skin");
 			ironSkin = true;
 		}
-		if (InventoryManager.instance.GetUpgradableItemLevel(360221646) > 0)
+		if (InventoryManager.instance.GetUpgradableItemLevel(MAGNET_BOOST_ID) > 0)
 		{
 			GeneratedPlugin.DebugLog("Magnet Boost");
 			magnetBoost = true;
 		}
-		if (InventoryManager.instance.GetUpgradableItemLevel(1758047074) > 0)
+		if (InventoryManager.instance.GetUpgradableItemLevel(SCORE_MULTIPLIER_ID) > 0)
 		{
 			GeneratedPlugin.DebugLog("Score Multiplier");
 			scoreMultiplierBonus = 1.1f;
 		}
-		if (InventoryManager.instance.GetUpgradableItemLevel(1864735655) > 0)
+		if (InventoryManager.instance.GetUpgradableItemLevel(SLOW_CLOCK_ID) > 0)
 		{
 			GeneratedPlugin.DebugLog("Slow Clock");
 			slowClock = true;
@@ -994,7 +994,7 @@ public class SplineRock : MonoBehaviour
 				left = true;
 			}
 			right |= InputEx.GetKey(KeyCode.D);
-			if (tilt < -0.25f)
+			if (tilt < -SplineRock.MAX_TILT)
 			{
 				tiltValue = Mathf.Clamp((-tilt - SplineRock.MAX_TILT) * 2, 0, 1);
 				right = true;
@@ -1170,8 +1170,7 @@ public class SplineRock : MonoBehaviour
 	internal static Quaternion GetGroundRotation()
 	{
 		Vector3 tangent = Vector3.right;
-		Quaternion groundRotation = Quaternion.FromToRotation(Vector3.forward, tangent);
-		return groundRotation;
+		return Quaternion.FromToRotation(Vector3.forward, tangent);
 	}
 
 	internal Vector3 GetGroundForward()
