@@ -21,8 +21,7 @@ public class ChallengeEntry : ListEntryData {
 	
 	protected override Transform CreateIfValid()
 	{
-		Transform t = (Transform)GameObject.Instantiate(AssetManager.instance.GetAsset<Transform>("ChallengeEntry"));
-		return t;
+		return (Transform)GameObject.Instantiate(AssetManager.instance.GetAsset<Transform>("ChallengeEntry"));
 	}
 	
 	public override void Refresh(Transform t) 

@@ -23,8 +23,7 @@ public class EquippableEntry : SimplePurchasableData {
 	
 	protected override Transform CreateIfValid()
 	{
-		Transform t = (Transform)GameObject.Instantiate(AssetManager.instance.GetAsset<Transform>("EquippableEntry"));
-		return t;
+		return (Transform)GameObject.Instantiate(AssetManager.instance.GetAsset<Transform>("EquippableEntry"));
 	}
 	
 	public override void Refresh(Transform t) 

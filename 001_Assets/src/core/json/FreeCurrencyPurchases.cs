@@ -21,8 +21,7 @@ public class FreeCurrencyPurchaseEntry : ListEntryData {
 	
 	protected override Transform CreateIfValid()
 	{
-		Transform t = (Transform)GameObject.Instantiate(AssetManager.instance.GetAsset<Transform>("FreeCurrencyEntry"));
-		return t;
+		return (Transform)GameObject.Instantiate(AssetManager.instance.GetAsset<Transform>("FreeCurrencyEntry"));
 	}
 	
 	public override void Refresh(Transform t) 

@@ -27,8 +27,7 @@ public class ProgressionEntry : ListEntryData {
 	// Overrides
 	protected override Transform CreateIfValid()
 	{
-		Transform t = (Transform)GameObject.Instantiate(AssetManager.instance.GetAsset<Transform>("ProgressionEntry"));
-		return t;
+		return (Transform)GameObject.Instantiate(AssetManager.instance.GetAsset<Transform>("ProgressionEntry"));
 	}
 	
 	public override void Refresh(Transform t) 

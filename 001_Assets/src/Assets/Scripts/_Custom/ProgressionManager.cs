@@ -38,7 +38,7 @@ public class ProgressionManager : Saveable
 		}
 		ProgressionItemData entriesData = (ProgressionItemData)JsonManager.GetJsonData(typeof(ProgressionItemData));		
 		
-		ListData progressionList = (ListData)JsonManager.JsonData["assets/json/remotesync/progression_list.json.txt.asset"];
+		ListData listData = (ListData)JsonManager.JsonData["assets/json/remotesync/progression_list.json.txt.asset"];
 		
 		
 		if (entriesData == null) 
@@ -62,11 +62,11 @@ public class ProgressionManager : Saveable
 			progression.Add(entriesData.entries[iter].id, entriesData.entries[iter]);
 		}
 		
-		for (int iter = 0; iter < progressionList.entries.Length; ++iter)
+		for (int iter = 0; iter < listData.entries.Length; ++iter)
 		{
-			if (progression.ContainsKey(progressionList.entries[iter].id))
+			if (progression.ContainsKey(listData.entries[iter].id))
 			{
-				ProgressionManager.progressionList.Add(progressionList.entries[iter].id);
+				ProgressionManager.progressionList.Add(listData.entries[iter].id);
 			}			
 		}
 		
@@ -141,10 +141,10 @@ public class ProgressionManager : Saveable
 	
 	public bool IsUnlocked(int id)
 	{
-		int curScore = GetTotalStars();
+		int curStars = GetTotalStars();
 		if (progressionList.Contains(id))
 		{
-			return curScore >= progression[id].starsRequired;
+			return curStars >= progression[id].starsRequired;
 		}		
 		return false;
 	}
@@ -177,10 +177,10 @@ public class ProgressionManager : Saveable
 		if (progressionList.Contains(id))
 		{
 			int index = progressionList.IndexOf(id);
-			int nextID = index - 1;
-			if (nextID >= 0)
+			int previousIndex = index - 1;
+			if (previousIndex >= 0)
 			{
-				return progressionList[nextID];
+				return progressionList[previousIndex];
 			}
 		}
 		
@@ -206,10 +206,10 @@ public class ProgressionManager : Saveable
 		if (progressionList.Contains(id))
 		{
 			int index = progressionList.IndexOf(id);
-			int nextID = index + 1;
-			if (nextID < progressionList.Count)
+			int nextIndex = index + 1;
+			if (nextIndex < progressionList.Count)
 			{
-				return progressionList[nextID];
+				return progressionList[nextIndex];
 			}
 		}
 
@@ -262,7 +262,7 @@ public class ProgressionManager : Saveable
 	
 	#region Saveable Methods
 	
-	private void popluateProgression()
+	private void populateProgression()
 	{
 		for (int i = 0; i < progressionList.Count; ++i)
 		{
@@ -284,14 +284,14 @@ public class ProgressionManager : Saveable
 	{
 		progressionSaveData = new Hashtable();
 		foreach (ProgressionItemEntry entry in progression.Values) { entry.score = 0; entry.stars = 0; }
-		popluateProgression();
+		populateProgression();
 		
 		AddDictionaryValue(SAVE_DATA_KEY, progressionSaveData);
 	}
 	
 	public override void Save()
 	{
-		popluateProgression();
+		populateProgression();
 		SetDictionaryValue(SAVE_DATA_KEY, progressionSaveData);
 	}
 	
