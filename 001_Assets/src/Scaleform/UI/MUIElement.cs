@@ -37,7 +37,7 @@ public class MUIElement : Replaceable
         return ((inputFlags & MUIInputFlags.Draggable) != 0);
     }
 
-    // MUIManager's callback interface
+    // MUISystem's callback interface
     public virtual bool DoEvent(MUIEvent ev)
     {
         switch (ev)

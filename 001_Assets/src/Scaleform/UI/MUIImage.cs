@@ -404,16 +404,16 @@ public class MUIImage : Replaceable
                 newTris[index++] = 14;
 
                 // UVs
-                float scale9texlefteAdjusted = (float)scale9borderLeft / (float)texture.width;
+                float scale9texleftAdjusted = (float)scale9borderLeft / (float)texture.width;
                 float scale9texrightAdjusted = (float)scale9borderRight / (float)texture.width;
                 float scale9textopAdjusted = (float)scale9borderTop / (float)texture.height;
                 float scale9texbottomAdjusted = (float)scale9borderBottom / (float)texture.height;
 
                 newUV = new Vector2[16];
                 newUV[0] = new Vector2(uvMinX, uvMaxY);									// BL
-                newUV[1] = new Vector2(uvMinX + scale9texlefteAdjusted, uvMaxY);			// BL + 1
+                newUV[1] = new Vector2(uvMinX + scale9texleftAdjusted, uvMaxY);			// BL + 1
                 newUV[2] = new Vector2(uvMinX, uvMaxY - scale9textopAdjusted);				// BL + 2
-                newUV[3] = new Vector2(uvMinX + scale9texlefteAdjusted, uvMaxY - scale9textopAdjusted);	// BL + 3
+                newUV[3] = new Vector2(uvMinX + scale9texleftAdjusted, uvMaxY - scale9textopAdjusted);	// BL + 3
 
                 newUV[5] = new Vector2(uvMaxX, uvMaxY);									// BL + 5
                 newUV[4] = new Vector2(uvMaxX - scale9texrightAdjusted, uvMaxY);			// BL + 4
@@ -421,9 +421,9 @@ public class MUIImage : Replaceable
                 newUV[6] = new Vector2(uvMaxX - scale9texrightAdjusted, uvMaxY - scale9textopAdjusted);	// BL + 6
 
                 newUV[10] = new Vector2(uvMinX, uvMinY);								// BL + 10
-                newUV[11] = new Vector2(uvMinX + scale9texlefteAdjusted, uvMinY);			// BL + 11
+                newUV[11] = new Vector2(uvMinX + scale9texleftAdjusted, uvMinY);			// BL + 11
                 newUV[8] = new Vector2(uvMinX, uvMinY + scale9texbottomAdjusted);			// BL + 8
-                newUV[9] = new Vector2(uvMinX + scale9texlefteAdjusted, uvMinY + scale9texbottomAdjusted);	// BL + 9
+                newUV[9] = new Vector2(uvMinX + scale9texleftAdjusted, uvMinY + scale9texbottomAdjusted);	// BL + 9
 
                 newUV[15] = new Vector2(uvMaxX, uvMinY);								// BL + 15
                 newUV[14] = new Vector2(uvMaxX - scale9texrightAdjusted, uvMinY);			// BL + 14
@@ -493,26 +493,22 @@ public class MUIImage : Replaceable
                         SetGray(false);
                         return;
                     }
-
-                    textureResourceName = (String)replacement;
                 }
                 else if (replacement.GetType() == typeof(AssetManagerRef))
                 {
-                    AssetManagerRef texURef = (AssetManagerRef)replacement;
-                    textureResourceName = (string)texURef;
+                    textureResourceName = (string)(AssetManagerRef)replacement;
                 }
 
-                MUITextureAsset newTextAsset = null;
-                newTextAsset = AssetManager.instance.GetAsset<MUITextureAsset>(textureResourceName);
+                MUITextureAsset newTexAsset = AssetManager.instance.GetAsset<MUITextureAsset>(textureResourceName);
 
-                SetImageTexture(newTextAsset);
+                SetImageTexture(newTexAsset);
             }
             else
             {
                 Texture2D textureParam = (Texture2D)replacement;
-                MUITextureAsset textAssetParam = new MUITextureAsset();
-                textAssetParam.texture = textureParam;
-                SetImageTexture(textAssetParam);
+                MUITextureAsset texAssetParam = new MUITextureAsset();
+                texAssetParam.texture = textureParam;
+                SetImageTexture(texAssetParam);
             }
         }
     }

@@ -24,10 +24,10 @@ public class BitmapTextRenderer : Replaceable
 	public float additionalLineLeading;
 	public Color color = Color.white;
 	public Color outlineColor = Color.white;
-	public float distFieldAlphaMin = 0.46f;
-	public float distFieldAlphaMax = 0.54f;
-	public float distFieldOutlineMin = 0.46f;
-	public float distFieldOutlineMax = 0.54f;
+	public float distFieldAlphaMin = DIST_FIELD_MIN;
+	public float distFieldAlphaMax = DIST_FIELD_MAX;
+	public float distFieldOutlineMin = DIST_FIELD_MIN;
+	public float distFieldOutlineMax = DIST_FIELD_MAX;
 	public bool overrideFontStyle;
 	public Rect clipRect;
 	
@@ -36,7 +36,7 @@ public class BitmapTextRenderer : Replaceable
 	private string oldFontStyle;
 	private bool oldOverrideFontStyle;
 	private TextVAlignment oldVAlign;
-	private Vector2 oldFontScale;
+	private Vector2 oldWorldScale;
 	private Color oldOutlineColor;
 	private float oldDistFieldAlphaMin;
 	private float oldDistFieldAlphaMax;
@@ -84,7 +84,7 @@ public class BitmapTextRenderer : Replaceable
 		// in the current play session, initialize the buffers of the 
 		// shared BitmapText object.
 		if (isPlayingLastFrame != Application.isPlaying || firstFrame) {
-			BitmapText.InitBuffers(1024, 64);
+			BitmapText.InitBuffers(MUISystem.MAX_NUM_CHARS, MUISystem.MAX_NUM_LINES);
 			isPlayingLastFrame = Application.isPlaying;
 			firstFrame = false;
 		}
@@ -131,7 +131,7 @@ public class BitmapTextRenderer : Replaceable
 		oldLocalizedStringRef = LocalizedStringRef;
 		oldStringEntry = stringEntry;
 		oldFontStyle = fontStyle;
-		oldFontScale = worldScale;
+		oldWorldScale = worldScale;
 		oldOutlineColor = outlineColor;
 
 		oldDistFieldAlphaMin = distFieldAlphaMin;
@@ -376,9 +376,9 @@ public class BitmapTextRenderer : Replaceable
 			fontChanged = true;
 		}
 		
-		if (worldScale != oldFontScale) 
+		if (worldScale != oldWorldScale) 
 		{
-			oldFontScale = worldScale;
+			oldWorldScale = worldScale;
 			fontChanged = true;
 		}
 		

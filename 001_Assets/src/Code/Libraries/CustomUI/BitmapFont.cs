@@ -27,7 +27,7 @@ public class BitmapFont
         public float texScale;
 
         public int numPages;
-        public int originalFontSize = 192;
+        public int originalFontSize = DISTANCE_FIELD_FONT_SIZE;
 
         // Mapping from character to its bitmap data
         public Dictionary<char, BitmapCharInfo> charInfos = new Dictionary<char, BitmapCharInfo>();
@@ -180,8 +180,7 @@ public class BitmapFont
         int capToBaselineHeight = baseLine;
         for (int i = 0; i < fontData.charInfos.Length; i++)
         {
-            var id = fontData.charInfos[i].Character;
-            char character = (char) id;
+            char character = (char)fontData.charInfos[i].Character;
             characters[i] = character;
 
             Rect texRegion = fontData.charInfos[i].Region;

@@ -247,11 +247,11 @@ public class MUISystem : MonoBehaviour
     {
         // assert: activeClickable == null && activeDraggable == null
 
-        bool buttonUp = InputEx.GetMouseButtonDown(0);
+        bool mouseDown = InputEx.GetMouseButtonDown(0);
 
-        HandleMouseOver(buttonUp);
+        HandleMouseOver(mouseDown);
 
-        HandleMouseDown(buttonUp);
+        HandleMouseDown(mouseDown);
 
         HandleScrollWheel(ref consumeWheel);
     }
@@ -510,7 +510,7 @@ public class MUISystem : MonoBehaviour
         cameraIn.orthographic = true;
         float ratioFixed = (float)instance.guiWidth / (float)instance.guiHeight;
         float maxWidthAtFixedHeight = height * ratioFixed;
-        float ratioCurrent = (float)width / (float)height;
+        float ratioCurrent = width / height;
         if (maxWidthAtFixedHeight > width)
         {
             cameraIn.orthographicSize = instance.guiWidth / ratioCurrent / 2 * UI_WORLD_SCALE;

@@ -21,8 +21,7 @@ public class MUITextureAsset : ScriptableObject
         {
             Rect rt = atlasData.GetTexCoord(this.name);
             rt.y = texture.height - rt.y - rt.height;
-            rt = new Rect(rt.x / texture.width, rt.y / texture.height, rt.width / texture.width, rt.height / texture.height);
-            return rt;
+            return new Rect(rt.x / texture.width, rt.y / texture.height, rt.width / texture.width, rt.height / texture.height);
         }
         else
         {

@@ -105,7 +105,7 @@ public class MUISpriteMaterialDesc
 		int mainTexHash = (mainTexture != null) ? mainTexture.GetHashCode() : 0;
 		int ctrlTexHash = (ctrlTexture != null) ? ctrlTexture.GetHashCode() : 0;
 		
-		return (int)(mainTexHash ^ ctrlTexHash 
+		return (mainTexHash ^ ctrlTexHash 
 			^ distFieldAlphaMin.GetHashCode() 
 			^ distFieldAlphaMax.GetHashCode() 
 			^ distFieldOutlineMin.GetHashCode()

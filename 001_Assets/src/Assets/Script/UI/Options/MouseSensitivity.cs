@@ -8,8 +8,7 @@ public class MouseSensitivity : SliderBase
     public override float GetSliderValue()
     {
         float sens = PlayerPrefs.GetFloat("Mouse Sensitivity", InputEx.defaultSensitivity);
-        float value = (sens - minSensitivity) / (maxSensitivity - minSensitivity);
-        return value;
+        return (sens - minSensitivity) / (maxSensitivity - minSensitivity);
     }
 
     public override void OnSliderUpdated(float val)

@@ -202,11 +202,11 @@ public class BitmapText
                 UVs[charIndex + 2] = new Vector2(uvRegion.xMax, 1.0f - uvRegion.yMax);
                 UVs[charIndex + 3] = new Vector2(uvRegion.xMax, 1.0f - uvRegion.yMin);
 
-                Color ccc = new Color(style.color[0] / 255f, style.color[1] / 255f, style.color[2] / 255f, color.a);
-                colors[charIndex] = ccc;
-                colors[charIndex + 1] = ccc;
-                colors[charIndex + 2] = ccc;
-                colors[charIndex + 3] = ccc;
+                Color charColor = new Color(style.color[0] / 255f, style.color[1] / 255f, style.color[2] / 255f, color.a);
+                colors[charIndex] = charColor;
+                colors[charIndex + 1] = charColor;
+                colors[charIndex + 2] = charColor;
+                colors[charIndex + 3] = charColor;
 
                 maxHeight = Mathf.Max(linePool[i].MaxHeight, maxHeight);
             }
@@ -225,9 +225,7 @@ public class BitmapText
             }
         }
 
-        int iterStart = text.Length * 4;
-
-        int iterEnd = iterStart;
+        int iterEnd = text.Length * 4;
         if (align == TextAlignment.Right || align == TextAlignment.Center)
         {
             for (int i = 0; i < numLines; ++i)
@@ -429,15 +427,15 @@ public class BitmapText
             font.GetOffsets(c, out left, out top, out right);
 
             int kerning = 0;
-            float keringScaleH = 1.0f;
+            float kerningScaleH = 1.0f;
             if (i + 1 < text.Length)
             {
                 TextStyle nextStyle = GetStyle(i+1);
                 char nc = nextStyle.allCaps ? char.ToUpper(text[i + 1]) : text[i + 1];
                 kerning = font.GetKerningAmount(c, nc);
-                keringScaleH = (float)nextStyle.scaleHorz / 100.0f;
-                if (keringScaleH == 0.0f)
-                    keringScaleH = 1;
+                kerningScaleH = nextStyle.scaleHorz / 100.0f;
+                if (kerningScaleH == 0.0f)
+                    kerningScaleH = 1;
             }
 
             if (currentLine.GetNumCharacters() == 0)
@@ -449,7 +447,7 @@ public class BitmapText
             
             if (c == '\n')
             {
-                currentLine.AddCharToLine(c, i, 0.0f, 0.0f, 0.0f, 0.0f, 0.0f, 0.0f, keringScaleH, true);
+                currentLine.AddCharToLine(c, i, 0.0f, 0.0f, 0.0f, 0.0f, 0.0f, 0.0f, kerningScaleH, true);
                 linePool[currentLineIndex].Init(width);
                 currentLine = linePool[currentLineIndex];
                 currentLineIndex++;
@@ -457,7 +455,7 @@ public class BitmapText
             }
             else
             {
-                if (!currentLine.AddCharToLine(c, i, r.width, r.height, left, top, baselineShift, kerning + right + tracking, keringScaleH, !AllowWordWrap))
+                if (!currentLine.AddCharToLine(c, i, r.width, r.height, left, top, baselineShift, kerning + right + tracking, kerningScaleH, !AllowWordWrap))
                 {
                     int numWords = currentLine.GetNumWords();
                     if (numWords <= 1)

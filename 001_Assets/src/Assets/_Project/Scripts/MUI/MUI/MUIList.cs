@@ -192,7 +192,7 @@ public class MUIList : MUIElement
         if (selectedListElement != null && boundsObject.boundsObjects.Count > 1)
         {
             int selectedElementIndex = boundsObject.boundsObjects.FindIndex(s => s == selectedListElement);
-            Bounds jumpedBoundsObject = MUIMultiBounds.GetBoundsFromObject(boundsObject.boundsObjects[selectedElementIndex]);
+            Bounds selectedElementBounds = MUIMultiBounds.GetBoundsFromObject(boundsObject.boundsObjects[selectedElementIndex]);
                 
             if (scrollDirection == MUIListDirection.Horizontal)
             {
@@ -204,8 +204,8 @@ public class MUIList : MUIElement
             }
             else
             {
-                float elementTop = jumpedBoundsObject.center.y + jumpedBoundsObject.extents.y;
-                float elementBottom = jumpedBoundsObject.center.y - jumpedBoundsObject.extents.y;
+                float elementTop = selectedElementBounds.center.y + selectedElementBounds.extents.y;
+                float elementBottom = selectedElementBounds.center.y - selectedElementBounds.extents.y;
 
                 float listTop = collider.bounds.center.y + collider.bounds.extents.y;
                 float listBottom = collider.bounds.center.y - collider.bounds.extents.y;
@@ -374,11 +374,11 @@ public class MUIList : MUIElement
         if (spacingWidth < 0.0f)
             spacingWidth = 0.0f;
 
-        float struePillWidth = boundsObjectCount * pillWidth + spacingWidth;
+        float totalPillWidth = boundsObjectCount * pillWidth + spacingWidth;
         float pillDelta = pillWidth + pillSpacing;
 
         //place pill on the far left
-        float currentPillPos = transform.position.x - (struePillWidth * 0.5f) + (pillWidth * 0.5f);
+        float currentPillPos = transform.position.x - (totalPillWidth * 0.5f) + (pillWidth * 0.5f);
 
         int emptyPillCounter = 0;
 
