@@ -88,6 +88,9 @@ public class StartTests : GameTest
 	public void MissingDataFileIsLoggedAndTheOthersStillLoad()
 	{
 		FieldInfo cache = typeof(JsonManager).GetField("jsonData", BindingFlags.NonPublic | BindingFlags.Static);
+		FieldInfo entries = typeof(JsonManager).GetField("managedEntries", BindingFlags.NonPublic | BindingFlags.Static);
+		object loadedEntries = JsonManager.ManagedEntriesDictionary;
+		object loadedData = cache.GetValue(null);
 		JsonAssetDictionary.NonSyncJsonDictionary.Add("Assets/Json/NonSync/missing.json.txt", typeof(ParseData));
 		try {
 			cache.SetValue(null, null);
@@ -95,7 +98,9 @@ public class StartTests : GameTest
 			Assert.Contains("missing json file Assets/Json/NonSync/missing.json.txt", log.ToString());
 		} finally {
 			JsonAssetDictionary.NonSyncJsonDictionary.Remove("Assets/Json/NonSync/missing.json.txt");
-			cache.SetValue(null, null);
+			// the data loaded before, as the static managers that keep its entries (ProgressionManager) hold it
+			cache.SetValue(null, loadedData);
+			entries.SetValue(null, loadedEntries);
 		}
 	}
 
