@@ -46,8 +46,8 @@ public class OnlineTests : GameTest
 	public OnlineTests()
 	{
 		ForgetProcess();
-		DALVEROFacebookBinding.userId = me;
-		DALVEROFacebookBinding.friends = new[] { new[] { NewId(), "Test Friend" }, new[] { NewId(), "Other Friend" } };
+		FacebookBinding.userId = me;
+		FacebookBinding.friends = new[] { new[] { NewId(), "Test Friend" }, new[] { NewId(), "Other Friend" } };
 	}
 
 	public override void Dispose()
@@ -253,7 +253,7 @@ public class OnlineTests : GameTest
 	[Fact]
 	public void ServerMessagesAndAFriendsMessageReachTheInboxAndReadStateIsKept()
 	{
-		string friend = DALVEROFacebookBinding.friends[0][0];
+		string friend = FacebookBinding.friends[0][0];
 		string stamp = NewId();
 		Hashtable bytes = new Hashtable { { "__type", "Bytes" }, { "base64", "AQI=" } };
 		Hashtable official = Rest("POST", "classes/ParseInboxMessage", new Hashtable { { "fromPlayer", "Brightfield" },
@@ -264,15 +264,15 @@ public class OnlineTests : GameTest
 
 		// the friend plays on their device and sends me a message
 		NewDevice();
-		DALVEROFacebookBinding.userId = friend;
-		DALVEROFacebookBinding.friends = new[] { new[] { me, "Test User" } };
+		FacebookBinding.userId = friend;
+		FacebookBinding.friends = new[] { new[] { me, "Test User" } };
 		LogIn(prompt: true);
 		CreateResponse sent = ParseInboxMessageInterface.instance.SendParseMessage(null, "Test Friend", friend, me, "hello " + stamp, new byte[] { 1 }, "InboxElement");
 		Assert.True(RealFramesUntil(() => sent.ready, 5) && sent.success, sent.errorMessage);
 		string friendSession = ParseInterface.parseAccessToken;
 
-		DALVEROFacebookBinding.userId = me;
-		DALVEROFacebookBinding.friends = new[] { new[] { friend, "Test Friend" } };
+		FacebookBinding.userId = me;
+		FacebookBinding.friends = new[] { new[] { friend, "Test Friend" } };
 		Restart(saveFolder);
 		LogIn(prompt: true);
 		Assert.Contains("news " + stamp, Inbox());
@@ -299,7 +299,7 @@ public class OnlineTests : GameTest
 	[Fact]
 	public void FriendsWhoPlayAreFoundAndTheirRefusedAvatarIsLeftEmpty()
 	{
-		string friend = DALVEROFacebookBinding.friends[1][0];
+		string friend = FacebookBinding.friends[1][0];
 		Rest("POST", "users", new Hashtable { { "username", "FB" + friend }, { "password", "x" } });
 		LogIn(prompt: true);
 		Assert.Equal(new[] { friend }, new List<string>(LoginFriendParseSaveData.friendSaveDataDict.Keys));

@@ -19,7 +19,7 @@ namespace UnityEngine
 		// The first enabled camera on an active object tagged "MainCamera".
 		public static Camera main {
 			get {
-				foreach (Object o in FindObjectsOfType(typeof(Camera))) { Camera c = (Camera)o; if (c.enabled && c.CompareTag("MainCamera")) return c; }
+				foreach (Camera c in FindObjectsOfType(typeof(Camera))) if (c.enabled && c.CompareTag("MainCamera")) return c;
 				return null;
 			}
 		}

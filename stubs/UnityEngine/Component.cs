@@ -14,7 +14,7 @@ namespace UnityEngine {
 		public string tag { get { return m_go.tag; } set { m_go.tag = value; } }
 		public bool CompareTag(string tag) { return m_go.CompareTag(tag); }
 
-		/// <summary>Hooks for engine components (MEDIA): the component became live (first on an active object, and each
+		/// <summary>Hooks for engine components (AudioSource, Animation): the component became live (first on an active object, and each
 		/// time it is enabled/activated again) or stopped being live; and after Instantiate copied its fields.</summary>
 		internal virtual void EngineEnable() { }
 		internal virtual void EngineDisable() { }
@@ -103,10 +103,8 @@ namespace UnityEngine {
 		}
 
 		internal static bool Send(MonoBehaviour mb, string name, object arg) {
-			MethodInfo m = Find(mb.GetType(), name);
-			if (m == null) return false;
-			object r = Call(mb, name, arg);
-			if (r is IEnumerator e) Coroutine.Start(mb, e, null);
+			if (Find(mb.GetType(), name) == null) return false;
+			if (Call(mb, name, arg) is IEnumerator e) Coroutine.Start(mb, e, null);
 			return true;
 		}
 	}

@@ -32,7 +32,7 @@ namespace UnityEngine {
 		public override bool Equals(object o) { return o == null ? m_destroyed : o is Object x && this == x; }
 		public override int GetHashCode() { return m_id; }
 
-		/// <summary>Copy of a non-scene object (Material, Mesh, Texture...); MEDIA overrides where deep state needs copying.</summary>
+		/// <summary>Copy of a non-scene object (Material, Mesh, Texture...); Material and Texture override it where deep state needs copying.</summary>
 		internal virtual Object EngineClone() { return (Object)MemberwiseClone(); }
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null); }

@@ -208,7 +208,7 @@ namespace UnityEngine
 		// Called by the host after each fixed step.
 		internal static void HostFixedStep(float dt)
 		{
-			foreach (Object o in Object.FindObjectsOfType(typeof(Rigidbody))) ((Rigidbody)o).Step(dt);
+			foreach (Rigidbody r in Object.FindObjectsOfType(typeof(Rigidbody))) r.Step(dt);
 		}
 
 		internal static Bounds WorldBox(Transform t, Vector3 center, Vector3 size)
@@ -224,8 +224,7 @@ namespace UnityEngine
 		static List<RaycastHit> Cast(Ray ray, float distance, int layerMask)
 		{
 			var hits = new List<RaycastHit>();
-			foreach (Object o in Object.FindObjectsOfType(typeof(Collider))) {
-				Collider c = (Collider)o;
+			foreach (Collider c in Object.FindObjectsOfType(typeof(Collider))) {
 				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				if (c.Raycast(ray, out RaycastHit hit, distance)) hits.Add(hit);
 			}

@@ -180,7 +180,7 @@ namespace UnityEngine {
 						obj = new Texture2D((int)size["width"], (int)size["height"]);
 					} else {
 						obj = (Object)Activator.CreateInstance(type, true);
-						JsonConvert.PopulateObject(json, obj, Serialized);
+						JsonConvert.PopulateObject(json, obj, SerializerSettings);
 					}
 					obj.name = Path.GetFileName(path);
 					if (obj is ScriptableObject) Messages.Call(obj, "OnEnable");
@@ -196,8 +196,8 @@ namespace UnityEngine {
 		internal static void Reset() { loaded.Clear(); }
 
 		// like Unity's serializer, makes objects whose class has no parameterless constructor without calling one
-		static readonly JsonSerializerSettings Serialized = new JsonSerializerSettings { ContractResolver = new SerializedFields() };
-		sealed class SerializedFields : Newtonsoft.Json.Serialization.DefaultContractResolver {
+		static readonly JsonSerializerSettings SerializerSettings = new JsonSerializerSettings { ContractResolver = new UninitializedObjects() };
+		sealed class UninitializedObjects : Newtonsoft.Json.Serialization.DefaultContractResolver {
 			protected override Newtonsoft.Json.Serialization.JsonObjectContract CreateObjectContract(Type t) {
 				var contract = base.CreateObjectContract(t);
 				if (contract.DefaultCreator == null && !t.IsAbstract) contract.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);

@@ -3,8 +3,7 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static int s_Seed = System.Environment.TickCount;
-		static System.Random s_Rng = new System.Random(s_Seed);
+		static System.Random s_Rng = new System.Random(System.Environment.TickCount);
 		// 0 to 1, both inclusive.
 		public static float value => s_Rng.Next(0x1000001) / (float)0x1000000;
 		public static float Range(float min, float max) => min + (max - min) * value;

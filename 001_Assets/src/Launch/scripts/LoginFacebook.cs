@@ -80,8 +80,8 @@ public class LoginFacebook : LoginObject
 			
 			if (MasterObject.build.FacebookAppID != null)
 			{
-				DALVEROFacebookBinding.init(MasterObject.build.FacebookAppID);
-				if (!DALVEROFacebookBinding.isSessionValid())
+				FacebookBinding.init(MasterObject.build.FacebookAppID);
+				if (!FacebookBinding.isSessionValid())
 				{
 					if (!tryingToLogin && !skipGuestChoice && isFirstTime)
 					{
@@ -117,7 +117,7 @@ public class LoginFacebook : LoginObject
 		LoginMasterObject.instance.CloseDialogs();
 		skipGuestChoice = false;
 		tryingToLogin = true;
-		DALVEROFacebookBinding.login();
+		FacebookBinding.login();
 		LoginMasterObject.instance.DoStatusDialog(Util.GetLocalizedString("Facebook_Trying_To_Log_In"));
 	}
 	
@@ -155,7 +155,7 @@ public class LoginFacebookFriends : LoginObject
 	protected override IEnumerator LoginCoroutine()
 	{
 		LoginMasterObject.instance.DoStatusDialog(Util.GetLocalizedString("Facebook_Trying_To_Log_In"));
-		DALVEROFacebookBinding.graphRequest("me/friends", RecordFriends);
+		FacebookBinding.graphRequest("me/friends", RecordFriends);
 		yield return 0;
 	}
 	
@@ -202,7 +202,7 @@ public class LoginFacebookMe : LoginObject
 	protected override IEnumerator LoginCoroutine()
 	{
 		LoginMasterObject.instance.DoStatusDialog(Util.GetLocalizedString("Facebook_Trying_To_Log_In"));
-		DALVEROFacebookBinding.graphRequest("me", RecordSelf);
+		FacebookBinding.graphRequest("me", RecordSelf);
 		yield return 0;
 	}
 	

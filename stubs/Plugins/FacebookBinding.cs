@@ -4,13 +4,13 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-public static class DALVEROFacebookBinding
+public static class FacebookBinding
 {
 	// Settings: the signed-in user, their friends, and (for tests) an error login answers with instead of succeeding.
 	public static string userId = "100000000000", userName = "Test User";
 	public static string[][] friends = { new[] { "100000000001", "Test Friend" }, new[] { "100000000002", "Other Friend" } };
 	public static string loginError;
-	const string SessionKey = "DALVEROFacebookBinding_session";
+	const string SessionKey = "FacebookBinding_session";
 	static bool sessionValid
 	{
 		get { return PlayerPrefs.GetInt(SessionKey) == 1; }
