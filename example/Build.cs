@@ -107,8 +107,7 @@ public static class Build
 
 	public static AudioClip Clip(string name, float seconds)
 	{
-		AudioClip clip = AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false, false);
-		return clip;
+		return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false, false);
 	}
 
 	// a dialog template: a blocker over the screen, its texts and its buttons (named as the dialog code replaces them)

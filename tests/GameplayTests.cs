@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Gameplay (issue 7): the ball, its rider and camera, the level objects and the input layer, in the example's level
+// Gameplay: the ball, its rider and camera, the level objects and the input layer, in the example's level
 // scene (its contacts delivered by the example's Contacts) or in a small scene of their own.
 public class GameplayTests : GameTest
 {

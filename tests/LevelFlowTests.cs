@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: the menus and the level flow (main menu, options, level select, a level's run, pause, results, progression).
+// The menus and the level flow (main menu, options, level select, a level's run, pause, results, progression).
 public class LevelFlowTests : GameTest
 {
 	const int QuickRecoveryId = 888789564;
@@ -16,7 +16,7 @@ public class LevelFlowTests : GameTest
 		base.Dispose();
 	}
 
-	// the example's start without the online login (the online issue's), up to the main menu, start-up notices closed
+	// the example's start without the online login (OnlineTests covers it), up to the main menu, start-up notices closed
 	void Start()
 	{
 		Boot();
@@ -33,16 +33,10 @@ public class LevelFlowTests : GameTest
 		Start();
 	}
 
-	// the stars a level has earned (ProgressionItemEntry.stars is internal to the game)
+	// the stars a level has earned
 	static void SetStars(int level, int stars)
 	{
-		typeof(ProgressionItemEntry).GetField("stars", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ProgressionManager.instance.GetEntry(level), stars);
-	}
-
-	// the inventory's item counts (internal to the game)
-	static object Inventory(string method, params object[] args)
-	{
-		return typeof(InventoryManager).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Singleton<InventoryManager>.instance, args);
+		ProgressionManager.instance.GetEntry(level).stars = stars;
 	}
 
 	// reads the loading screen's tip in the frame the loading scene lives (the stand-in loads the next scene at its end)
@@ -235,14 +229,14 @@ public class LevelFlowTests : GameTest
 		Assert.Equal("0:58", hud.timeText.text);
 
 		// an item button shows the inventory's count; using it takes one and reaches the ball
-		Inventory("SetItemCount", QuickRecoveryId, 2);
+		InventoryManager.instance.SetItemCount(QuickRecoveryId, 2);
 		hud.ActivateQuickRecoveryButton();
 		Assert.Equal("(2)", Text(hud.quickRecoveryScreen.transform, "count"));
 		int used = 0;
 		GUIHudScreen.QuickRecoveryClicked += () => used++;
 		Assert.True(Click("QuickRecovery"));
 		Assert.Equal(1, used);
-		Assert.Equal(1, Inventory("GetItemCount", QuickRecoveryId));
+		Assert.Equal(1, InventoryManager.instance.GetItemCount(QuickRecoveryId));
 		Assert.False(hud.quickRecoveryScreen.activeSelf);
 
 		Data.timeRemaining = 0.5f;
@@ -273,7 +267,7 @@ public class LevelFlowTests : GameTest
 		Host.Frame();
 		Assert.True(Time.time > time && Data.timeRemaining < left);
 		// the item events outlive the pause
-		Inventory("SetItemCount", QuickRecoveryId, 1);
+		InventoryManager.instance.SetItemCount(QuickRecoveryId, 1);
 		hud.ActivateQuickRecoveryButton();
 		Assert.True(Click("QuickRecovery"));
 		Assert.Equal(1, used);

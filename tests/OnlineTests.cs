@@ -36,7 +36,7 @@ public class ParseServer
 [CollectionDefinition("Online")]
 public class OnlineCollection : ICollectionFixture<ParseServer> { }
 
-// Issue 9: login, cloud save, inbox, friends, push and analytics against the local Parse server.
+// Login, cloud save, inbox, friends, push and analytics against the local Parse server.
 [Collection("Online")]
 public class OnlineTests : GameTest
 {
@@ -386,7 +386,7 @@ public class OnlineTests : GameTest
 		}
 	}
 
-	// the rules the jobs rest on
+	// the pieces underneath, each on its own
 
 	[Fact]
 	public void ValidationKeyCoversTheValidationKeysInOrder()

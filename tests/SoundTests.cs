@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Issue 8: sound effects, music, sound components and the animation-event sound hooks.
+// Sound effects, music, sound components and the animation-event sound hooks.
 public class SoundTests : GameTest
 {
 	// a restart: the volumes the game keeps in memory forgotten (the next read takes them from PlayerPrefs)

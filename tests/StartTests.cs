@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Issue 3: the game's framework classes, the start-up, saves, localized text and pooling.
+// The game's framework classes, the start-up, saves, localized text and pooling.
 public class StartTests : GameTest
 {
 	// a Saveable that records the order SaveDataInterface calls it in

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: the stores, the inventory, equipment, the visit counter and real-money purchases, in the example's boot scene.
+// The stores, the inventory, equipment, the visit counter and real-money purchases, in the example's boot scene.
 public class StoreTests : GameTest
 {
 	const int QuickRecovery = 888789564, SecondChance = 94307361, Ron = 73439859, Goji = 337697514, MagmaRon = 6011, Slot = 6001;
@@ -26,7 +26,7 @@ public class StoreTests : GameTest
 		base.Dispose();
 	}
 
-	// the example's start without the online login (the online issue's), up to the main menu; now: the visit counter's clock
+	// the example's start without the online login (OnlineTests covers it), up to the main menu; now: the visit counter's clock
 	void Start(string now = null)
 	{
 		Boot();

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Issue 8: the scene helpers, the system tools (SystemIdentifier, QualityMonitor, MemoryFuncs) and the asset bookkeeping.
+// The scene helpers, the system tools (SystemIdentifier, QualityMonitor, MemoryFuncs) and the asset bookkeeping.
 public class SystemTests : GameTest
 {
 	// a restart of the game: SystemIdentifier's static memory of the override forgotten
@@ -174,14 +174,9 @@ public class SystemTests : GameTest
 		Host.Frame();
 		float start = Time.realtimeSinceStartup;
 		while (Time.realtimeSinceStartup - start < 0.4f) { Thread.Sleep(20); Host.Frame(); }
-		Assert.Equal(0f, GetFps(qm));
+		Assert.Equal(0f, qm.fps);
 		while (Time.realtimeSinceStartup - start < 0.7f) { Thread.Sleep(20); Host.Frame(); }
-		Assert.InRange(GetFps(qm), 10f, 60f);
-	}
-
-	static float GetFps(QualityMonitor qm)
-	{
-		return (float)typeof(QualityMonitor).GetField("fps", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(qm);
+		Assert.InRange(qm.fps, 10f, 60f);
 	}
 
 	[Fact]

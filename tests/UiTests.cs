@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: the MUI toolkit, the dialogs and the debug menu, in small scenes made with the example's builders.
+// The MUI toolkit, the dialogs and the debug menu, in small scenes made with the example's builders.
 public class UiTests : GameTest
 {
 	// an element that records the events MUISystem sends it
@@ -402,15 +402,15 @@ public class UiTests : GameTest
 		UiScene();
 		BitmapTextRenderer t = Text("");
 		t.replacementKey = "message";
-		t.SetText(9003);
+		t.SetText(SmallAssets.login_notconnected_message);
 		Host.Frame();
 		Assert.Equal("Not Connected".Length * 4, Vertices(t).Length);
 		t.SetText("Plain");
 		Host.Frame();
-		t.SetText(9003);
+		t.SetText(SmallAssets.login_notconnected_message);
 		Host.Frame();
 		Assert.NotEqual(0, t.GetComponent<MeshFilter>().sharedMesh.triangles[31]); // a sixth letter is drawn again
-		Util.DoReplacements(t.transform, "message", new ManagedEntryRef(9002));
+		Util.DoReplacements(t.transform, "message", SmallAssets.login_notconnected_question);
 		Assert.Equal("Unable to connect. Would you like to try again?", t.text);
 	}
 
