@@ -47,7 +47,7 @@ public class ProgressionManager : Saveable
 			return;	
 		}
 		
-		ProgressionManager.progressionList.Clear();
+		progressionList.Clear();
 		progression.Clear();
 		
 		//build progression list
@@ -66,7 +66,7 @@ public class ProgressionManager : Saveable
 		{
 			if (progression.ContainsKey(listData.entries[iter].id))
 			{
-				ProgressionManager.progressionList.Add(listData.entries[iter].id);
+				progressionList.Add(listData.entries[iter].id);
 			}			
 		}
 		
